@@ -1,0 +1,427 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using TelleRo.Cms.EF.Entities;
+using System.Data.Entity;
+using TelleRo.Cms.Core.Extensions;
+using Newtonsoft.Json;
+using static System.String;
+using System.Collections;
+using TelleRo.Cms.EF.Entities.PlayerDistributives;
+using TelleRo.Cms.EF.Entities.ScheduleTemplates;
+using TelleRo.Dto.Dal.PlayerDistributives;
+using TelleRo.Dto.Dal.ScheduleTemplates;
+
+    internal class PlayerAttributeJoin
+    {
+        public Guid PlayerId;
+        public string PlayerName;
+        public int? StoreNumber;
+        public string SubDivCode;
+    }
+
+namespace TelleRo.WebApi.Data.PlaylistCategories.Models
+{
+    public class PlaylistCategoriesModel
+    {
+        public PlaylistCategoriesModel()
+        {
+            Genres = new PlaylistCategoryModel[0];
+            Moods = new PlaylistCategoryModel[0];
+            BuisnessTypes = new PlaylistCategoryModel[0];
+        }
+
+        public PlaylistCategoryModel[] BuisnessTypes { get; set; }
+
+        public PlaylistCategoryModel[] Genres { get; set; }
+
+        public PlaylistCategoryModel[] Moods { get; set; }
+    }
+
+    public class PlaylistCategoryModel
+    {
+        [Required, MinLength(1)]
+        public string CoverFileName { get; set; }
+
+        public Uri CoverLocation { get; set; }
+
+        public int? Id { get; set; }
+
+        public PlaylistCategoryKind Kind { get; set; }
+
+        [Required, MinLength(1)]
+        public string Name { get; set; }
+    }
+}
+
+namespace TelleRo.WebApi.Data.Repositories
+{
+    public class PlayerWithCopyright
+    {
+        public copyright_type_groups Copyright { get; set; }
+        public player Player { get; set; }
+    }
+
+    public class BundleInfo
+    {
+        public Guid? ClietnId { get; set; }
+
+        public Guid? CopyrightType { get; set; }
+
+        public Guid? CopyrightTypeGroup { get; set; }
+
+        public int DurationMs { get; set; }
+
+        public string Name { get; set; }
+
+        public bool Public { get; set; }
+
+        public bool Shuffle { get; set; }
+
+        public bool Video { get; set; }
+    }
+
+    public class TrackDownladStatus
+    {
+
+        public DateTime? DownloadDateTime { get; set; }
+        public bool? Downloaded { get; set; }
+        public string PlayerName { get; set; }
+    }
+}
+
+namespace TelleRo.WebApi.Data.Repositories.ScheduleTemplates
+{
+    public class ScheduleTemplateRepostory : IScheduleTemplateRepository
+    {
+        private readonly AppContext _context;
+
+        public ScheduleTemplateRepostory(IUnitOfWork uow)
+        {
+            _context = uow as AppContext ?? throw new ArgumentNullException(nameof(uow));
+        }
+
+        public void CreateSchedulesAndAddToTemplate(long templateId, IReadOnlyCollection<DbPlaylistSchedule> dbNewSchedules)
+        {
+            var scheduleIds = CreatePlaylistScheduleEntitites(dbNewSchedules).Select(x => x.Id).ToList().AsReadOnly();
+            CreateScheduleTemplateMappings(templateId, scheduleIds);
+        }
+
+        public long CreateTemplate(DbScheduleTemplate template)
+        {
+            return CreateTemplateEntity(template);
+        }
+
+        public IReadOnlyCollection<DbScheduleTemplate> GetClientScheduleTemplates(Guid ownerClientId)
+        {
+            return _context.ScheduleTemplates
+                .Where(x => x.OwnedByClientId == ownerClientId)
+                .Select(
+                    x =>
+                        new DbScheduleTemplate
+                        {
+                            CopyrightTypeId = x.CopyrightTypeId,
+                            CreatedAtUtc = x.CreatedAtUtc,
+                            CreatedByUserId = x.CreatedByUserId,
+                            Id = x.Id,
+                            Name = x.Name,
+                            OwnedByClientId = x.OwnedByClientId,
+                            UpdatedAtUtc = x.UpdatedAtUtc
+                        }
+                ).ToList().AsReadOnly();
+        }
+
+        public DbScheduleTemplate GetTemplateById(long templateId, Guid ownerClientId)
+        {
+            var template = _context.ScheduleTemplates
+                .Where(t => t.OwnedByClientId == ownerClientId && t.Id == templateId).SingleOrDefault();
+
+            if (template == null)
+            {
+                throw new KeyNotFoundException($"Schedule template with id = {templateId} not found");
+            }
+
+            return new DbScheduleTemplate
+            {
+                CopyrightTypeId = template.CopyrightTypeId,
+                CreatedAtUtc = template.CreatedAtUtc,
+                CreatedByUserId = template.CreatedByUserId,
+                Id = template.Id,
+                Name = template.Name,
+                OwnedByClientId = template.OwnedByClientId,
+                UpdatedAtUtc = template.UpdatedAtUtc
+            };
+        }
+
+        public void RemoveSchedulesById(IReadOnlyCollection<long> deletedScheduleIds)
+        {
+            var scheduleEntities = _context.PlaylistSchedules.Where(x => deletedScheduleIds.Contains(x.Id));
+            _context.PlaylistSchedules.RemoveRange(scheduleEntities);
+        }
+
+        public void RemoveTemplate(long templateId, Guid ownerClientId)
+        {
+            var template = _context.ScheduleTemplates
+                .SingleOrDefault(x => x.Id == templateId && x.OwnedByClientId == ownerClientId);
+            if (template != null)
+            {
+                _context.ScheduleTemplates.Remove(template);
+            }
+        }
+
+        public void SetSchedulesToPlayer(Guid playerId, IReadOnlyCollection<DbPlaylistSchedule> schedules)
+        {
+            var playlistsToCreate = schedules.Select(x => new playlistext
+            {
+                BundleID = x.ForPlaylistId,
+                End = x.DateEnd.Date.ToTimeT(),
+                EndTimeS = (int) x.TimeEnd.TotalSeconds,
+                Percent = (int) x.Percent,
+                PlayerID = playerId,
+                PlaylistID = Guid.NewGuid(),
+                Shuffle = x.Shuffle,
+                Start = x.DateStart.Date.ToTimeT(),
+                StartTimeS = (int) x.TimeStart.TotalSeconds,
+                WeekDays = new BitArray(x.WeekDays).ToInt()
+            });
+
+            _context.playlistexts.AddRange(playlistsToCreate);
+        }
+
+        public void UpdateTemplate(long templateId, string name, Guid ownerClientId)
+        {
+            var template = _context.ScheduleTemplates
+                .SingleOrDefault(x => x.Id == templateId && x.OwnedByClientId == ownerClientId);
+
+            if (!template.Name.Equals(name, StringComparison.InvariantCulture))
+            {
+                template.Name = name;
+            }
+        }
+
+        public void UpdateSchedules(IReadOnlyCollection<DbPlaylistSchedule> dbUpdatedSchedules)
+        {
+            foreach (var schedule in dbUpdatedSchedules)
+            {
+                var entity = _context.PlaylistSchedules.SingleOrDefault(x => x.Id == schedule.Id && x.OwnedByClientId == schedule.OwnedByClientId);
+                if (entity != null)
+                {
+                    entity.DateEnd = schedule.DateEnd;
+                    entity.DateStart = schedule.DateStart;
+                    entity.Percent = schedule.Percent;
+                    entity.Shuffle = schedule.Shuffle;
+                    entity.TimeEnd = schedule.TimeEnd;
+                    entity.TimeStart = schedule.TimeStart;
+                    entity.WeekDaysStr = JsonConvert.SerializeObject(schedule.WeekDays);
+                }
+            }
+
+        }
+
+        private IReadOnlyCollection<PlaylistScheduleEntity> CreatePlaylistScheduleEntitites(
+            IReadOnlyCollection<DbPlaylistSchedule> playlistSchedules)
+        {
+            var entities = playlistSchedules.Select(x => new PlaylistScheduleEntity
+            {
+                DateEnd = x.DateEnd,
+                DateStart = x.DateStart,
+                ForPlaylistId = x.ForPlaylistId,
+                Id = x.Id,
+                OwnedByClientId = x.OwnedByClientId,
+                Percent = x.Percent,
+                Shuffle = x.Shuffle,
+                TimeEnd = x.TimeEnd,
+                TimeStart = x.TimeStart,
+                WeekDaysStr = JsonConvert.SerializeObject(x.WeekDays)
+            }).ToList().AsReadOnly();
+
+            _context.PlaylistSchedules.AddRange(entities);
+            _context.SaveChanges();
+            return entities;
+        }
+
+        private void CreateScheduleTemplateMappings(long templateId, IReadOnlyCollection<long> playlistScheduleIds)
+        {
+            var maps = playlistScheduleIds.Select(x => new ScheduleTemplatePlaylistScheduleMap
+            {
+                PlaylistScheduleId = x,
+                ScheduleTemplateId = templateId
+            }).ToArray();
+
+            _context.ScheduleTemplateMaps.AddRange(maps);
+        }
+
+        private long CreateTemplateEntity(DbScheduleTemplate template)
+        {
+            var entity = new ScheduleTemplateEntity
+            {
+                CopyrightTypeId = template.CopyrightTypeId,
+                CreatedAtUtc = DateTime.UtcNow,
+                UpdatedAtUtc = DateTime.UtcNow,
+                CreatedByUserId = template.CreatedByUserId,
+                OwnedByClientId = template.OwnedByClientId,
+                Name = template.Name
+            };
+
+            _context.ScheduleTemplates.Add(entity);
+            _context.SaveChanges();
+
+            return entity.Id;
+        }
+    }
+}
+
+namespace TelleRo.WebApi.Data.Repositories.PlayerDistributives
+{
+    public class PlayerDistributivesRepository : IPlayerDistributivesRepository
+    {
+        private readonly AppContext _context;
+
+        public PlayerDistributivesRepository(IUnitOfWork unitOfWork)
+        {
+            if (unitOfWork == null)
+            {
+                throw new ArgumentNullException(nameof(unitOfWork));
+            }
+            _context = unitOfWork as AppContext ?? throw new ArgumentNullException(nameof(unitOfWork));
+        }
+
+        public long CreateDistributive(DbPlayerDistributive dbModel)
+        {
+            var entity = new PlayerDistributiveEntity
+            {
+                Name = dbModel.Name,
+                UpdatedAt =  dbModel.UpdatedAt,
+                OsVersion = dbModel.OsVersion,
+                PlatformId = dbModel.PlatformId,
+                PlayerDistributiveFileName = dbModel.PlayerDistributiveFileName,
+                PlayerVersion = dbModel.PlayerVersion,
+                ReleasedDateUtc = dbModel.ReleasedDateUtc,
+                SHA1CheckSum = dbModel.SHA1CheckSum,
+                UserId = dbModel.UserId,
+                UserManualFileName = dbModel.UserManualFileName
+            };
+            _context.PlayerDistributives.Add(entity);
+            _context.SaveChanges();
+
+            return entity.Id;
+        }
+
+        public DbPlayerDistributive GetDistributiveById(long distributiveId)
+        {
+            return _context.PlayerDistributives
+                .Where(pd => pd.Id == distributiveId && !pd.Archived)
+                .Select(pd => new DbPlayerDistributive
+                {
+                    Id = pd.Id,
+                    Name = pd.Name,
+                    OsVersion = pd.OsVersion,
+                    PlatformId = pd.PlatformId,
+                    PlayerDistributiveFileName = pd.PlayerDistributiveFileName,
+                    PlayerVersion = pd.PlayerVersion,
+                    ReleasedDateUtc = pd.ReleasedDateUtc,
+                    SHA1CheckSum = pd.SHA1CheckSum,
+                    UserManualFileName = pd.UserManualFileName,
+                    Archived = pd.Archived
+                })
+                .SingleOrDefault();
+        }
+
+        public IReadOnlyCollection<DbPlayerDistributive> GetDistributives()
+        {
+            return _context.PlayerDistributives
+                .Where(pd => !pd.Archived)
+                .Select(pd => new DbPlayerDistributive
+                {
+                    Id = pd.Id,
+                    Name = pd.Name,
+                    OsVersion = pd.OsVersion,
+                    PlatformId = pd.PlatformId,
+                    PlayerDistributiveFileName = pd.PlayerDistributiveFileName,
+                    PlayerVersion = pd.PlayerVersion,
+                    ReleasedDateUtc = pd.ReleasedDateUtc,
+                    SHA1CheckSum = pd.SHA1CheckSum,
+                    UserManualFileName = pd.UserManualFileName,
+                    Archived = pd.Archived
+                })
+                .ToList()
+                .AsReadOnly();
+        }
+
+        public IReadOnlyCollection<DbPlayerDistributivePlatform> GetPlatforms()
+        {
+            return _context.PlayerDistributivePlatforms
+                .Select(p => new DbPlayerDistributivePlatform
+                {
+                    Id = p.Id,
+                    Name = p.Name
+                })
+                .ToList()
+                .AsReadOnly();
+        }
+
+        public void SetArchivedByDistributiveById(long distributiveId, bool archived)
+        {
+            var distributive = _context.PlayerDistributives
+                .Where(pd => pd.Id == distributiveId && pd.Archived != archived)
+                .SingleOrDefault();
+
+            if (distributive != null)
+            {
+                distributive.Archived = archived;
+            }
+            _context.SaveChanges();
+        }
+
+        public void UpdateDistributiveById(long distributiveId, DbPlayerDistributive dbModel)
+        {
+            var entity = _context.PlayerDistributives
+                .Where(pd => pd.Id == distributiveId && !pd.Archived)
+                .SingleOrDefault();
+            if (entity != null)
+            {
+                entity.Name = dbModel.Name;
+                entity.UpdatedAt = dbModel.UpdatedAt;
+                entity.OsVersion = dbModel.OsVersion;
+                entity.PlatformId = dbModel.PlatformId;
+                if (!IsNullOrEmpty(dbModel.PlayerDistributiveFileName))
+                {
+                    entity.PlayerDistributiveFileName = dbModel.PlayerDistributiveFileName;
+                }
+                if (!IsNullOrEmpty(dbModel.UserManualFileName))
+                {
+                    entity.UserManualFileName = dbModel.UserManualFileName;
+                }
+                entity.PlayerVersion = dbModel.PlayerVersion;
+                entity.ReleasedDateUtc = dbModel.ReleasedDateUtc;
+                if (!IsNullOrEmpty(dbModel.SHA1CheckSum))
+                {
+                    entity.SHA1CheckSum = dbModel.SHA1CheckSum;
+                }
+                entity.UserId = dbModel.UserId;
+                return;
+            }
+            throw new KeyNotFoundException();
+        }
+    }
+}
+
+namespace TelleRo.WebApi.Data.Repositories.Impl
+{
+    public class BaseRepository
+    {
+        public BaseRepository(IUnitOfWork uow)
+        {
+            if (uow == null) throw new ArgumentNullException(nameof(uow));
+            UnitOfWork = uow;
+        }
+
+        protected IUnitOfWork UnitOfWork { get; }
+
+        protected IQueryable<T> _<T>() where T : class
+        {
+            return UnitOfWork.Get<T>();
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using System.Threading.Tasks;
+using TelleRo.Cms.Dto.Dal.Files;
+using TelleRo.Cms.Dto.Dal.Music.Playlists;
+using TelleRo.Cms.Dto.Dal.Players;
+using TelleRo.Cms.Dto.Dal.Tags;
+using TelleRo.Cms.EF.Entities;
+using TelleRo.Cms.EF.Entities.PlayerMultiscreen;
+using TelleRo.WebApi.Data.Models;
+using TelleRo.WebApi.Data.Models.Files;
+using TelleRo.WebApi.Data.Models.Players;
+using TelleRo.WebApi.Data.Models.Players.MultiscreenLayouts;
+using TelleRo.WebApi.Data.Models.Players.Playlist;
+using PageSourceModel = TelleRo.WebApi.Data.Models.Players.MultiscreenLayouts.PageSourceModel;
+
+namespace TelleRo.WebApi.Data.Repositories.Impl
+{
+    public partial class PlayersRepository : BaseRepository<player>, IPlayersRepository
+    {
+        async Task<PlaylistData> GetPlaylistAsync(Guid playerId, Guid? bundleId = null)
+        {
+            var p = (from playlist in DataContext.playlists
+                     where playlist.PlayerID == playerId && playlist.Start <= DateTime.Now && playlist.End >= DateTime.Now
+                     from bundle in DataContext.Bundles
+                     where playlist.BundleID == bundle.BundleID && (bundleId == null || playlist.BundleID == bundleId.Value)
+                     orderby playlist.Start descending
+                     select new { playlist, bundle })
+                .ToList()
+                    .Select(x => new PlaylistData
+                    {
+                        PlaylistID = x.playlist.PlaylistID,
+                        PlayerID = x.playlist.PlayerID,
+                        BundleID = x.playlist.BundleID,
+                        Start = x.playlist.Start,
+                        End = x.playlist.End,
+                        StartTimeS = x.playlist.StartTimeS,
+                        EndTimeS = x.playlist.EndTimeS,
+                        Shuffle = x.playlist.Shuffle,
+                        WeekDays = Convert.ToByte(x.playlist.WeekDays),
+                        Percent = x.playlist.Percent,
+                        Name = x.bundle.Name,
+                        Video = x.bundle.Video,
+                        Duration = TimeSpan.FromMilliseconds(x.bundle.DurationMs)
+                    })
+                .FirstOrDefault();
+            return p;
+        }
+
+        async Task<List<string>> GetPlaylistsAsync(Guid playerId)
+        {
+            var pl = await (from playlist in DataContext.playlists
+                            where playlist.PlayerID == playerId.ToString()
+                            from bundle in DataContext.Bundles
+                            where playlist.BundleID == bundle.BundleID
+                            orderby playlist.Start descending
+                            select bundle)
+                           .ToListAsync();
+            return pl.Select(x => x.Name).ToList();
+        }
+
+        async Task<List<DbSpecialEventPlaylist>> GetSpecialEventPlaylists(Guid playerId)
+        {
+            var pl = await (from playlist in DataContext.playlists
+                            where playlist.PlayerID == playerId.ToString()
+                            from bundle in DataContext.Bundles
+                            where playlist.BundleID == bundle.BundleID
+                            orderby playlist.Start descending
+                            select bundle)
+                           .ToListAsync();
+            return pl.Select(x => new DbSpecialEventPlaylist
+            {
+                Id = x.BundleID,
+                Name = x.Name,
+                Shuffle = x.Shuffle,
+                Duration = TimeSpan.FromMilliseconds(x.DurationMs).ToString(@"hh\:mm\:ss")
+            }).ToList();
+        }
+
+        public async Task<PlayerMultiscreenSettings> GetPlayerMultiscreenSettings(Guid playerId, Guid clientId)
+        {
+            var settingsEntity = await DataContext.PlayerMultiscreenSettings.Where(t => t.SettingsUid == playerId && t.ClientUid == clientId).SingleOrDefaultAsync();
+            if (settingsEntity == null)
+                return null;
+
+            var settingsPlayerEntityMap = await DataContext.PlayerMultiscreenSettingsEntityPlayerEntityMaps.Where(t => t.MapUid == settingsEntity.MapUid).SingleOrDefaultAsync();
+
+            var layoutId = await DataContext.Database.SqlQuery<int>("select layout_id from corehistori where player_id = @playerId order by changedAt desc limit 1",
+                new MySql.Data.MySqlClient.MySqlParameter("@playerId", settingsPlayerEntityMap.PlayerUid.ToString())).SingleOrDefaultAsync();
+
+            return new PlayerMultiscreenSettings
+            {
+                clientId = settingsEntity.ClientUid,
+                createdBy = settingsEntity.CreatedBy,
+                createdTime = settingsEntity.CreatedTime,
+                data = settingsEntity.Data,
+                Id = settingsEntity.Uid,
+                playerId = settingsPlayerEntityMap.PlayerUid,
+                status = settingsEntity.Status,
+                updatedBy = settingsEntity.UpdatedBy,
+                updatedTime = settingsEntity.UpdatedTime,
+                xip = settingsEntity.XIP,
+                LayoutID = layoutId
+            };
+        }
+    }
+}

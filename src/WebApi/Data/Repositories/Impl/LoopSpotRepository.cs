@@ -1,0 +1,79 @@
+using TelleRo.Cms.Dto.Dal.Reels;
+using TelleRo.Cms.EF.Entities;
+
+using Microsoft.Extensions.Configuration;
+
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace TelleRo.WebApi.Data.Repositories.Impl
+{
+    public class LoopSpotRepository : BaseRepository<corezoneloopspot>, ILoopSpotRepository
+    {
+        private readonly IConfiguration _config;
+
+        public LoopSpotRepository(IUnitOfWork uow, IConfiguration config) : base(uow)
+        {
+            _config = config;
+        }
+
+        public static List<corezoneloopspot> CreateSpots(DbReel reel, corezoneloop loop, CoreDesign design, int defaultDurationS)
+        {
+            var r = new DbReelRecordData(reel);
+            var seconds = (int)Math.Ceiling(TimeSpan.FromMilliseconds(design.DurationMs.Value).TotalSeconds);
+            return CreateSpots(r, loop.ZoneLoopID, seconds, defaultDurationS);
+        }
+
+        public static List<corezoneloopspot> CreateSpots(IDbReelRecordData reel, Guid zoneLoopId, int? durationSeconds, int defaultDurationS)
+        {
+            var records = new List<corezoneloopspot>();
+            var weekDaysMask = 0x1;
+
+            var reelStart = TimeSpan.FromSeconds(reel.StartTimeS);
+
+            var hours = TimeSpan.FromHours(reelStart.TotalHours);
+            var minutes = reelStart + reelStart.Subtract(hours);
+            for (var secondsOffset = 0; secondsOffset < (60 * 60); secondsOffset += (5 * 60))
+            {
+                if ((reel.Min5Mask & weekDaysMask) == weekDaysMask)
+                {
+                    var reelTime = minutes.Add(TimeSpan.FromSeconds(secondsOffset));
+                    if (reelTime < reelStart) reelTime.Add(TimeSpan.FromHours(1));
+
+                    for (var time = (int)reelTime.TotalSeconds; time < reel.EndTimeS; time += (60 * 60))
+                    {
+                        var r = new corezoneloopspot
+                        {
+                            ZoneLoopSpotID = Guid.NewGuid(),
+                            ZoneLoopID = zoneLoopId,
+                            BookingID = reel.Id,
+                            BundleID = reel.BundleId,
+                            Start = reel.Start,
+                            End = reel.End,
+                            StartTimeS = time,
+                            EndTimeS = time + defaultDurationS,
+                            LengthS = durationSeconds,
+                            PlayOrder = reel.PlayOrder,
+                            WeekDays = reel.WeekDays
+                        };
+
+                        records.Add(r);
+                    }                
+                }
+
+                weekDaysMask <<= 1;
+            }
+
+            return records;
+        }
+
+        public async Task<IEnumerable<corezoneloopspot>> GetSpotsAsync(List<Guid?> reelIds)
+        {
+            var result = await _<corezoneloopspot>().Where(s => reelIds.Contains(s.ZoneLoopID)).ToListAsync();
+            return result;
+        }
+    }
+}

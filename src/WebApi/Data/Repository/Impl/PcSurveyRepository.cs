@@ -1,0 +1,111 @@
+using TelleRo.Cms.Auth.Abstractions;
+using TelleRo.Cms.EF.Entities;
+using TelleRo.WebApi.Data.Models.Surveys;
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace TelleRo.WebApi.Data.Repositories.Impl
+{
+    public class PcSurveyRepository: BaseRepository<PcSurvey>, IPcSurveyRepository
+    {       
+        private readonly AppContext _context;
+
+        public PcSurveyRepository(IUnitOfWork uow) : base(uow)
+        {
+            _context = uow as AppContext;
+            if (_context == null)
+                throw new ArgumentNullException(nameof(_context));
+        }
+                
+        public Task AddSurveyAsync(PcSurvey newSurvey, Guid clientId)
+        {            
+            newSurvey.ClientId = clientId;
+
+            _context.PcSurveys.Add(newSurvey);
+
+            return _context.SaveChangesAsync();
+        }        
+
+        public Task<List<PcSurveyModel>> GetListByUserAsync(IUser user)
+        {
+            return _context.PcSurveys.Where(survey => survey.ClientId == user.ClientId)
+                .Select(survey => new PcSurveyModel
+                        {
+                            Id = survey.Id,
+                            Name = survey.Name,
+                            Text = survey.Text,
+                            UpdatedUtc = survey.UpdatedUtc,
+                        })
+                        .ToListAsync();
+        }
+
+        public Task<Guid[]> GetPlayersForSurveyAsync(IUser user, int surveyId)
+        {
+            return _context.PcSurveyPlayerMaps
+                .Join(_context.players, survey => survey.PlayerId, player => player.PlayerID, (survey, player) => new { survey, player })
+                .Where(join => join.survey.PCSurveyId == surveyId && join.player.ClientID == user.ClientId)
+                .Select(join => join.survey.PlayerId)
+                .ToArrayAsync();
+        }
+
+        public async Task RemoveByIdAsync(int id, Guid clientId)
+        {
+            var survey = await _context.PcSurveys.SingleOrDefaultAsync(x => x.Id == id && x.ClientId == clientId);
+
+            if (survey != null)
+            {
+                _context.PcSurveys.Remove(survey);
+
+                await _context.SaveChangesAsync();
+            }
+        }
+
+        public Task SetPlayerAnswerAsync(int surveyId, int answerId, Guid playerId)
+        {
+            var newAnswer = new PcSurveyPlayerAnswer
+            {
+                PCSurveyAnswerId = answerId,
+                PlayerId = playerId,
+                PCSurveyId = surveyId,                                
+            };
+
+            _context.PcSurveyPlayerAnswers.Add(newAnswer);
+
+            return _context.SaveChangesAsync();
+        }
+
+        public Task UpdatePlayersAsync(int surveyId, Guid[] playersToAdd, Guid[] playersToDelete)
+        {
+            var playersToDeleteEnum = _context.PcSurveyPlayerMaps
+                        .Where(x => x.PCSurveyId == surveyId && playersToDelete.Contains(x.PlayerId));
+
+            var playersToAddArray = playersToAdd
+                .Select(x => new PcSurveyPlayerMap
+                {
+                    PCSurveyId = surveyId,
+                    PlayerId = x,
+                })
+                .ToArray();
+
+            _context.PcSurveyPlayerMaps.RemoveRange(playersToDeleteEnum);
+
+            _context.PcSurveyPlayerMaps.AddRange(playersToAddArray);
+
+            return _context.SaveChangesAsync();
+        }
+
+        public async Task UpdateSurveyAsync(PcSurveyModel survey)
+        {
+            var entity = await _context.PcSurveys.SingleOrDefaultAsync(x => x.Id == survey.Id);
+
+            entity.Name = survey.Name;
+            entity.Text = survey.Text;
+            entity.UpdatedUtc = DateTime.UtcNow;
+
+            await _context.SaveChangesAsync();
+        }
+    }
+}
