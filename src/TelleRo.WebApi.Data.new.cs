@@ -12,6 +12,7 @@ using TelleRo.Cms.EF.Entities.PlayerDistributives;
 using TelleRo.Cms.EF.Entities.ScheduleTemplates;
 using TelleRo.Dto.Dal.PlayerDistributives;
 using TelleRo.Dto.Dal.ScheduleTemplates;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
     internal class PlayerAttributeJoin
     {
@@ -152,6 +153,29 @@ namespace TelleRo.WebApi.Data.Repositories.ScheduleTemplates
                 OwnedByClientId = template.OwnedByClientId,
                 UpdatedAtUtc = template.UpdatedAtUtc
             };
+        }
+
+        public IReadOnlyCollection<DbPlaylistSchedule> GetTemplateSchedules(long templateId, Guid ownerClientId)
+        {
+            return (from map in _context.ScheduleTemplateMaps
+                    join template in _context.ScheduleTemplates on map.ScheduleTemplateId equals template.Id
+                    join schedule in _context.PlaylistSchedules on map.PlaylistScheduleId equals schedule.Id
+                    where template.Id == templateId && template.OwnedByClientId == ownerClientId
+                    select schedule)
+                .ToList()
+                .Select(x => new DbPlaylistSchedule
+                {
+                    DateEnd = x.DateEnd,
+                    DateStart = x.DateStart,
+                    ForPlaylistId = x.ForPlaylistId,
+                    Id = x.Id,
+                    OwnedByClientId = x.OwnedByClientId,
+                    Percent = x.Percent,
+                    Shuffle = x.Shuffle,
+                    TimeEnd = x.TimeEnd,
+                    TimeStart = x.TimeStart,
+                    WeekDays = JsonConvert.DeserializeObject<bool[]>(x.WeekDaysStr)
+                }).ToList().AsReadOnly();
         }
 
         public void RemoveSchedulesById(IReadOnlyCollection<long> deletedScheduleIds)

@@ -1,0 +1,13 @@
+using System;
+
+namespace TelleRo.Cms.EF.Entities
+{
+    public class ReelPlaylistFolder
+    {
+        public int Id { get; set; }
+
+        public Guid ClientId { get; set; }
+
+        public string Name { get; set; }
+    }
+}

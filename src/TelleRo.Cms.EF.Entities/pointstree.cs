@@ -1,0 +1,15 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace TelleRo.Cms.EF.Entities
+{
+    public class pointstree
+    {
+        [Key]
+        public Guid PointsTreeID { get; set; }
+
+        public Guid? ParentID { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TelleRo.WebApi.Data.PlaylistCategories.Models
+{
+    public enum PlaylistCategoryKind
+    {
+        Genre,
+        BuisnessType,
+        Mood
+    }
+}
