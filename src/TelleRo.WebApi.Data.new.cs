@@ -20,6 +20,11 @@ using AppContext = TelleRo.Cms.EF.Entities.AppContext;
         public string PlayerName;
         public int? StoreNumber;
         public string SubDivCode;
+        public Guid AttributeId;
+        public Guid PlaylistId;
+        public string Location;
+        public int Priority;
+        public DateTime LastModified;
     }
 
 namespace TelleRo.WebApi.Data.PlaylistCategories.Models

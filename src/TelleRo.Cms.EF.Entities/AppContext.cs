@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Data.Entity;
 using System.Data.Entity.ModelConfiguration.Conventions;
 using TelleRo.Cms.EF.Entities.PlayerDistributives;
@@ -29,7 +30,7 @@ namespace TelleRo.Cms.EF.Entities
         public DbSet<reel> reels { get; set; }
         public DbSet<CoreDesign> coredesigns { get; set; }
         public DbSet<Client> Clients { get; set; }
-        internal DbSet<Client> clients => Clients;
+        internal IQueryable<Client> clients => Clients;
         public DbSet<UserAccount> UserAccounts { get; set; }
         public DbSet<AllowedCopyright> AllowedCopyright { get; set; }
         public DbSet<pointstree> pointstrees { get; set; }
@@ -51,6 +52,7 @@ namespace TelleRo.Cms.EF.Entities
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
             modelBuilder.Conventions.Remove<PluralizingTableNameConvention>();
+            OnPlaylistsModelCreating(modelBuilder);
             base.OnModelCreating(modelBuilder);
         }
     }

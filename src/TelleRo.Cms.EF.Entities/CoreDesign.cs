@@ -13,5 +13,15 @@ namespace TelleRo.Cms.EF.Entities
         public Guid BundleID { get; set; }
 
         public string URN { get; set; }
+
+        public int BundleOrder { get; set; }
+
+        public int? DurationMs { get; set; }
+
+        public string Checksum { get; set; }
+
+        public DateTime Added { get; set; }
+
+        public string TrackName { get; set; }
     }
 }

@@ -9,5 +9,11 @@ namespace TelleRo.Cms.EF.Entities
         public Guid ClientId { get; set; }
 
         public string Name { get; set; }
+
+        public bool IsClientRoot { get; set; }
+
+        public int Left { get; set; }
+
+        public int Right { get; set; }
     }
 }

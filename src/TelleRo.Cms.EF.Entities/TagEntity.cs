@@ -11,5 +11,7 @@ namespace TelleRo.Cms.EF.Entities
         public Guid ClientId { get; set; }
 
         public string Name { get; set; }
+
+        public Guid PlayerId { get; set; }
     }
 }

@@ -11,5 +11,10 @@ namespace TelleRo.Cms.EF.Entities
         public Guid? ParentID { get; set; }
 
         public string Name { get; set; }
+
+        public static pointstree GetSuperUserRootNode()
+        {
+            return new pointstree { PointsTreeID = Guid.Empty, ParentID = Guid.Empty, Name = string.Empty };
+        }
     }
 }

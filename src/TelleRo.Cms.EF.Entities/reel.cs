@@ -13,5 +13,19 @@ namespace TelleRo.Cms.EF.Entities
         public Guid PlayerID { get; set; }
 
         public Guid BundleID { get; set; }
+
+        public long Start { get; set; }
+
+        public long End { get; set; }
+
+        public int StartTimeS { get; set; }
+
+        public int EndTimeS { get; set; }
+
+        public int Min5Mask { get; set; }
+
+        public int WeekDays { get; set; }
+
+        public int PlayOrder { get; set; }
     }
 }

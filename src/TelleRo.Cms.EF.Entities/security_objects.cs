@@ -9,5 +9,7 @@ namespace TelleRo.Cms.EF.Entities
         public Guid ObjectId { get; set; }
 
         public string DisplayName { get; set; }
+
+        public Guid? ParentObjectId { get; set; }
     }
 }

@@ -12,5 +12,11 @@ namespace TelleRo.Cms.Auth.Abstractions
         Guid ClientId { get; }
 
         bool IsInRole(string role);
+
+        bool IsAdmin { get; }
+
+        Guid LocationId { get; }
+
+        ITenant Tenant { get; }
     }
 }

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using TelleRo.Cms.Core.Extensions;
 
 using MySql.Data.MySqlClient;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl {
 	public class VisitorStatisticsRepository : IVisitorStatisticsRepository {

@@ -12,9 +12,11 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
     {
         public RemoteCtrlLogRepository(IUnitOfWork uow) : base(uow) { }
 
+        private IQueryable<remote_ctrl_log> Model => _();
+
         public Task AddLogsAsync(Guid playerId, IEnumerable<LogEntry> logEntries)
         {
-            var lastLoggedEventDateTime = Model.Any() ? Model.Max(x => x.LoggedUtc) : DateTime.MinValue.ToUniversalTime();
+            var lastLoggedEventDateTime = Model.Any(x => x.PlayerId == playerId) ? Model.Where(x => x.PlayerId == playerId).Max(x => x.LoggedUtc) : DateTime.MinValue.ToUniversalTime();
 
             IEnumerable<remote_ctrl_log> news = logEntries.Where(x => x.LoggedUtc > lastLoggedEventDateTime)
                                             .Select(x => new remote_ctrl_log() { Code = x.Code, Data = x.Data, Level = x.Level, PlayerId = playerId, SourceId = x.SourceId, LoggedUtc = x.LoggedUtc });

@@ -11,7 +11,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
     {
         public async Task<DbMixedAdvertSchedule[]> GetAdvertSchedules(
             Guid advertPlaylistId,
-            Guid[] readPlayerIds)
+            bool readPlayerIds)
         {
             var regularSchedulesGrouped = await _context.reels.Where(r => r.BundleID == advertPlaylistId)
                 .GroupBy(r => new
@@ -54,23 +54,23 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
             });
 
             var eventSchedules = (await _context.AdvertEventSchedules.Where(e => e.PlaylistId == advertPlaylistId)
-                .Select(e => new { @event = e.EventId, suppressAds = e.SuppressAds, id = e.ScheduleId, playlistId = e.PlaylistId })
+                .Select(e => new { @event = e.EventId, suppressAds = e.SuppressAds, id = e.Id, playlistId = e.PlaylistId })
                 .ToArrayAsync())
-                .Select(x => GetEventSchedule(x.@event, x.suppressAds, x.id, x.playlistId, readPlayerIds));
+                .Select(x => BuildEventAdvertScheduleAsync((x.@event, x.suppressAds, x.id, x.playlistId), readPlayerIds));
 
             var allEventSchedules = eventSchedules.Select(x => x.Result);
             var schedules = (await _context.AdvertIntervalMinutesSchedules
                 .Where(imin => imin.PlaylistId == advertPlaylistId)
-                .Select(imin => new { id = imin.ScheduleId, every = imin.IntervalMinutes, playlistId = imin.PlaylistId, priority = imin.Priority, dateEnd = imin.DateEnd, dateStart = imin.DateStart, timeEnd = imin.TimeEnd, timeStart = imin.TimeStart, weekDaysStr = imin.WeekDaysStr })
-                .ToArrayAsync()).Select(x => GetIntervalSchedule(x.id, x.every, x.playlistId, x.priority, x.dateEnd, x.dateStart, x.timeEnd, x.timeStart, x.weekDaysStr, readPlayerIds));
+                .Select(imin => new { id = imin.Id, every = imin.IntervalMinutes, playlistId = imin.PlaylistId, priority = imin.PlayOrder, dateEnd = imin.DateEnd, dateStart = imin.DateStart, timeEnd = imin.TimeEnd, timeStart = imin.TimeStart, weekDays = imin.WeekDays })
+                .ToArrayAsync()).Select(x => BuildIntervalMinutesAdvertScheduleAsync((x.id, x.every, x.playlistId, x.priority, x.dateStart.ToDateTime(), x.dateEnd.ToDateTime(), TimeSpan.FromSeconds(x.timeStart), TimeSpan.FromSeconds(x.timeEnd), x.weekDays), readPlayerIds));
             var intervalTracksSchedules = (await _context.AdvertIntervalTracksSchedules
                 .Where(itrack => itrack.PlaylistId == advertPlaylistId)
-                .Select(itrack => new { id = itrack.ScheduleId, every = itrack.IntervalTracks, playlistId = itrack.PlaylistId, priority = itrack.Priority, dateEnd = itrack.DateEnd, dateStart = itrack.DateStart, timeEnd = itrack.TimeEnd, timeStart = itrack.TimeStart, weekDaysStr = itrack.WeekDaysStr })
-                .ToArrayAsync()).Select(x => GetIntervalTracksSchedule(x.id, x.every, x.playlistId, x.priority, x.dateEnd, x.dateStart, x.timeEnd, x.timeStart, x.weekDaysStr, readPlayerIds));
+                .Select(itrack => new { id = itrack.Id, every = itrack.IntervalTracks, playlistId = itrack.PlaylistId, priority = itrack.PlayOrder, dateEnd = itrack.DateEnd, dateStart = itrack.DateStart, timeEnd = itrack.TimeEnd, timeStart = itrack.TimeStart, weekDays = itrack.WeekDays })
+                .ToArrayAsync()).Select(x => BuildIntervalTracksAdvertScheduleAsync((x.id, x.every, x.playlistId, x.priority, x.dateStart.ToDateTime(), x.dateEnd.ToDateTime(), TimeSpan.FromSeconds(x.timeStart), TimeSpan.FromSeconds(x.timeEnd), x.weekDays), readPlayerIds));
             var timeSchedules = (await _context.AdvertExactTimeSchedules
                 .Where(etime => etime.PlaylistId == advertPlaylistId)
-                .Select(etime => new { id = etime.ScheduleId, playlistId = etime.PlaylistId, priority = etime.Priority, dateEnd = etime.DateEnd, dateStart = etime.DateStart, weekDaysStr = etime.WeekDaysStr, timesAtStr = etime.TimesAtStr })
-                .ToArrayAsync()).Select(x => GetExactTimeSchedule(x.id, x.playlistId, x.priority, x.dateEnd, x.dateStart, x.weekDaysStr, x.timesAtStr, readPlayerIds));
+                .Select(etime => new { id = etime.Id, playlistId = etime.PlaylistId, priority = etime.PlayOrder, dateEnd = etime.DateEnd, dateStart = etime.DateStart, weekDays = etime.WeekDays, timesAtStr = etime.TimesAtStr })
+                .ToArrayAsync()).Select(x => BuildExactTimeAdvertScheduleAsync((x.id, x.playlistId, x.priority, x.dateStart.ToDateTime(), x.dateEnd.ToDateTime(), x.timesAtStr, x.weekDays), readPlayerIds));
 
             return regularSchedules
                 .Concat(allEventSchedules)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TelleRo.Cms.EF.Entities;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 using TelleRo.Cms.EF.Entities.PlaylistTracks;
 using TelleRo.Cms.Core.Extensions;
 using Microsoft.Extensions.Logging;
@@ -92,6 +93,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             bannedDesigns.ToList();
 
             return _<CoreDesign>()
+                .Join(_<Bundle>().Where(bundle => bundle.ClientId == user.ClientId), design => design.BundleID, bundle => bundle.BundleID, (design, bundle) => design)
                 .GroupJoin(bannedDesigns, design => design.URN, banned => banned.URN, (design, bannedItems) => new { design, IsOwnBanned = bannedItems.Any() })
                 .ToList()
                 .Select(x => new DesignModel

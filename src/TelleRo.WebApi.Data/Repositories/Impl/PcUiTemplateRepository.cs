@@ -61,17 +61,14 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             var playerTemplate = await _context.PcUiTemplatePlayers.SingleOrDefaultAsync(x => x.PlayerId == playerId);
             if (playerTemplate != null)
             {
-                playerTemplate.TemplateId = templateId;
+                _context.PcUiTemplatePlayers.Remove(playerTemplate);
             }
-            else
+            playerTemplate = new PcUiTemplatePlayer
             {
-                playerTemplate = new PcUiTemplatePlayer
-                {
-                    PlayerId = playerId,
-                    TemplateId = templateId
-                };
-                _context.PcUiTemplatePlayers.Add(playerTemplate);
-            }
+                PlayerId = playerId,
+                TemplateId = templateId
+            };
+            _context.PcUiTemplatePlayers.Add(playerTemplate);
             await _context.SaveChangesAsync();
         }
 

@@ -10,6 +10,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
     using TelleRo.Cms.Auth;
     using TelleRo.Cms.Auth.Abstractions;
     using TelleRo.Cms.Auth.Security;
+    using TelleRo.Cms.Core.Extensions;
     using TelleRo.Cms.Core.GenericTree;
     using TelleRo.Cms.Core.Models;
     using TelleRo.Cms.Dto.Dal;
@@ -18,7 +19,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
     using TelleRo.Cms.Dto.Dal.Tags;
     using TelleRo.Cms.EF.Entities;
     using TelleRo.Cms.Enum;
-    using TelleRo.WebApi.Data.Helpers;
     using TelleRo.WebApi.Data.Models.Players;
 
     public partial class PlayersRepository : BaseRepository<player>, IPlayersRepository
@@ -26,6 +26,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         private async Task<IEnumerable<DbPlayerListInfo>> ExtractViewModelsAsync(IQueryable<player> players, bool? playlists, bool readOffline = false)
         {
             DateTime now = DateTime.UtcNow;
+            var nowTimeT = now.ToTimeT();
 
             //if getting player status and playlist, then only get playlist that are still in progress and haven't ended yet
             //otherwise if getting players, then get all playlists for correct playlist name display
@@ -36,7 +37,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 if (playlists.Value)
                 {
                     playlistQuery = from pLink in _context.playlistexts
-                        where pLink.End >= now
+                        where pLink.End >= nowTimeT
                         select pLink;
                 }
                 else
@@ -58,11 +59,11 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             var result = await (from x in
                         players.Join(playlistQuery.DefaultIfEmpty(), p => p.PlayerID, pe => pe.PlayerID, (p, pe) => new { p, pe })
                             .DefaultIfEmpty()
-                            .GroupBy(g => g.pe.Priority)
-                            .Select(n => new { Priority = n.Key, players = n.Select(r => r.p).Distinct() })
-                        from y in x.players
+                            .Select(n => new { Priority = n.pe.Percent, p = n.p })
+                            .Distinct()
+                        let y = x.p
                         join t in _context.Accounts on y.Account equals t.Account1
-                        join c in _context.clients on y.ClientID equals c.ClientID into clientGroup
+                        join c in _context.clients on y.ClientID equals c.ClientId into clientGroup
                         from c in clientGroup.DefaultIfEmpty()
                         join z in  _context.Zones on y.PlayerID equals z.AssignedTo into zoneGroup
                         from z in zoneGroup.DefaultIfEmpty()
@@ -106,8 +107,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 LastPlaylistUpdate = x.LastPlaylistUpdate,
                 FileSize = x.FileSize,
                 Registered = x.Registered,
-                VideoVolume = coreZones.Where(l => x.CopyrightType.HasValue && x.CopyrightType == new Guid(l.HC) && l.Z == 0).Select(y => y.A).FirstOrDefault() ?? higherleveldefaults.HL_8_100,
-                AudioVolume = coreZones.Where(l => x.CopyrightType.HasValue && x.CopyrightType == new Guid(l.HC) && l.Z == 1).Select(y => y.A).FirstOrDefault() ?? higherleveldefaults.HL_8_100
+                VideoVolume = coreZones.Where(l => x.CopyrightType.HasValue && l.HC != null && x.CopyrightType == new Guid(l.HC) && l.Z == 0).Select(y => y.A).FirstOrDefault() ?? higherleveldefaults.HL_8_100,
+                AudioVolume = coreZones.Where(l => x.CopyrightType.HasValue && l.HC != null && x.CopyrightType == new Guid(l.HC) && l.Z == 1).Select(y => y.A).FirstOrDefault() ?? higherleveldefaults.HL_8_100
             });
 
             return players2;
@@ -152,7 +153,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             }
 
             //filter all players containing one of the corporate copyright IDs and user copyright - #CORPORATECOPYRIGHT
-            players = players.Where(x => copyrightTypes.Contains(x.CopyrightType));
+            players = players.Where(x => copyrightTypes.Contains(x.CopyrightType.Value));
 
             return players;
         }

@@ -3,27 +3,27 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using TelleRo.Cms.Dto.Dal.Files;
 using TelleRo.Cms.Dto.Dal.Music.Playlists;
 using TelleRo.Cms.Dto.Dal.Players;
 using TelleRo.Cms.Dto.Dal.Tags;
 using TelleRo.Cms.EF.Entities;
 using TelleRo.Cms.EF.Entities.PlayerMultiscreen;
 using TelleRo.WebApi.Data.Models;
-using TelleRo.WebApi.Data.Models.Files;
 using TelleRo.WebApi.Data.Models.Players;
 using TelleRo.WebApi.Data.Models.Players.MultiscreenLayouts;
-using TelleRo.WebApi.Data.Models.Players.Playlist;
-using PageSourceModel = TelleRo.WebApi.Data.Models.Players.MultiscreenLayouts.PageSourceModel;
+using TelleRo.Cms.Core.Extensions;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
 {
     public partial class PlayersRepository : BaseRepository<player>, IPlayersRepository
     {
+        private TelleRo.Cms.EF.Entities.AppContext DataContext => _context;
+
         async Task<PlaylistData> GetPlaylistAsync(Guid playerId, Guid? bundleId = null)
         {
+            var now = DateTime.Now.ToTimeT();
             var p = (from playlist in DataContext.playlists
-                     where playlist.PlayerID == playerId && playlist.Start <= DateTime.Now && playlist.End >= DateTime.Now
+                     where playlist.PlayerID == playerId && playlist.Start <= now && playlist.End >= now
                      from bundle in DataContext.Bundles
                      where playlist.BundleID == bundle.BundleID && (bundleId == null || playlist.BundleID == bundleId.Value)
                      orderby playlist.Start descending
@@ -49,10 +49,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             return p;
         }
 
-        async Task<List<string>> GetPlaylistsAsync(Guid playerId)
+        async Task<List<string>> GetPlaylistNamesAsync(Guid playerId)
         {
             var pl = await (from playlist in DataContext.playlists
-                            where playlist.PlayerID == playerId.ToString()
+                            where playlist.PlayerID == playerId
                             from bundle in DataContext.Bundles
                             where playlist.BundleID == bundle.BundleID
                             orderby playlist.Start descending
@@ -64,7 +64,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         async Task<List<DbSpecialEventPlaylist>> GetSpecialEventPlaylists(Guid playerId)
         {
             var pl = await (from playlist in DataContext.playlists
-                            where playlist.PlayerID == playerId.ToString()
+                            where playlist.PlayerID == playerId
                             from bundle in DataContext.Bundles
                             where playlist.BundleID == bundle.BundleID
                             orderby playlist.Start descending

@@ -5,12 +5,10 @@ using System.Threading.Tasks;
 using System.Transactions;
 using TelleRo.Cms.Auth.Abstractions;
 using TelleRo.Cms.Core.GenericTree;
-using TelleRo.Cms.Core.Helpers;
 using TelleRo.Cms.Core.Models;
 using TelleRo.Cms.Dto.Dal.Players;
 using TelleRo.Cms.Dto.Dal.Players.PlayerSettings;
 using TelleRo.Cms.EF.Entities;
-using TelleRo.Cms.EF.Extensions;
 using Microsoft.Extensions.Logging;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl

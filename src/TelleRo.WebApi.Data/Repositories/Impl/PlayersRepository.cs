@@ -50,9 +50,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     playlist.EndTime = end.AddSeconds(x.PlaylistEndTimeS).TimeOfDay;
                     playlist.TotalHours = TimeSpan.FromMilliseconds(x.PlaylistTrackDuration).ToString(@"hh\:mm\:ss");
                     playlist.Name = x.PlaylistName;
-                    var startDate = x.PlaylistStart.ToDateTime();
+                    var startDate = x.PlaylistStart.ToDateTime().GetValueOrDefault();
                     playlist.Start = startDate.Date;
-                    var endDate = x.PlaylistEnd.ToDateTime();
+                    var endDate = x.PlaylistEnd.ToDateTime().GetValueOrDefault();
                     playlist.End = endDate.Date;
                     playlist.DayOfWeeks = x.PlaylistWeekDays.ToDayOfWeeks();
                     playlist.BundleId = x.PlaylistId;

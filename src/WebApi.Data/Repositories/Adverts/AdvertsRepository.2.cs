@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TelleRo.Cms.Dto.Dal.Adverts;
 using TelleRo.WebApi.Data.Models.Players;
-using TelleRo.WebApi.Data.Models.Websockets;
 using Microsoft.Extensions.Logging;
 using TelleRo.Cms.EF.Entities;
 
@@ -15,17 +14,17 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
         public async Task<DbAdvert[]> GetAdvertsForPlayer(Guid playerId, BundleListOptions listOptions)
         {
             var playerPlaylistIds = await _context.reels.Where(r => r.PlayerID == playerId).Select(r => r.BundleID)
-                .Concat(_context.AdvertEventPlayerMaps.Join(_context.AdvertEventSchedules, epm => epm.ScheduleId, es => es.ScheduleId,
+                .Concat(_context.AdvertEventPlayerMaps.Join(_context.AdvertEventSchedules, epm => epm.ScheduleId, es => es.Id,
                     (epm, es) => new {epm, es}).Where(x => x.epm.PlayerId == playerId).Select(x => x.es.PlaylistId))
                 .Concat(_context.AdvertIntervalTracksSchedulePlayerMaps
-                    .Join(_context.AdvertIntervalTracksSchedules, itpm => itpm.ScheduleId, its => its.ScheduleId,
+                    .Join(_context.AdvertIntervalTracksSchedules, itpm => itpm.ScheduleId, its => its.Id,
                         (itpm, its) => new {itpm, its}).Where(x => x.itpm.PlayerId == playerId)
                     .Select(x => x.its.PlaylistId))
                 .Concat(_context.AdvertIntervalMinutesPlayerMaps
-                    .Join(_context.AdvertIntervalMinutesSchedules, impm => impm.ScheduleId, ims => ims.ScheduleId,
+                    .Join(_context.AdvertIntervalMinutesSchedules, impm => impm.ScheduleId, ims => ims.Id,
                         (impm, ims) => new {impm, ims}).Where(x => x.impm.PlayerId == playerId).Select(x => x.ims.PlaylistId))
                 .Concat(_context.AdvertExactTimeSchedulePlayerMaps
-                    .Join(_context.AdvertExactTimeSchedules, iexpm => iexpm.ScheduleId, iexs => iexs.ScheduleId,
+                    .Join(_context.AdvertExactTimeSchedules, iexpm => iexpm.ScheduleId, iexs => iexs.Id,
                         (iexpm, iexs) => new {iexpm, iexs}).Where(x => x.iexpm.PlayerId == playerId)
                     .Select(x => x.iexs.PlaylistId))
                 .Distinct().ToArrayAsync();

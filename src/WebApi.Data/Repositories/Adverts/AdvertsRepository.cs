@@ -10,10 +10,11 @@ using TelleRo.Cms.EF.Entities;
 using TelleRo.Cms.EF.Entities.AdvertSchedules;
 using TelleRo.WebApi.Data.Models.Players;
 using Microsoft.Extensions.Logging;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Adverts
 {
-    public class AdvertsRepository
+    public partial class AdvertsRepository
     {
         private readonly AppContext _context;
         private readonly ILogger<AdvertsRepository> _logger;
@@ -52,7 +53,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 })
                 .ToArrayAsync();
 
-            var regularSchedulesTask = Task.WhenAll(legacySchedules.Select(x => new
+            var regularSchedulesTask = WhenAllInTurnAsync(legacySchedules.Select(x => new
                 {
                     DateEnd = x.DateEnd.ToDateTime(),
                     DateStart = x.DateStart.ToDateTime(),
@@ -78,6 +79,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     WeekDays = x.WeekDays,
                     PlayerIds = await x.PlayerIds
                 }));
+            await regularSchedulesTask;
 
             var intervalTracksScheduleModelsTask = _context.AdvertIntervalTracksSchedules
                 .Where(x => x.PlaylistId == advertPlaylistId)
@@ -87,6 +89,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     x.TimeEnd, x.TimeStart, x.PlayOrder, x.WeekDays
                 })
                 .ToArrayAsync();
+            await intervalTracksScheduleModelsTask;
 
             var eventScheduleModelsTask = _context.AdvertEventSchedules
                 .Where(x => x.PlaylistId == advertPlaylistId)
@@ -96,6 +99,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     x.TimeEnd, x.TimeStart, x.PlayOrder, x.WeekDays
                 })
                 .ToArrayAsync();
+            await eventScheduleModelsTask;
 
             var exactTimesScheduleModelsTask = _context.AdvertExactTimeSchedules
                 .Where(x => x.PlaylistId == advertPlaylistId)
@@ -105,6 +109,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     x.TimeEnd, x.TimeStart, x.PlayOrder, x.WeekDays
                 })
                 .ToArrayAsync();
+            await exactTimesScheduleModelsTask;
 
             var intervalMinutesScheduleModelsTask = _context.AdvertIntervalMinutesSchedules
                 .Where(x => x.PlaylistId == advertPlaylistId)
@@ -122,7 +127,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 intervalMinutesScheduleModelsTask,
                 exactTimesScheduleModelsTask);
 
-            var intervalTracksSchedulesTask = Task.WhenAll(intervalTracksScheduleModelsTask.Result.Select(x => new
+            var intervalTracksSchedulesTask = WhenAllInTurnAsync(intervalTracksScheduleModelsTask.Result.Select(x => new
                 {
                     DateEnd = x.DateEnd.ToDateTime(),
                     DateStart = x.DateStart.ToDateTime(),
@@ -150,8 +155,9 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     WeekDays = x.WeekDays,
                     PlayerIds = await x.PlayerIds
                 }));
+            await intervalTracksSchedulesTask;
 
-            var eventSchedulesTask = Task.WhenAll(eventScheduleModelsTask.Result.Select(x => new
+            var eventSchedulesTask = WhenAllInTurnAsync(eventScheduleModelsTask.Result.Select(x => new
                 {
                     DateEnd = x.DateEnd.ToDateTime(),
                     DateStart = x.DateStart.ToDateTime(),
@@ -177,8 +183,9 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     WeekDays = x.WeekDays,
                     PlayerIds = await x.PlayerIds
                 }));
+            await eventSchedulesTask;
 
-            var exactTimeSchedulesTask = Task.WhenAll(exactTimesScheduleModelsTask.Result.Select(x => new
+            var exactTimeSchedulesTask = WhenAllInTurnAsync(exactTimesScheduleModelsTask.Result.Select(x => new
                 {
                     DateEnd = x.DateEnd.ToDateTime(),
                     DateStart = x.DateStart.ToDateTime(),
@@ -204,8 +211,9 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     WeekDays = x.WeekDays,
                     PlayerIds = await x.PlayerIds
                 }));
+            await exactTimeSchedulesTask;
 
-            var intervalMinutesSchedulesTask = Task.WhenAll(intervalMinutesScheduleModelsTask.Result.Select(x => new
+            var intervalMinutesSchedulesTask = WhenAllInTurnAsync(intervalMinutesScheduleModelsTask.Result.Select(x => new
                 {
                     DateEnd = x.DateEnd.ToDateTime(),
                     DateStart = x.DateStart.ToDateTime(),
@@ -468,7 +476,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 _ => new DbAdvert[0],
             };
 
-            return await Task.WhenAll(advertModels.Select(async r => new DbAdvert
+            return await WhenAllInTurnAsync(advertModels.Select(async r => new DbAdvert
             {
                 Checksum = r.Checksum,
                 Added = r.Added,
@@ -505,6 +513,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                         Urn = m.reel.ReelURN,
                         Video = m.reel.Video
                     })
+                    .Distinct()
                     .ToArrayAsync())
                     .Select(r => new DbAdvert
                     {
@@ -535,6 +544,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                         Urn = m.reel.ReelURN,
                         Video = m.reel.Video
                     })
+                    .Distinct()
                     .ToArrayAsync())
                     .Select(r => new DbAdvert
                     {
@@ -554,7 +564,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 _ => new DbAdvert[0],
             };
 
-            return await Task.WhenAll(advertModels.Select(async r => new DbAdvert
+            return await WhenAllInTurnAsync(advertModels.Select(async r => new DbAdvert
             {
                 Added = r.Added,
                 Updated = r.Updated,
@@ -610,6 +620,17 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 default:
                     return playerIds;
             }
+        }
+
+        private static async Task<T[]> WhenAllInTurnAsync<T>(IEnumerable<Task<T>> tasks)
+        {
+            var results = new List<T>();
+            foreach (var task in tasks)
+            {
+                results.Add(await task);
+            }
+
+            return results.ToArray();
         }
 
         public async Task<Guid[]> GetPlayerIdsByRegularAdvertScheduleIdAsync(Guid regularScheduleId)
@@ -689,7 +710,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 _ => new DbAdvert[0],
             };
 
-            return await Task.WhenAll(advertModels.Select(async r => new DbAdvert
+            return await WhenAllInTurnAsync(advertModels.Select(async r => new DbAdvert
             {
                 Checksum = r.Checksum,
                 Added = r.Added,

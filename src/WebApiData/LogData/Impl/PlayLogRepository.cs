@@ -10,6 +10,7 @@ using TelleRo.Cms.EF.Entities;
 using TelleRo.WebApi.Data.Models.PlayLogs;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
 {
@@ -43,6 +44,19 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             }
         }
 
+        public IQueryable<PlayLogJoin> GetBundlePlayLogByUser(Guid[] playerIds, long dateFrom, long dateTo)
+        {
+            return from log in this._context.coreplaylogs
+                join subLog in this._context.bundles on log.BundleID equals subLog.BundleID into jBundle
+                where playerIds.Contains(log.PlayerID) && log.Played >= dateFrom && log.Played <= dateTo
+                from subLog in jBundle.DefaultIfEmpty()
+                select new PlayLogJoin
+                {
+                    bundle = subLog,
+                    coreplaylog = log,
+                };
+        }
+
         public System.DateTime? GetMaxLogDate(System.Guid playerId)
         {
             var result = this._context.coreplaylogs.Where(x => x.PlayerID == playerId).Select(x => x.Played).DefaultIfEmpty(0).Max().GetValueOrDefault();
@@ -57,7 +71,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 from subLog in jBundle.DefaultIfEmpty()
                 select new PlayLogJoin
                 {
-                    bundle = subLog ?? new Bundle(),
+                    bundle = subLog,
                     coreplaylog = log,
                 };
         }

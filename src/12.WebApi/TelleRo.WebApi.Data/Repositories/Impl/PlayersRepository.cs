@@ -12,7 +12,7 @@ using TelleRo.WebApi.Data.Models.Players;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
 {
-    public class PlayersRepository : BaseRepository<player>, IPlayersRepository
+    public partial class PlayersRepository : BaseRepository<player>, IPlayersRepository
     {
         public async Task<IEnumerable<PlaylistData>> GetPlayerPlaylists(Guid playerId)
         {
@@ -164,7 +164,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             var setLimitSettings = new Func<Task>(async () =>
             {
-                var playerLimit = await _<playerlimit>().Where(pl => pl.ID == playerId).FirstOrDefaultAsync();
+                var playerLimit = await _<playerlimit>().Where(pl => pl.PlayerID == playerId).FirstOrDefaultAsync();
                 if (playerLimit != null)
                 {
                     settings.TrialDays = playerLimit.TrialDays;
@@ -217,7 +217,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 settings.MultiscreenAdColor = multiscreenAdSettings.InfoBarBackgroundColor;
                 settings.MultiscreenAdSpan = multiscreenAdSettings.MultiscreenSpan;
 
-                var multiscrenAdsSettings = await _<PlayerMultiscreenSettingsEntity>().Where(x => x.PlayerID == playerId).FirstAsync();
+                var multiscrenAdsSettings = await _<PlayerMultiscreenSettingsEntity>().Where(x => _context.PlayerMultiscreenSettingsEntityPlayerEntityMap.Any(m => m.SettingsId == x.Id && m.PlayerId == playerId)).FirstAsync();
                 settings.MinimumMediaListDurationMinutes = multiscrenAdsSettings.MinimumAdSequenceDurationMinutes == null
                     ? multiscrenAdsSettings.MinimumOrbitalAdSequenceDurationMinutes
                     : multiscrenAdsSettings.MinimumAdSequenceDurationMinutes.Value;
@@ -242,13 +242,14 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 }
             });
 
-            await Task.WhenAll(
-                setLimitSettings(),
-                setAutoGreetingSettings(),
-                setCompanionSettings(),
-                setMultiscreenAdSettings(),
-                _<playerconfiguration>().Where(x => x.PlayerID == playerId).FirstOrDefaultAsync().ContinueWith(x => settings.PlayerConfiguration = x.Result),
-                _<configuration>().Where(x => x.ID ==_<player>().Where(p => p.PlayerID == playerId).FirstAsync().ContinueWith(p => p.Result.ConfigurationID).Result).FirstOrDefaultAsync().ContinueWith(x => settings.InfoBarCss = settings.PlayerConfiguration?.InforBarCss ?? x.Result.InfoBarCss));
+            await setLimitSettings();
+            await setAutoGreetingSettings();
+            await setCompanionSettings();
+            await setMultiscreenAdSettings();
+            settings.PlayerConfiguration = await _<playerconfiguration>().Where(x => x.PlayerID == playerId).FirstOrDefaultAsync();
+            var configurationId = (await _<player>().Where(p => p.PlayerID == playerId).FirstAsync()).ConfigurationID;
+            var configuration = await _<configuration>().Where(x => x.ID == configurationId).FirstOrDefaultAsync();
+            settings.InfoBarCss = settings.PlayerConfiguration?.InforBarCss ?? configuration.InfoBarCss;
         }
     }
 }

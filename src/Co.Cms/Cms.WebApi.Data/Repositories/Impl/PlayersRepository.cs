@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TelleRo.Cms.Core.Models;
 using TelleRo.Cms.EF.Entities;
-using TelleRo.WebApi.Data.PlaylistModels;
 using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
@@ -175,7 +174,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         private void AddDefaultZoneLayoutsForPlayer(Guid playerId, int volume)
         {
-            _context.corezonelayout.Add(new corezonelayout
+            _context.corezonelayouts.Add(new corezonelayout
             {
                 PlayerID = playerId,
                 ZoneID = Guid.NewGuid(),
@@ -193,7 +192,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 DefaultDurationS = 10
             }
             );
-            _context.corezonelayout.Add(new corezonelayout
+            _context.corezonelayouts.Add(new corezonelayout
             {
                 PlayerID = playerId,
                 ZoneID = Guid.NewGuid(),
@@ -211,7 +210,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 DefaultDurationS = 10
             }
             );
-            _context.corezonelayout.Add(new corezonelayout
+            _context.corezonelayouts.Add(new corezonelayout
             {
                 PlayerID = playerId,
                 ZoneID = Guid.NewGuid(),
@@ -229,7 +228,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 DefaultDurationS = 10
             }
             );
-            _context.corezonelayout.Add(new corezonelayout
+            _context.corezonelayouts.Add(new corezonelayout
             {
                 PlayerID = playerId,
                 ZoneID = Guid.NewGuid(),

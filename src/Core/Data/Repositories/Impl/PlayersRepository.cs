@@ -68,7 +68,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<IQueryable<License>> GetLicensesViewableForUserAsync(IUser user, LicenseFilterDto dto = null)
         {
-            var nodeReposistory = new BaseRepository<point>(this._context);
+            var nodeReposistory = new BaseRepository<point>(UnitOfWork);
 
             var subNodes = await nodeReposistory.GetSubNodeAsync(user.Tenant.PointId);
             var userNode = TreeNode<Guid>.Create(user.Tenant.PointId, subNodes);
@@ -155,7 +155,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<IQueryable<DbPlayerAddress>> GetLicenseAddressesViewableForUserAsync(IUser user, AddressFilterDto dto = null)
         {
-            var nodeReposistory = new BaseRepository<point>(this._context);
+            var nodeReposistory = new BaseRepository<point>(UnitOfWork);
 
             var subNodes = await nodeReposistory.GetSubNodeAsync(user.Tenant.PointId);
             var userNode = TreeNode<Guid>.Create(user.Tenant.PointId, subNodes);
@@ -215,7 +215,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                             })
                         .Where(x =>
                             x.lice.lice.license.LicenseActive)
-                        .Select(x => new DbPlayerAddress
+                        .Select(x => new
                         {
                             LicenseId = x.lice.lice.licenseMap.LicenseID,
                             LicenseName = x.lice.lice.license.LicenseName,

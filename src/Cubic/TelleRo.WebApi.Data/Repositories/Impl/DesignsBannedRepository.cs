@@ -4,6 +4,7 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using TelleRo.Cms.EF.Entities;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
 {
@@ -46,8 +47,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public Task AddExpceptPlayerAsync(string urn, Guid playerId)
         {
-            var selectedBanned = _context.designsbanneds.Where(x => x.URN == urn)
-                .Where(jBanned => jBanned.PlayerID != playerId);
+            var clientIds = _context.players.Where(x => x.PlayerID == playerId).Select(x => x.ClientID);
+            var selectedBanned = _context.players.Where(x => clientIds.Contains(x.ClientID) && x.PlayerID != playerId)
+                .Where(jBanned => !_context.designsbanneds.Any(x => x.URN == urn && x.PlayerID == jBanned.PlayerID));
 
             var itemsToAdd = selectedBanned.Select(x => new
             {

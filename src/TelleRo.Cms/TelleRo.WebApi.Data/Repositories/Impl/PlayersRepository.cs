@@ -7,8 +7,6 @@ using TelleRo.Cms.Auth.Abstractions;
 using TelleRo.Cms.Dto.Dal;
 using TelleRo.Cms.Dto.Dal.Music.Playlists;
 using TelleRo.Cms.Dto.Dal.Players.PlayerSettings;
-using TelleRo.Cms.Dto.Dal.Visitors;
-using TelleRo.Cms.Data.Players.Common.UnitOfWork;
 using TelleRo.Cms.EF.Entities;
 using TelleRo.Cms.EF.Entities.PlayerMultiscreen;
 using TelleRo.WebApi.Data.Models.Players;
@@ -201,6 +199,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 					};
 					_context.PcBackofficeSettingsPlayersMap.Add(map);
 				}
+				map.PcSettingsId = existingSettings.Id;
+				await _context.SaveChangesAsync();
 
 				var playerIdsForUpdate =
 					await GetPlayersUsingPcSettingsBySettingsIdAsync(existingSettings.Id);
@@ -214,7 +214,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
 		public async Task SetPlayerSettingsAsync(Guid userId, Guid playerId, DbPlayerSettings settings)
 		{
-			await _context.SaveChangesAsync();
+			await SavePlayerSettings(playerId, settings);
 		}
 
 		public async Task SetPlayerSettingsExtAsync(IUser user, Guid playerId, DbPlayerSettingsExt settings)
@@ -279,7 +279,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 		{
 			_context.VisitorStatistics.Add(model);
 			await _context.SaveChangesAsync();
-			return model.Id;
+			return (int)model.Id;
 		}
 
 		public async Task<int> SetPlayerVisitorStatisticsAsync(DbVisitorStatistics[] model)

@@ -1,5 +1,4 @@
 using TelleRo.Cms.EF.Entities.Statistics;
-using TelleRo.Dto.Dal.Statistics;
 using System;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl.Statistics

@@ -2,7 +2,6 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using TelleRo.Cms.Data;
 using TelleRo.Cms.Dto;
 using TelleRo.Cms.Auth;
 using TelleRo.Cms.Dto.Dal.Adverts;
@@ -16,7 +15,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
         public async Task<DbAdvert[]> GetAdvertsByClientForPlayerAsync(Guid clientId, BundleListOptions listOptions)
         {
             // get data
-            var query = _context.bundles;
+            IQueryable<Bundle> query = _context.bundles;
             switch (listOptions)
             {
                 case BundleListOptions.All:
@@ -69,7 +68,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
             // get additional ids
             var playerPlaylistIds = await _context.playerplaylists
                 .Where(x => x.PlayerId == playerId)
-                .Select(x => x.PlaylistId)
+                .Select(x => x.PlaylistID)
                 .ToArrayAsync();
 
             // get data

@@ -284,13 +284,14 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         {
             var playlists = await (from p in this._context.playlistexts
                                    join player in this._context.players
-                                   on p.PlayerID equals playerId
+                                   on p.PlayerID equals player.PlayerID
                                    join c in this._context.clients
-                                   on player.ClientID equals c.ClientID
+                                   on player.ClientID equals c.ClientId
                                    join spec in this._context.specialeventsplaylists
                                    on playerId equals spec.PlayerId
                                    join b in this._context.bundles
                                    on spec.PlaylistId equals b.BundleID
+                                   where p.PlayerID == playerId
                                    select new PublicBundle
                                    {
                                        Duration = b.DurationMs,
@@ -298,7 +299,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                        Name = b.Name,
                                        Shuffle = b.Shuffle,
                                        Updated = b.Updated
-                                   }).ToListAsync();
+                                   }).Distinct().ToListAsync();
 
             return playlists;
         }
@@ -314,7 +315,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             var playlists = await (from playlist in _context.bundles
                                    join track in _context.coredesigns
                                    on playlist.BundleID equals track.BundleID
-                                   where playlist.ClientId == clientId && track.URN == trackUrn
+                                   where playlist.ClientId == clientId && track.URN == trackUrn.ToString()
                                    select new { playlist.BundleID, playlist.Name }).ToListAsync();
 
             var ret = playlists.ToDictionary(pl => pl.BundleID, pl => pl.Name);
@@ -478,15 +479,15 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             var srcGenres = _context.PlaylistCategoriesGenrePlaylistMaps.Where(x => x.PlaylistId == srcUserPlaylistId).AsNoTracking().ToList().AsReadOnly();
             var copyGenres = CopyPlaylistGenres(copyPlalist.BundleID, srcGenres);
-            _context.PlaylistCategoriesGenrePlaylistMaps.AddRange(copyGenres);
+            copyGenres.ToList().ForEach(x => copyPlalist.PlaylistCategoriesGenres.Add(_context.PlaylistCategoryGenres.Find(x.GenreId)));
 
             var srcMoods = _context.PlaylistCategoriesMoodPlaylistMaps.Where(x => x.PlaylistId == srcUserPlaylistId).AsNoTracking().ToList().AsReadOnly();
             var copyMoods = CopyPlaylistMoods(copyPlalist.BundleID, srcMoods);
-            _context.PlaylistCategoriesMoodPlaylistMaps.AddRange(copyMoods);
+            copyMoods.ToList().ForEach(x => copyPlalist.PlaylistCategoriesMoods.Add(_context.PlaylistCategoryMoods.Find(x.MoodId)));
 
             var srcBuisnessTypes = _context.PlaylistCategoriesBuisnessTypePlaylistMaps.Where(x => x.PlaylistId == srcUserPlaylistId).AsNoTracking().ToList().AsReadOnly();
             var copyBuisnessTypes = CopyPlaylistBuisnessTypes(copyPlalist.BundleID, srcBuisnessTypes);
-            _context.PlaylistCategoriesBuisnessTypePlaylistMaps.AddRange(copyBuisnessTypes);
+            copyBuisnessTypes.ToList().ForEach(x => copyPlalist.PlaylistCategoriesBuisnessTypes.Add(_context.PlaylistCategoryBuisnessTypes.Find(x.BuisnessTypeId)));
 
             return copyPlalist.BundleID;
         }

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Data.Entity;
 using TelleRo.Cms.EF.Entities;
 using TelleRo.WebApi.Data.Models.RemoteControl;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
 {

@@ -5,6 +5,7 @@ using System.Data.Entity;
 using System.Linq;
 using System;
 using TelleRo.WebApi.Data.PlaylistCategories.Models;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
 {

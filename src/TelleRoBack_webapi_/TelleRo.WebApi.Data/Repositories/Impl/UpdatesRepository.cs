@@ -5,7 +5,6 @@ using System.Linq;
 using TelleRo.Cms.EF.Entities;
 using TelleRo.Cms.EF.Entities.DataUpdates;
 using TelleRo.Cms.Dto.Dal;
-using TelleRo.Cms.Core.Data;
 using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
@@ -17,6 +16,20 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         public UpdatesRepository(IUnitOfWork uow)
         {
             _context = uow as AppContext ?? throw new ArgumentNullException(nameof(uow));
+        }
+
+        public async Task<DbPlayerDataUpdates> GetPlayerUpdatesAsync(Guid playerId)
+        {
+            return new DbPlayerDataUpdates
+            {
+                PcSettingsUpdatedUtc = (await _context.UpdatesPcSettings.SingleOrDefaultAsync(x => x.PlayerId == playerId))?.UpdatedUTC,
+                PcUiTemplateUpdatedUtc = (await _context.UpdatesPcTemplates.SingleOrDefaultAsync(x => x.PlayerId == playerId))?.UpdatedUTC,
+                PlayerSettingsUpdatedUtc = (await _context.UpdatesPlayerSettings.SingleOrDefaultAsync(x => x.PlayerId == playerId))?.UpdatedUTC,
+                PlaylistsUpdatedUtc = (await _context.UpdatesPlaylists.SingleOrDefaultAsync(x => x.PlayerId == playerId))?.UpdatedUTC,
+                ReelPlaylistsUpdatedUtc = (await _context.UpdatesReelPlaylists.SingleOrDefaultAsync(x => x.PlayerId == playerId))?.UpdatedUTC,
+                SpecialPlaylistsUpdatedUtc = (await _context.UpdatesSpecialPlaylists.SingleOrDefaultAsync(x => x.PlayerId == playerId))?.UpdatedUTC,
+                SurveyUpdatedUtc = (await _context.UpdatesSurveys.SingleOrDefaultAsync(x => x.PlayerId == playerId))?.UpdatedUTC
+            };
         }
 
         /// <summary>
@@ -128,6 +141,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 _context.UpdatesSpecialPlaylists.Add(playerUpdateDates);
             }
             playerUpdateDates.UpdatedUTC = DateTime.UtcNow;
+            await _context.SaveChangesAsync();
         }
 
         /// <summary>

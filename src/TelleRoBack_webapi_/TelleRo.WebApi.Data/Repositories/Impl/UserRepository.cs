@@ -1,6 +1,5 @@
 using TelleRo.Cms.Auth.Abstractions;
 using TelleRo.Cms.EF.Entities;
-using TelleRo.Cms.Core.Data;
 using System;
 using System.Data.Entity;
 using System.Linq;
@@ -73,6 +72,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             
             return res;
         }
+
+        public IQueryable<UserInfo> GetByClientId(Guid clientId)
+            => Get(null).Where(x => x.ClientId == clientId);
 
         public async Task<Guid[]> GetAvalibleCopyrighGroupsAsync(Guid clientId)
         {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
 {

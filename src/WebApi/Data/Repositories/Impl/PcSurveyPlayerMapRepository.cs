@@ -1,4 +1,5 @@
 using TelleRo.Cms.EF.Entities;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 using Microsoft.Extensions.Logging;
 

@@ -1,5 +1,6 @@
 using TelleRo.Cms.Auth.Abstractions;
 using TelleRo.Cms.EF.Entities;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 using TelleRo.WebApi.Data.Models.Surveys;
 using System;
 using System.Collections.Generic;
@@ -28,6 +29,36 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             return _context.SaveChangesAsync();
         }        
+
+        public async Task<PcSurveyModel> GetByIdAsync(Guid clientId, int id, bool includeAnswers = false)
+        {
+            return (await ToModelsAsync(_context.PcSurveys.Where(x => x.Id == id && x.ClientId == clientId), includeAnswers))
+                .SingleOrDefault();
+        }
+
+        public Task<List<PcSurveyModel>> GetByPlayerIdAsync(Guid playerId, bool includeAnswers = false)
+        {
+            return ToModelsAsync(_context.PcSurveyPlayerMaps
+                .Where(map => map.PlayerId == playerId)
+                .Join(_context.PcSurveys, map => map.PCSurveyId, survey => survey.Id, (map, survey) => survey), includeAnswers);
+        }
+
+        private async Task<List<PcSurveyModel>> ToModelsAsync(IQueryable<PcSurvey> surveys, bool includeAnswers)
+        {
+            var models = await surveys
+                .Select(survey => new PcSurveyModel { Id = survey.Id, Name = survey.Name, Text = survey.Text, UpdatedUtc = survey.UpdatedUtc })
+                .ToListAsync();
+            if (includeAnswers)
+            {
+                var ids = models.Select(x => x.Id).ToArray();
+                var answers = await _context.PcSurveyPcSurveyAnswerMaps
+                    .Where(map => ids.Contains(map.PCSurveyId))
+                    .Join(_context.PcSurveyAnswers, map => map.PCSurveyAnswerId, answer => answer.Id, (map, answer) => new { map.PCSurveyId, answer })
+                    .ToListAsync();
+                models.ForEach(model => model.Answers = answers.Where(x => x.PCSurveyId == model.Id).Select(x => x.answer).ToList());
+            }
+            return models;
+        }
 
         public Task<List<PcSurveyModel>> GetListByUserAsync(IUser user)
         {

@@ -1,5 +1,6 @@
 using TelleRo.Cms.Dto.Dal.Adverts;
 using TelleRo.Cms.EF.Entities;
+using TelleRo.Cms.Core.Extensions;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
@@ -21,7 +22,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 PlayerIds = readPlayerIds ? await GetPlayerIdsByModernAdvertScheduleIdAsync(x.id, "event") : new Guid[] { }
             };
 
-        private async Task<DbMixedAdvertSchedule> BuildIntervalMinutesAdvertScheduleAsync((long id, int every, Guid playlistId, int priority, DateTime dateStart, DateTime dateEnd, TimeSpan timeStart, TimeSpan timeEnd, string weekDaysStr) x, bool readPlayerIds) 
+        private async Task<DbMixedAdvertSchedule> BuildIntervalMinutesAdvertScheduleAsync((long id, int every, Guid playlistId, int priority, DateTime dateStart, DateTime dateEnd, TimeSpan timeStart, TimeSpan timeEnd, int weekDays) x, bool readPlayerIds) 
             => new DbMixedAdvertSchedule
             {
                 PlaylistId = x.playlistId,
@@ -33,12 +34,12 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 ScheduleId = x.id,
                 TimeEnd = x.timeEnd,
                 TimeStart = x.timeStart,
-                WeekDays = JsonConvert.DeserializeObject<bool[]>(x.weekDaysStr),
+                WeekDays = x.weekDays.ToWeekDaysBoolArray(),
 
                 PlayerIds = readPlayerIds ? await GetPlayerIdsByModernAdvertScheduleIdAsync(x.id, "interval-minutes") : new Guid[] { }
             };
 
-        private async Task<DbMixedAdvertSchedule> BuildIntervalTracksAdvertScheduleAsync((long id, int every, Guid playlistId, int priority, DateTime dateStart, DateTime dateEnd, TimeSpan timeStart, TimeSpan timeEnd, string weekDaysStr) x, bool readPlayerIds) 
+        private async Task<DbMixedAdvertSchedule> BuildIntervalTracksAdvertScheduleAsync((long id, int every, Guid playlistId, int priority, DateTime dateStart, DateTime dateEnd, TimeSpan timeStart, TimeSpan timeEnd, int weekDays) x, bool readPlayerIds) 
             => new DbMixedAdvertSchedule
             {
                 PlaylistId = x.playlistId,
@@ -50,12 +51,12 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 ScheduleId = x.id,
                 TimeEnd = x.timeEnd,
                 TimeStart = x.timeStart,
-                WeekDays = JsonConvert.DeserializeObject<bool[]>(x.weekDaysStr),
+                WeekDays = x.weekDays.ToWeekDaysBoolArray(),
 
                 PlayerIds = readPlayerIds ? await GetPlayerIdsByModernAdvertScheduleIdAsync(x.id, "interval-tracks") : new Guid[] { }
             };
 
-        private async Task<DbMixedAdvertSchedule> BuildExactTimeAdvertScheduleAsync((long id, Guid playlistId, int priority, DateTime dateStart, DateTime dateEnd, string timesAtStr, string weekDaysStr) x, bool readPlayerIds) 
+        private async Task<DbMixedAdvertSchedule> BuildExactTimeAdvertScheduleAsync((long id, Guid playlistId, int priority, DateTime dateStart, DateTime dateEnd, string timesAtStr, int weekDays) x, bool readPlayerIds) 
             => new DbMixedAdvertSchedule
             {
                 PlayAtStr = JsonConvert.DeserializeObject<TimeSpan[]>(x.timesAtStr).OrderBy(t => t).ToArray(),
@@ -65,7 +66,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 PlayOrder = x.priority,
                 ScheduleType = "exact-time",
                 ScheduleId = x.id,
-                WeekDays = JsonConvert.DeserializeObject<bool[]>(x.weekDaysStr),
+                WeekDays = x.weekDays.ToWeekDaysBoolArray(),
 
                 PlayerIds = readPlayerIds ? await GetPlayerIdsByModernAdvertScheduleIdAsync(x.id, "exact-time") : new Guid[] { }
             };

@@ -143,6 +143,13 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             await _context.SaveChangesAsync();
         }
 
+        private async Task CreateDefaultMultiscreenSettingsForZoneAsync(fm_screen_settings settings, Guid clientId, Guid playerId, ZoneCode zoneCode)
+        {
+            var zone = (int) zoneCode;
+            if (await _context.fm_screen_settings.AnyAsync(ss => ss.player_id == playerId && ss.zone_code == zone)) return;
+            _context.fm_screen_settings.Add(new fm_screen_settings { client_id = clientId, player_id = playerId, zone_code = zone, data = settings.data });
+        }
+
         /// <summary>
         /// Поиск плеера по идентификатору
         /// </summary>
@@ -226,6 +233,14 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     .Where(p => p.ClientId == user.ClientId)
                     .Select(p => new License { LicenseId = p.LicenseId, PlayerId = p.PlayerId }));
             return licenses.AsQueryable();
+        }
+
+        public IQueryable<License> GetLicenses(Guid[] playerIds)
+        {
+            return _context.playerlicenses
+                .Join(_context.licenses, pl => pl.LicenseKey, l => l.LicenseKey, (pl, l) => new { LicenseId = l.LicenseKey, PlayerId = pl.PlayerID })
+                .Where(p => playerIds.Contains(p.PlayerId))
+                .Select(p => new License { LicenseId = p.LicenseId, PlayerId = p.PlayerId });
         }
 
         public IEnumerable<DbRmpPlaylistWithSchedule> GetRmpPlaylistsWithSchedulesByPlayerId(IUser user, Guid playerId,

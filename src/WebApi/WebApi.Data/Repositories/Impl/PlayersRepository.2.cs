@@ -34,7 +34,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     Z = 0,
                     DefaultDurationS = 10
                 };
-                _context.corezonelayout.Add(playerLayout);
+                _context.corezonelayouts.Add(playerLayout);
             }
 
             if (bgVideoLayout == null)
@@ -49,7 +49,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     BgFadeIn = 0, BgFadeOut = 0, FadeCross = 0, FadeIn = 0, FadeOut = 0,
                     DefaultDurationS = 10
                 };
-                _context.corezonelayout.Add(bgVideoLayout);
+                _context.corezonelayouts.Add(bgVideoLayout);
             }
             else
                 bgVideoLayout.BgFadeIn = 
@@ -71,7 +71,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     FadeOut = 0,
                     DefaultDurationS = 10
                 };
-                _context.corezonelayout.Add(bgLayout);
+                _context.corezonelayouts.Add(bgLayout);
             }
             else
                 bgLayout.BgFadeIn = bgLayout.BgFadeOut = bgLayout.FadeCross = bgLayout.FadeIn = bgLayout.FadeOut = 0;
@@ -93,7 +93,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     FadeIn = 0,
                     FadeOut = 0
                 };
-                _context.corezonelayout.Add(playerAndVideoLayout);
+                _context.corezonelayouts.Add(playerAndVideoLayout);
             }
             else
                 playerAndVideoLayout.BgFadeIn =

@@ -12,6 +12,7 @@ using TelleRo.Cms.EF.Entities;
 using TelleRo.Cms.EF.Entities.Extensions;
 using TelleRo.WebApi.Data.Extensions;
 using TelleRo.WebApi.Data.Models.Players;
+using TelleRo.Dto.Dal.Players;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
 {
@@ -203,7 +204,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 from prr in cph.DefaultIfEmpty()
                 join e in exclusions on p.PlayerID equals e.PlayerId into pex
                 from exx in pex.DefaultIfEmpty()
-                where p.LicenseKey != null && (readOffline || prr != null && prr.Status) &&
+                where exx == null && p.LicenseKey != null && (readOffline || prr != null && prr.Status) &&
                       pll.LicenseActive == isActive
                 select new
                 {
@@ -239,7 +240,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
                 // Выгрузка лицензионных данных и кодов для плеераж
                 var playerLicensingData = await playerLicenses
-                    .Where(w => payersIds.Contains(w.PlayerId))
+                    .Where(w => payersIds.Contains(w.PlayerID))
                     .ToArrayAsync();
 
                 // Группируем расписания плеера по идентификаторам плееров
@@ -286,7 +287,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
                 // Формируем исключения для каждого плеера
                 var exclusionsTagsRaw = await playerExclusion
-                    .Where(w => exclusionsGroups.Select(x => x.Key).Contains(w.PlayerId))
+                    .Where(w => exclusionsGroups.Keys.Contains(w.PlayerId))
                     .ToArrayAsync();
 
                 var exclusionGroupTagsGroups = exclusionsTagsRaw
@@ -370,9 +371,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                     }).ToArray()
                                 : new DbPlayerSchedules[0],
                         Licensing = !playerLicensingData.Any() ? null :
-                            playerLicensingData.Select(x => new DbLicenseSettings
+                            playerLicensingData.Where(x => x.PlayerID == p.Player.PlayerID).Select(x => new DbLicenseSettings
                             {
-                                PlayerId = x.PlayerId,
+                                PlayerId = x.PlayerID,
                                 Active = x.LicenseActive,
                                 Create = x.CreateDate.ToDateTime(),
                                 Expired = x.ExpireDate.ToDateTime(),
@@ -477,7 +478,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 from prr in cph.DefaultIfEmpty()
                 join e in exclusions on p.PlayerID equals e.PlayerId into pex
                 from exx in pex.DefaultIfEmpty()
-                where p.LicenseKey != null && (prr != null && prr.Status) &&
+                where exx == null && p.LicenseKey != null && (prr != null && prr.Status) &&
                       pll.LicenseActive == isActive
 
                 let propGroup =
@@ -488,7 +489,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
 
 
-                where _context.SecurityObjects.Any(x => x.ParentObjectId == p.PlayerID && x.Id == p.PlayerID)
+                where _context.SecurityObjects.Any(x => x.ParentObjectId == p.PlayerID && x.ObjectId == p.PlayerID)
                  ||
                        propGroup.Any(x => x.PropertyTitle == "Group" && x.PropertyValue == p.Group)
                  ||
@@ -516,7 +517,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             // Выгрузка лицензионных данных и кодов для плеера
             var playerLicensingData = !playlists ? null : await playerLicenses
-                .Where(w => playerIds.Contains(w.PlayerId))
+                .Where(w => playerIds.Contains(w.PlayerID))
                 .ToArrayAsync();
 
             // Группируем расписания плеера по идентификаторам плееров
@@ -641,9 +642,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                         PlSchedule = w.PlSchedID.HasValue && plSchedules.ContainsKey(p.Player.PlayerID) && plSchedules[p.Player.PlayerID].Contains(w.PlSchedID.Value)
                     }) : Enumerable.Empty<DbPlayerSchedules>()) : null,
                     Licensing = !playerLicensingData?.Any() ?? false ? null :
-                        playerLicensingData?.Select(x => new DbLicenseSettings
+                        playerLicensingData?.Where(x => x.PlayerID == p.Player.PlayerID).Select(x => new DbLicenseSettings
                         {
-                            PlayerId = x.PlayerId,
+                            PlayerId = x.PlayerID,
                             Active = x.LicenseActive,
                             Create = x.CreateDate.ToDateTime(),
                             Expired = x.ExpireDate.ToDateTime(),
@@ -777,6 +778,36 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                         select ps.PlayerId;
 
             return query.ToArrayAsync();
+        }
+
+        public Task<PcBackofficeSettings> GetPlayerPcSettingsAsync(Guid playerId)
+        {
+            var query = from ps in _context.PcBackofficeSettingsPlayersMap
+                        join s in _context.PcBackofficeSettings
+                            on ps.PcSettingsId equals s.Id
+                        where ps.PlayerId == playerId
+                        select s;
+
+            return query.FirstOrDefaultAsync();
+        }
+
+        public PlayerDiagnosticsInfo GetPlayerDiagnosticsInfo(Guid playerId)
+        {
+            var query = from p in _context.players
+                        join s in _context.playerstatus on p.PlayerID equals s.PlayerID into ps
+                        from s in ps.DefaultIfEmpty()
+                        where p.PlayerID == playerId
+                        select new PlayerDiagnosticsInfo
+                        {
+                            PlayerId = p.PlayerID,
+                            Name = p.Name,
+                            ApiVersion = p.APIVersion,
+                            LastSeen = p.LastSeen,
+                            IsOnline = s != null && s.Status,
+                            ErrorCount = s.ErrorCount ?? 0
+                        };
+
+            return query.FirstOrDefault();
         }
 
         /// <summary>

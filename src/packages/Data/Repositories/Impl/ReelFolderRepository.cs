@@ -8,6 +8,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
     using System.Threading.Tasks;
 
     using TelleRo.Cms.EF.Entities;
+    using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
     public class ReelFolderRepository : BaseRepository<ReelPlaylistFolder>, IReelFolderRepository
     {
@@ -57,6 +58,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 if (parentFold.Left < userRootFolder.Left)
                 {
                     parentFolder = userRootFolder;
+                    parentId = parentFolder.Id;
                 }
                 else
                 {

@@ -10,6 +10,7 @@ using TelleRo.Cms.Core.Extensions;
 using Microsoft.Extensions.Logging;
 using System.Linq.Expressions;
 using System.Diagnostics;
+using AppContext = TelleRo.Cms.EF.Entities.AppContext;
 
 namespace TelleRo.WebApi.Data.Repositories.Impl
 {
@@ -77,9 +78,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             _log.LogDebug($"Start: removing corezoneloops that is not binded to reels, playerId={playerId}");
 
             // ZONE LOOPS (CORE AND ADVIEWERS) CLEARING
+            var reels = _<reel>();
             var missingLoopIds = await _<corezoneloop>()
                 .Join(_<corezonelayout>(), czl => czl.ZoneID, czly => czly.ZoneID, (czl, czly) => new { czl, czly })
-                .Where(to => to.czly.PlayerID == playerId && !(_<reel>().Where(r => r.PlayerID == playerId).Select(r => r.ReelRecordID).Contains(to.czl.ZoneLoopID)))
+                .Where(to => to.czly.PlayerID == playerId && !(reels.Where(r => r.PlayerID == playerId).Select(r => r.ReelRecordID).Contains(to.czl.ZoneLoopID)))
                 .Select(to => to.czl.ZoneLoopID)
                 .ToListAsync();
 
@@ -125,14 +127,14 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public Task<List<DbReelRecordData>> GetNotBundledReelsAsync(Guid playerId)
         {
-            return _context.Database.SqlQuery<DbReelRecordData>(@"SELECT ReelRecordID, PlayerID, Reels.BundleID as BundleID, Name, Start, End, StartTimeS, EndTimeS, WeekDays, PlayOrder, Min5Mask, Bundles.Archived, 
+            return _context.Database.SqlQuery<DbReelRecordData>(@"SELECT ReelRecordID as Id, Reels.PlayerID, Reels.BundleID as BundleID, Name, Start, End, StartTimeS, EndTimeS, WeekDays, PlayOrder, Min5Mask, Bundles.Archived, 
                                                                 GROUP_CONCAT(CoreDesigns.TrackName) as TrackName, 
                                                                 GROUP_CONCAT(CoreDesigns.URN) as URN, 
                                                                 SUM(CoreDesigns.DurationMs) as DurationMs 
                                                                 , MAX(CoreDesigns.BundleOrder) as BundleOrder 
                                                                 FROM Reels LEFT JOIN Bundles ON Reels.BundleID = Bundles.BundleID 
                                                                 LEFT JOIN CoreDesigns ON CoreDesigns.BundleID = Bundles.BundleID 
-                                                                WHERE PlayerID=@PlayerID AND ReelRecordID not in (   
+                                                                WHERE Reels.PlayerID=@PlayerID AND ReelRecordID not in (   
 	                                                                                                                SELECT DISTINCT ZoneLoopID  
 	                                                                                                                FROM CoreZoneLoops  
 	                                                                                                                LEFT JOIN CoreZoneLayout ON CoreZoneLayout.ZoneID = CoreZoneLoops.ZoneID

@@ -1,0 +1,6 @@
+namespace TelleRo.WebApi.Data.Repositories
+{
+    public interface IPlaylistCategoryGenresRepository : IPlaylistCategoryRepository
+    {
+    }
+}

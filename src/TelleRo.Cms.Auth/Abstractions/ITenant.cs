@@ -1,0 +1,9 @@
+using System;
+
+namespace TelleRo.Cms.Auth.Abstractions
+{
+    public interface ITenant
+    {
+        Guid PointId { get; }
+    }
+}

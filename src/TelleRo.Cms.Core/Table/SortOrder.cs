@@ -1,0 +1,8 @@
+namespace TelleRo.Cms.Core.Table
+{
+    public enum SortOrder
+    {
+        Ascending,
+        Descending
+    }
+}

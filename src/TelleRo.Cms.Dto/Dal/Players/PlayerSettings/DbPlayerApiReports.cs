@@ -1,0 +1,6 @@
+namespace TelleRo.Cms.Dto.Dal.Players.PlayerSettings
+{
+    public class DbPlayerApiReports
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelleRo.Cms.Dto.Dal.Players.PlayerSettings
+{
+    public enum ScaleOutput
+    {
+        None,
+        Scale
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelleRo.Cms.Dto.Dal.Reels
+{
+    public class DbReelPlaylist
+    {
+        public bool IsArchived { get; set; }
+    }
+}

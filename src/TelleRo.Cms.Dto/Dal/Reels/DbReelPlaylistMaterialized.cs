@@ -1,0 +1,6 @@
+namespace TelleRo.Cms.Dto.Dal.Reels
+{
+    public class DbReelPlaylistMaterialized : DbReelPlaylist
+    {
+    }
+}

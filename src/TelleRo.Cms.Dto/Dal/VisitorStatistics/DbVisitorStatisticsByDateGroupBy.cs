@@ -1,0 +1,12 @@
+namespace TelleRo.Cms.Dto.Dal.VisitorStatistics
+{
+    public enum DbVisitorStatisticsByDateGroupBy
+    {
+        Minutes,
+        Hours,
+        Days,
+        Weekday,
+        Months,
+        Years
+    }
+}

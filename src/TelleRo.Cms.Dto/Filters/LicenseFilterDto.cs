@@ -1,0 +1,6 @@
+namespace TelleRo.Cms.Dto.Filters
+{
+    public class LicenseFilterDto
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelleRo.Cms.Dto.Rest.Players.Settings
+{
+    public class OfflineSettings
+    {
+        public bool Enabled { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TelleRo.Cms.Dto.Rest.Reels
+{
+    public class ReelPlaylistViewModel
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace TelleRo.Cms.EF.Entities.AdvertSchedules
+{
+    public class AdvertExactTimeSchedule
+    {
+        public long Id { get; set; }
+
+        public Guid PlaylistId { get; set; }
+
+        public string TimesAtStr { get; set; }
+
+        public long DateStart { get; set; }
+
+        public long DateEnd { get; set; }
+
+        public int TimeStart { get; set; }
+
+        public int TimeEnd { get; set; }
+
+        public int PlayOrder { get; set; }
+
+        public int WeekDays { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TelleRo.Cms.EF.Entities
+{
+    public enum CopyrightEnum
+    {
+        Child,
+        Entscheider,
+        Mankeel,
+        Orbital
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace TelleRo.Cms.EF.Entities.DataUpdates
+{
+    public class UpdatesSurveys
+    {
+        [Key]
+        public Guid PlayerId { get; set; }
+
+        public DateTime UpdatedUTC { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelleRo.Cms.EF.Entities
+{
+    public enum FileDownloaderStatus
+    {
+        Started = 1,
+        Downloading = 2
+    }
+}

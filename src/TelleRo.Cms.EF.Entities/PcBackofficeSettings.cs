@@ -1,0 +1,19 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace TelleRo.Cms.EF.Entities
+{
+    public class PcBackofficeSettings
+    {
+        public long Id { get; set; }
+
+        public string Login { get; set; }
+
+        public string Password { get; set; }
+
+        public string Url { get; set; }
+
+        public Guid ClientId { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace TelleRo.Cms.EF.Entities
+{
+    public class PcSurveyPlayerAnswer
+    {
+        [Key, Column(Order = 0)]
+        public int PCSurveyId { get; set; }
+
+        [Key, Column(Order = 1)]
+        public int PCSurveyAnswerId { get; set; }
+
+        [Key, Column(Order = 2)]
+        public Guid PlayerId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TelleRo.Cms.EF.Entities
+{
+    public class PlaylistCategoriesMoodPlaylistMap
+    {
+        public Guid PlaylistId { get; set; }
+
+        public int MoodId { get; set; }
+    }
+}

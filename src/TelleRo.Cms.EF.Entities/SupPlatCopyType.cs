@@ -1,0 +1,7 @@
+namespace TelleRo.Cms.EF.Entities
+{
+    public enum SupPlatCopyType
+    {
+        CHiLD = 1
+    }
+}

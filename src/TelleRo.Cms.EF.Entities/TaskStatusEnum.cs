@@ -1,0 +1,7 @@
+namespace TelleRo.Cms.EF.Entities
+{
+    public enum TaskStatusEnum
+    {
+        TaskInWork = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace TelleRo.Cms.EF.Entities
+{
+    public enum ZoneCode
+    {
+        Player = 0,
+        Background = 1,
+        BackgroundVideo = 100,
+        PlayerAndVideo = 101
+    }
+}

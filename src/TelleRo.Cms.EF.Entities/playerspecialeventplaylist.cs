@@ -1,0 +1,17 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace TelleRo.Cms.EF.Entities
+{
+    public class playerspecialeventplaylist
+    {
+        [Key, Column(Order = 0)]
+        public Guid PlayerId { get; set; }
+
+        [Key, Column(Order = 1)]
+        public Guid SpecialeventplaylistId { get; set; }
+
+        public virtual specialeventplaylist specialeventplaylist { get; set; }
+    }
+}

@@ -1,0 +1,111 @@
+-- Adverts (AdvertsRepository): advert playlists, their legacy and modern schedules, schedule player maps.
+
+CREATE TABLE AdvertPlaylist (
+  ReelID CHAR(36) NOT NULL PRIMARY KEY,
+  ClientId CHAR(36) NOT NULL,
+  UserId CHAR(36) NOT NULL,
+  DateStart DATETIME NOT NULL,
+  DateEnd DATETIME NOT NULL,
+  Active INT NOT NULL DEFAULT 0,
+  duration BIGINT NULL,
+  reelName VARCHAR(255) NULL,
+  TrackName VARCHAR(255) NULL,
+  ReelURN VARCHAR(255) NULL,
+  Video TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ReelSchedule (
+  ReelSchedID CHAR(36) NOT NULL PRIMARY KEY,
+  ReelID CHAR(36) NOT NULL,
+  PlayerID CHAR(36) NOT NULL,
+  DateStart BIGINT NOT NULL,
+  DateEnd BIGINT NOT NULL,
+  min5 INT NOT NULL DEFAULT 0,
+  TimeStart INT NOT NULL DEFAULT 0,
+  TimeEnd INT NOT NULL DEFAULT 0,
+  PlayOrder INT NOT NULL DEFAULT 0,
+  WeekDays INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE AdvertEventSchedule (
+  Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  PlaylistId CHAR(36) NOT NULL,
+  EventId VARCHAR(255) NULL,
+  SuppressAds TINYINT(1) NOT NULL DEFAULT 0,
+  DateStart BIGINT NOT NULL,
+  DateEnd BIGINT NOT NULL,
+  TimeStart INT NOT NULL DEFAULT 0,
+  TimeEnd INT NOT NULL DEFAULT 0,
+  PlayOrder INT NOT NULL DEFAULT 0,
+  WeekDays INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE AdvertIntervalMinutesSchedule (
+  Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  PlaylistId CHAR(36) NOT NULL,
+  IntervalMinutes INT NOT NULL DEFAULT 0,
+  DateStart BIGINT NOT NULL,
+  DateEnd BIGINT NOT NULL,
+  TimeStart INT NOT NULL DEFAULT 0,
+  TimeEnd INT NOT NULL DEFAULT 0,
+  PlayOrder INT NOT NULL DEFAULT 0,
+  WeekDays INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE AdvertIntervalTracksSchedule (
+  Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  PlaylistId CHAR(36) NOT NULL,
+  IntervalTracks INT NOT NULL DEFAULT 0,
+  Min5 INT NOT NULL DEFAULT 0,
+  DateStart BIGINT NOT NULL,
+  DateEnd BIGINT NOT NULL,
+  TimeStart INT NOT NULL DEFAULT 0,
+  TimeEnd INT NOT NULL DEFAULT 0,
+  PlayOrder INT NOT NULL DEFAULT 0,
+  WeekDays INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE AdvertExactTimeSchedule (
+  Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  PlaylistId CHAR(36) NOT NULL,
+  TimesAtStr TEXT NULL,
+  DateStart BIGINT NOT NULL,
+  DateEnd BIGINT NOT NULL,
+  TimeStart INT NOT NULL DEFAULT 0,
+  TimeEnd INT NOT NULL DEFAULT 0,
+  PlayOrder INT NOT NULL DEFAULT 0,
+  WeekDays INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE AdvertEventPlayerMap (
+  ScheduleId BIGINT NOT NULL,
+  PlayerId CHAR(36) NOT NULL,
+  PRIMARY KEY (ScheduleId, PlayerId)
+);
+
+CREATE TABLE AdvertIntervalMinutesPlayerMap (
+  ScheduleId BIGINT NOT NULL,
+  PlayerId CHAR(36) NOT NULL,
+  PRIMARY KEY (ScheduleId, PlayerId)
+);
+
+CREATE TABLE AdvertIntervalTracksSchedulePlayerMap (
+  ScheduleId BIGINT NOT NULL,
+  PlayerId CHAR(36) NOT NULL,
+  PRIMARY KEY (ScheduleId, PlayerId)
+);
+
+CREATE TABLE AdvertExactTimeSchedulePlayerMap (
+  ScheduleId BIGINT NOT NULL,
+  PlayerId CHAR(36) NOT NULL,
+  PRIMARY KEY (ScheduleId, PlayerId)
+);
+
+CREATE TABLE playerplaylist (
+  PlaylistID CHAR(36) NOT NULL PRIMARY KEY,
+  PlayerId CHAR(36) NOT NULL,
+  Name VARCHAR(255) NULL,
+  Color VARCHAR(255) NULL,
+  LastModifiedDate DATETIME NULL,
+  LoadFromReserv TINYINT(1) NOT NULL DEFAULT 0
+);

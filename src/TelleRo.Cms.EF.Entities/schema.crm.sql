@@ -1,0 +1,50 @@
+CREATE TABLE crm_client (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  ClientId CHAR(36) NULL
+);
+
+CREATE TABLE crm_contact (
+  Id BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  EmployeeStatusId INT NULL,
+  DepartmentId INT NULL,
+  EmployeeTypeId INT NULL,
+  CrmClientId INT NULL,
+  PlayerId CHAR(36) NULL
+);
+
+CREATE TABLE crm_contact_department (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Value VARCHAR(255) NULL
+);
+
+CREATE TABLE crm_contact_employee_status (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Value VARCHAR(255) NULL
+);
+
+CREATE TABLE crm_contact_employee_type (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Value VARCHAR(255) NULL
+);
+
+CREATE TABLE copyright_types (
+  CopyrightTypeId CHAR(36) NOT NULL PRIMARY KEY,
+  GroupId CHAR(36) NOT NULL
+);
+
+CREATE TABLE designsbanned (
+  PlayerID CHAR(36) NOT NULL,
+  URN VARCHAR(255) NOT NULL,
+  PRIMARY KEY (PlayerID, URN)
+);
+
+CREATE TABLE PlaylistTrackLimitations (
+  TrackId CHAR(36) NOT NULL PRIMARY KEY,
+  DateFrom DATETIME NOT NULL,
+  DateTo DATETIME NOT NULL
+);
+
+CREATE TABLE PlaylistTrackUrlEntity (
+  TrackId CHAR(36) NOT NULL PRIMARY KEY,
+  Url TEXT NULL
+);

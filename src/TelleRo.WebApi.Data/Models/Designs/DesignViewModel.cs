@@ -1,0 +1,6 @@
+namespace TelleRo.WebApi.Data.Models.Designs
+{
+    public class DesignViewModel
+    {
+    }
+}

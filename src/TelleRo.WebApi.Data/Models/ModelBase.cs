@@ -1,0 +1,6 @@
+namespace TelleRo.WebApi.Data.Models
+{
+    public class ModelBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelleRo.WebApi.Data.Models.Players
+{
+    public class PlayerStatusInfoModel
+    {
+        public int CurrentWorkTasksCount { get; set; }
+    }
+}
