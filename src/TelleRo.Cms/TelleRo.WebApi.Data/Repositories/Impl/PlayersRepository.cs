@@ -215,6 +215,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 		public async Task SetPlayerSettingsAsync(Guid userId, Guid playerId, DbPlayerSettings settings)
 		{
 			await SavePlayerSettings(playerId, settings);
+			await _updatesRepository.UpdatePlayerSettingsUpdatedAsync(playerId);
 		}
 
 		public async Task SetPlayerSettingsExtAsync(IUser user, Guid playerId, DbPlayerSettingsExt settings)

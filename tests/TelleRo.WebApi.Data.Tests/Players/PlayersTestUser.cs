@@ -9,7 +9,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
     /// <summary>
     /// The signed-in user as the web app hands it in, and the repository built as a caller builds it.
     /// </summary>
-    internal class TestUser : IUser, IUserInfo, ISecuritySubject, ITenant
+    internal class PlayersTestUser : IUser, IUserInfo, ISecuritySubject, ITenant
     {
         public Guid UserId { get; set; } = Guid.NewGuid();
         public Guid Id => UserId;
