@@ -38,7 +38,5 @@ CREATE USER IF NOT EXISTS 'tellero'@'localhost' IDENTIFIED BY 'tellero';
 GRANT ALL ON \`$db\`.* TO 'tellero'@'127.0.0.1';
 GRANT ALL ON \`$db\`.* TO 'tellero'@'localhost';
 SQL
-for f in "$here"/src/TelleRo.Cms.EF.Entities/schema*.sql; do
-  mariadb --socket="$sock" -uroot "$db" < "$f"
-done
+mariadb --socket="$sock" -uroot "$db" < "$here/src/TelleRo.Cms.EF.Entities/schema.sql"
 echo "MariaDB ready: Server=127.0.0.1;Port=$port;Database=$db;Uid=tellero;Pwd=tellero"
