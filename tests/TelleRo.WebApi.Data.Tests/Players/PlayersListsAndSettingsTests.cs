@@ -77,8 +77,8 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
-                var user = new PlayersTestUser { ClientId = client };
+                var repo = TestUser.Repo(uow);
+                var user = new TestUser { ClientId = client };
                 var full = (await repo.GetPlayersAsync(user, null, true, true, true)).Where(x => ids.Contains(x.PlayerId)).OrderBy(x => x.Name).ToArray();
                 Assert.Equal(p.Select(x => x.LicenseKey.Value), full.Select(x => x.Licensing.Key));
                 Assert.Equal(new[] { "Вся очередь", "Group one", "own group" }, full.Select(x => x.GroupName));
@@ -139,13 +139,13 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
-                var user = new PlayersTestUser { UserId = userId, ClientId = client };
+                var repo = TestUser.Repo(uow);
+                var user = new TestUser { UserId = userId, ClientId = client };
                 var online = (await repo.GetPlayersAsync(true, null, user, false)).Single();
                 Assert.Equal((p[0].PlayerID, "Acme", "client", 55, 100), (online.Id, online.Account, online.ClientName, online.VideoVolume, online.AudioVolume));
                 Assert.Equal("p0", (await repo.GetPlayersAsync(true, null, user, false, new Guid("79F40A17-D77E-4859-A8CE-0BFE50D9715F"), false, true)).Single().Name);
                 Assert.Empty(await repo.GetPlayersAsync(true, null, user, false, Guid.Empty, false, true));
-                Assert.Contains(await repo.GetPlayersAsync(true, null, new PlayersTestUser { UserId = userId, AccessLevel = 42 }, true, null, false, true), x => x.Id == p[2].PlayerID);
+                Assert.Contains(await repo.GetPlayersAsync(true, null, new TestUser { UserId = userId, AccessLevel = 42 }, true, null, false, true), x => x.Id == p[2].PlayerID);
                 Assert.Equal(new[] { "p0", "p1" }, (await repo.GetPlayersAsync(true, null, user, false, null, true, true)).Select(x => x.Name).OrderBy(n => n));
                 Assert.Equal("p1", (await repo.GetPlayersAsync(true, new[] { tag }, user, false, PlaylistCopyrightTypes.User, false, true)).Single().Name);
                 Assert.Empty(await repo.GetPlayersAsync(false, null, user, false, null, false, true));
@@ -184,7 +184,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var read = await repo.GetPlayerSettingsAsync(client, p[0].PlayerID);
                 Assert.Equal((true, 40), (read.NotNotify, read.Volume.AudioVolume));
                 var ext = await repo.GetPlayerSettingsExtAsync(client, p[0].PlayerID);
@@ -214,7 +214,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 await repo.SetPlayerSettingsAsync(client, p[0].PlayerID, Settings(true, "Wall"));
                 await repo.SetPlayerSettingsAsync(client, p[0].PlayerID, Settings(false, null));
                 var ext = new DbPlayerSettingsExt
@@ -223,13 +223,13 @@ namespace TelleRo.WebApi.Data.Tests.Players
                     Offline = new OfflineSettings { Enabled = true }, ReportSettings = new PlayerReportSettings { ReportEmail = " a@b.c ", ReportPlayerOfflineTimeoutMinutes = 60 },
                     RemoteScheduleControlAllowed = true
                 };
-                await repo.SetPlayerSettingsExtAsync(new PlayersTestUser { ClientId = client }, p[1].PlayerID, ext);
+                await repo.SetPlayerSettingsExtAsync(new TestUser { ClientId = client }, p[1].PlayerID, ext);
                 await Assert.ThrowsAsync<InvalidOperationException>(() => repo.SetPlayerSettingsAsync(client, Guid.NewGuid(), Settings(true, null)));
             }
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var id0 = p[0].PlayerID;
                 var id1 = p[1].PlayerID;
                 var zones = repo.GetPlayerLayouts(new[] { id0 }).ToDictionary(z => z.Z);
@@ -256,7 +256,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
             var client = Guid.NewGuid();
             var p = Players(client, 2);
             Guid id0 = p[0].PlayerID, id1 = p[1].PlayerID;
-            var user = new PlayersTestUser { ClientId = client };
+            var user = new TestUser { ClientId = client };
             using (var uow = Db.NewUnitOfWork())
             {
                 uow.players.AddRange(p);
@@ -265,7 +265,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 await repo.SetPlayerPcSettingsAsync(user, p[0].PlayerID, new PcBackofficeSettings { Login = "l", Password = "pw", Url = "u" });
                 var first = await repo.GetPlayerPcSettingsAsync(p[0].PlayerID);
                 await repo.SetPlayerPcSettingsAsync(user, p[1].PlayerID, new PcBackofficeSettings { Id = first.Id, Login = "l2", Password = "pw", Url = "u" });
@@ -276,7 +276,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 Assert.Equal(("l2", client), ((await repo.GetPlayerPcSettingsAsync(p[0].PlayerID)).Login, (await repo.GetPlayerPcSettingsAsync(p[0].PlayerID)).ClientId));
                 Assert.Equal("l3", (await repo.GetPlayerPcSettingsAsync(p[1].PlayerID)).Login);
                 Assert.Equal(2, uow.UpdatesPcSettings.Count(u => u.PlayerId == id0 || u.PlayerId == id1));
@@ -304,15 +304,15 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var data = repo.GetPlaylists(p[0].PlayerID).Single();
                 Assert.Equal(("b0", TimeSpan.FromSeconds(90), (byte)2, 50), (data.Name, data.Duration, data.WeekDays, data.Percent));
                 Assert.Equal(schedule.PlaylistID, (await repo.GetPlaylistsAsync(p[0].PlayerID)).Single().PlaylistID);
                 Assert.Equal(schedule.Start, (await repo.GetPlayerPlaylists(p[0].PlayerID)).Single().Start);
                 var rmp = repo.GetRmpPlaylistsWithSchedulesByPlayerId(p[0].PlayerID).Single();
                 Assert.Equal((TimeSpan.FromHours(1), start, DayOfWeek.Monday, "00:01:30"), (rmp.StartTime, rmp.Start, rmp.DayOfWeeks.Single(), rmp.TotalHours));
-                Assert.Single(repo.GetRmpPlaylistsWithSchedulesByPlayerId(new PlayersTestUser { ClientId = client }, p[0].PlayerID, 10));
-                Assert.Empty(repo.GetRmpPlaylistsWithSchedulesByPlayerId(new PlayersTestUser { ClientId = Guid.NewGuid() }, p[0].PlayerID, 10));
+                Assert.Single(repo.GetRmpPlaylistsWithSchedulesByPlayerId(new TestUser { ClientId = client }, p[0].PlayerID, 10));
+                Assert.Empty(repo.GetRmpPlaylistsWithSchedulesByPlayerId(new TestUser { ClientId = Guid.NewGuid() }, p[0].PlayerID, 10));
                 Assert.Empty(repo.GetRmpPlaylistsWithSchedulesByPlayerId(Guid.NewGuid()));
 
                 rmp.Priority = 30;
@@ -353,7 +353,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var special = (await repo.GetSpecialPlayListsByPlayerIdAsync(p[0].PlayerID)).OrderBy(x => x.Name).ToArray();
                 Assert.Equal(new[] { ("sp1", 2, 3), ("sp2", 0, 0) }, special.Select(x => (x.Name, x.TypeId, x.Version)));
                 Assert.Empty(await repo.GetSpecialPlayListsByPlayerIdAsync(p[1].PlayerID));
@@ -393,7 +393,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var both = new[] { p[0].PlayerID, p[1].PlayerID }.OrderBy(x => x);
                 Assert.Equal(both, (await repo.GetPlayerIdsUsingPlaylistByPlaylistIdAsync(bundle)).OrderBy(x => x));
                 Assert.Equal(p[2].PlayerID, (await repo.GetPlayerIdsUsingReelPlaylistByPlaylistIdAsync(reelBundle)).Single());
@@ -433,7 +433,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 Assert.Contains(repo.GetAvailablePlayerScreenOrientations(), o => o.Id == orientation && o.Name == "portrait");
                 Assert.Contains(mode, await repo.GetMultiscreenModesAsync());
 
@@ -469,7 +469,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var before = (await repo.GetPlayersServiceStatusAsync()).CurrentWorkTasksCount;
                 uow.playertasks.Add(new playertask { taskid = Guid.NewGuid(), statusid = (int)TaskStatusEnum.TaskInWork });
                 uow.playerfiles.Add(new playerfile { FileID = Guid.NewGuid(), LocalStatus = (int)FileDownloaderStatus.Downloading });
@@ -486,7 +486,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var s0 = await repo.GetPlayerStatusAsync(p[0].PlayerID);
                 var s1 = await repo.GetPlayerStatusAsync(p[1].PlayerID);
                 Assert.Equal((1, 3, 10, 1, 2, 2), (s0.DownloadStatus, s0.DownloadProcessed, s0.DownloadTotal, s1.DownloadStatus, s1.DownloadProcessed, s1.DownloadTotal));
@@ -508,14 +508,14 @@ namespace TelleRo.WebApi.Data.Tests.Players
             {
                 uow.players.AddRange(p);
                 await uow.SaveChangesAsync();
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 Assert.True(await repo.SetPlayerVisitorStatisticsAsync(new DbVisitorStatistics { PlayerId = p[0].PlayerID, Age = 30, TimeFrom = 1, TimeTo = 2 }) > 0);
                 Assert.Equal(2, await repo.SetPlayerVisitorStatisticsAsync(new[] { new DbVisitorStatistics { PlayerId = p[0].PlayerID, Age = 20 }, new DbVisitorStatistics { PlayerId = p[1].PlayerID, Age = 40 } }));
             }
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 Assert.Equal(new[] { 20, 30 }, (await repo.GetPlayerVisitorStatisticsAsync(p[0].PlayerID)).Select(v => v.Age).OrderBy(a => a));
                 Assert.Equal(40, (await repo.GetPlayerVisitorStatisticsAsync(p[1].PlayerID)).Single().Age);
                 await Assert.ThrowsAsync<InvalidOperationException>(() => repo.GetPlayerVisitorStatisticsAsync(Guid.NewGuid()));

@@ -25,7 +25,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
             Guid a = Guid.NewGuid(), b = Guid.NewGuid(), c = Guid.NewGuid();
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var added = await repo.AddPlayerAsync(a, "hw-a", "mac-a", "1.0");
                 await repo.AddPlayerAsync(b, "hw-b", "mac-b", "1.1");
                 repo.AddPlayer(new player { PlayerID = c, Name = "c" });
@@ -40,7 +40,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var pa = await repo.FindPlayerByIdAsync(a);
                 Assert.Equal(("hw-a", "mac-a", "1.0", true), (pa.HardwareID, pa.MAC, pa.APIVersion, pa.State.Value));
                 Assert.Equal(new Guid("79f40a17-d77e-4859-a8ce-0bfe50d9715f"), pa.CopyrightType);
@@ -76,16 +76,16 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 Assert.Equal(p2.PlayerID, (await repo.FindPlayerByLicenseAsync(k2)).PlayerID);
                 Assert.Equal(p1.PlayerID, (await repo.FindPlayerByLicensePinAsync(pin1)).PlayerID);
                 var info = await repo.GetPlayerInfoByLicenseKeyAsync(k1);
                 Assert.Equal((p1.PlayerID, "p1", "hw-p1"), (info.Id, info.Name, info.HardwareId));
                 Assert.Equal(p2.PlayerID, await repo.GetPlayerPlayerIdByPinAsync(pin2));
                 Assert.Equal(new[] { "p1", "p2" }, repo.GetPlayers(new[] { p1.PlayerID, p2.PlayerID }).Select(p => p.Name).OrderBy(n => n).ToArray());
-                Assert.Equal("p1", (await repo.GetPlayerAsync(new PlayersTestUser { ClientId = client }, p1.PlayerID)).Name);
-                Assert.Null(await repo.GetPlayerAsync(new PlayersTestUser { ClientId = Guid.NewGuid() }, p1.PlayerID));
-                Assert.Equal("p2", (await repo.GetPlayerAsync(new PlayersTestUser { Role = UserRoleConstants.SuperUser }, p2.PlayerID)).Name);
+                Assert.Equal("p1", (await repo.GetPlayerAsync(new TestUser { ClientId = client }, p1.PlayerID)).Name);
+                Assert.Null(await repo.GetPlayerAsync(new TestUser { ClientId = Guid.NewGuid() }, p1.PlayerID));
+                Assert.Equal("p2", (await repo.GetPlayerAsync(new TestUser { Role = UserRoleConstants.SuperUser }, p2.PlayerID)).Name);
                 Assert.True((await repo.GetPlayerDataAsync(p1.PlayerID)).RemoteScheduleControlAllowed);
                 Assert.True(repo.GetRemoteSchedhuleAllowedByPlayerId(p1.PlayerID));
                 Assert.False(repo.GetRemoteSchedhuleAllowedByPlayerId(p2.PlayerID));
@@ -112,11 +112,11 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
-                Assert.True(await repo.CanAccessAsync(new PlayersTestUser { ClientId = client }, p1.PlayerID));
-                Assert.True(await repo.CanAccessAsync(new PlayersTestUser { Role = UserRoleConstants.SuperUser }, p1.PlayerID));
-                Assert.False(await repo.CanAccessAsync(new PlayersTestUser { ClientId = Guid.NewGuid() }, p1.PlayerID));
-                Assert.False(await repo.CanAccessAsync(new PlayersTestUser { ClientId = client }, Guid.NewGuid()));
+                var repo = TestUser.Repo(uow);
+                Assert.True(await repo.CanAccessAsync(new TestUser { ClientId = client }, p1.PlayerID));
+                Assert.True(await repo.CanAccessAsync(new TestUser { Role = UserRoleConstants.SuperUser }, p1.PlayerID));
+                Assert.False(await repo.CanAccessAsync(new TestUser { ClientId = Guid.NewGuid() }, p1.PlayerID));
+                Assert.False(await repo.CanAccessAsync(new TestUser { ClientId = client }, Guid.NewGuid()));
                 Assert.Equal(2, await repo.GetClientPlayersCountAsync(client, true));
                 Assert.Equal(1, await repo.GetClientPlayersCountAsync(client, false));
                 Assert.Equal(p1.PlayerID, repo.GetFirstPlayerWithPointsTree(client).PlayerID);
@@ -126,7 +126,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                Assert.Equal(node2, (await PlayersTestUser.Repo(uow).FindPlayerByIdAsync(p2.PlayerID)).PointsTreeID);
+                Assert.Equal(node2, (await TestUser.Repo(uow).FindPlayerByIdAsync(p2.PlayerID)).PointsTreeID);
             }
         }
 
@@ -155,8 +155,8 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
-                var user = new PlayersTestUser { ClientId = client, PointId = root };
+                var repo = TestUser.Repo(uow);
+                var user = new TestUser { ClientId = client, PointId = root };
                 Assert.Equal(new[] { (k1, p1.PlayerID), (k2, p2.PlayerID) }.OrderBy(x => x.Item1),
                     (await repo.GetLicensesAsync(user)).AsEnumerable().Select(l => (l.LicenseId, l.PlayerId)).OrderBy(x => x.Item1));
                 Assert.Equal(new[] { k1, k3 }.OrderBy(x => x), repo.GetLicenses(new[] { p1.PlayerID, p3.PlayerID }).Select(l => l.LicenseId).ToArray().OrderBy(x => x));
@@ -213,23 +213,23 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var ids = new[] { p1.PlayerID, p2.PlayerID, p3.PlayerID };
-                var all = (await repo.GetPlayersAddressesAsync(new PlayersTestUser { IsAdmin = true })).Where(x => ids.Contains(x.PlayerId)).ToArray();
+                var all = (await repo.GetPlayersAddressesAsync(new TestUser { IsAdmin = true })).Where(x => ids.Contains(x.PlayerId)).ToArray();
                 Assert.Equal(3, all.Length);
                 Assert.Equal("addr1", all.Single(x => x.PlayerId == p1.PlayerID).Address);
-                var sameGroup = (await repo.GetPlayersAddressesAsync(new PlayersTestUser { LocationId = p1.PlayerID })).Where(x => ids.Contains(x.PlayerId));
+                var sameGroup = (await repo.GetPlayersAddressesAsync(new TestUser { LocationId = p1.PlayerID })).Where(x => ids.Contains(x.PlayerId));
                 Assert.Equal(new[] { "p1", "p2" }, sameGroup.Select(x => x.Name).OrderBy(n => n).ToArray());
 
                 await repo.PlayerAddressUpdateAsync(p1.PlayerID, "new");
                 await repo.PlayerAddressUpdateAsync(Guid.NewGuid(), "nowhere");
-                var tree = (await repo.GetPlayerAddressesAsync(new PlayersTestUser { UserId = userId, ClientId = client })).ToArray();
+                var tree = (await repo.GetPlayerAddressesAsync(new TestUser { UserId = userId, ClientId = client })).ToArray();
                 Assert.Equal(3, tree.Length);
                 var a1 = tree.Single(x => x.PlayerInformation.PlayerId == p1.PlayerID);
                 Assert.Equal(("new", "Ann", 1.5, child), (a1.Address, a1.ContactName, a1.Latitude.Value, a1.ParentNodeId));
                 Assert.Equal(string.Empty, tree.Single(x => x.PlayerInformation.PlayerId == p2.PlayerID).Address);
 
-                var licensed = (await repo.GetLicenseAddressesViewableForUserAsync(new PlayersTestUser { PointId = root })).Single();
+                var licensed = (await repo.GetLicenseAddressesViewableForUserAsync(new TestUser { PointId = root })).Single();
                 Assert.Equal(("lic", "AA:BB", "SN1", "customer"), (licensed.LicenseName, licensed.MacAddress, licensed.SerialAddress, licensed.CustomerName));
             }
         }
@@ -250,19 +250,19 @@ namespace TelleRo.WebApi.Data.Tests.Players
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 await repo.UpdatePlayerDataAsync(ids[0], "renamed", 12, " SUB ");
                 await repo.UpdatePlayerDataAsync(ids[1], "second", 0, "");
                 var p2 = await repo.FindPlayerByIdAsync(ids[2]);
                 p2.Description = "changed";
                 await repo.UpdatePlayerAsync(p2);
-                await repo.UnbindHardwareIdAsync(new PlayersTestUser { ClientId = client }, ids[0]);
-                await Assert.ThrowsAsync<KeyNotFoundException>(() => repo.UnbindHardwareIdAsync(new PlayersTestUser { ClientId = Guid.NewGuid() }, ids[1]));
+                await repo.UnbindHardwareIdAsync(new TestUser { ClientId = client }, ids[0]);
+                await Assert.ThrowsAsync<KeyNotFoundException>(() => repo.UnbindHardwareIdAsync(new TestUser { ClientId = Guid.NewGuid() }, ids[1]));
             }
 
             using (var uow = Db.NewUnitOfWork())
             {
-                var repo = PlayersTestUser.Repo(uow);
+                var repo = TestUser.Repo(uow);
                 var p0 = await repo.FindPlayerByIdAsync(ids[0]);
                 var d0 = await repo.GetPlayerDataAsync(ids[0]);
                 Assert.Equal(("renamed", "", 12, "SUB"), (p0.Name, p0.HardwareID, d0.StoreNumber.Value, d0.SubdivisionCode));
