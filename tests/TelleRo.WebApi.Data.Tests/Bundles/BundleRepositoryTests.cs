@@ -132,7 +132,7 @@ namespace TelleRo.WebApi.Data.Tests.Bundles
                 uow.players.AddRange(players.Select((id, i) => new player { PlayerID = id, ClientID = i < 2 ? clientId : Guid.NewGuid(), Registered = DateTime.Now, LastSeen = DateTime.Now }));
                 uow.playlistexts.AddRange(new[] { 0, 0, 1, 2 }.Select(i => new playlistext { PlaylistID = Guid.NewGuid(), PlayerID = players[i], BundleID = used.BundleID }));
                 uow.bundles.AddRange(new[] { used, alsoHasTrack, foreign });
-                uow.coredesigns.AddRange(new[] { track, Track(alsoHasTrack.BundleID, 0, "x", urn: urn.ToString()), Track(foreign.BundleID, 0, "y", urn: urn.ToString()) });
+                uow.coredesigns.AddRange(new[] { track, Track(used.BundleID, 1, "again", urn: urn.ToString()), Track(alsoHasTrack.BundleID, 0, "x", urn: urn.ToString()), Track(foreign.BundleID, 0, "y", urn: urn.ToString()) });
                 await uow.SaveChangesAsync();
             }
 

@@ -31,7 +31,10 @@ namespace TelleRo.WebApi.Data.Tests.Logs
             };
 
             using var uow = Db.NewUnitOfWork();
-            uow.players.AddRange(new[] { new player { PlayerID = p1, ClientID = clientId }, new player { PlayerID = p2, ClientID = clientId }, new player { PlayerID = foreign, ClientID = Guid.NewGuid() } });
+            var other = new player { PlayerID = Guid.NewGuid(), ClientID = Guid.NewGuid() };
+            uow.players.AddRange(new[] { new player { PlayerID = p1, ClientID = clientId }, new player { PlayerID = p2, ClientID = clientId }, new player { PlayerID = foreign, ClientID = Guid.NewGuid() }, other });
+            uow.VisitorStatistics.AddRange(new[] { new DateTime(2025, 1, 1, 12, 10, 0), new DateTime(2025, 10, 11, 2, 10, 0) }
+                .Select(d => new DbVisitorStatistics { PlayerId = other.PlayerID, TimeTo = (long)(d - new DateTime(1970, 1, 1)).TotalSeconds, Gender = true }));
             uow.VisitorStatistics.AddRange(new[]
             {
                 Visit(p1, 10, 5, 10, true), Visit(p1, 10, 20, 30, true), Visit(p1, 11, 30, 30, false),
@@ -46,6 +49,12 @@ namespace TelleRo.WebApi.Data.Tests.Logs
                 Assert.Equal(new[] { (T(10, 0), 3) }, Buckets(byDate.Male));
                 Assert.Equal(new[] { (T(11, 0), 2) }, Buckets(byDate.Female));
                 Assert.Equal((3, 2, T(10, 0), T(11, 0)), (byDate.Boundaries.MaxCount, byDate.Boundaries.MinCount, byDate.Boundaries.MinDate, byDate.Boundaries.MaxDate));
+            }
+
+            foreach (var groupBy in new[] { DbVisitorStatisticsByDateGroupBy.Hours, DbVisitorStatisticsByDateGroupBy.Minutes })
+            {
+                var byDate = await stats.GetClientGenreVisitorStatisticsByDateRangeAsync(other.ClientID.Value, new DateTime(2025, 1, 1), new DateTime(2025, 12, 31), null, groupBy);
+                Assert.Equal(new[] { 1, 1 }, byDate.Male.Values.Select(x => x.Count));
             }
 
             var byMinute = await stats.GetClientGenreVisitorStatisticsByDateRangeAsync(clientId, Day, Day.AddDays(1), p1, DbVisitorStatisticsByDateGroupBy.Minutes);

@@ -51,7 +51,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
             p[1].Group = group;
             p[2].Group = "own group";
             long tag = Rnd.Next();
-            Guid php = Guid.NewGuid(), list = Guid.NewGuid(), schedule = Guid.NewGuid(), copyright = Guid.NewGuid();
+            Guid php = Guid.NewGuid(), list = Guid.NewGuid(), list2 = Guid.NewGuid(), schedule = Guid.NewGuid(), copyright = Guid.NewGuid();
             using (var uow = Db.NewUnitOfWork())
             {
                 foreach (var x in p)
@@ -68,6 +68,8 @@ namespace TelleRo.WebApi.Data.Tests.Players
                 uow.PlayerExclusionMap.Add(new PlayerExclusionMap { PlayerExclusionId = exclusion.Id, PlayerId = p[2].PlayerID });
                 uow.playerhasplaylist.Add(new playerhasplaylist { PhpId = php, PlayerID = p[0].PlayerID, PlaylistID = list });
                 uow.playerplaylists.Add(new playerplaylist { PlaylistID = list, PlayerId = p[0].PlayerID, Name = "list" });
+                uow.playerhasplaylist.Add(new playerhasplaylist { PhpId = Guid.NewGuid(), PlayerID = p[0].PlayerID, PlaylistID = list2 });
+                uow.playerplaylists.Add(new playerplaylist { PlaylistID = list2, PlayerId = p[0].PlayerID, Name = "list2" });
                 uow.playercurrentplaylist.Add(new playercurrentplaylist { PlayerID = p[0].PlayerID, PlaylistId = list });
                 uow.playerparentlist.Add(new playerparentlist { PhpId = php, ParentListId = schedule });
                 uow.playerschedules.Add(new playerschedule { PlayerID = p[0].PlayerID, ScheduleID = Guid.NewGuid(), PlSchedID = schedule, Name = "work", Mon = true });
@@ -83,8 +85,9 @@ namespace TelleRo.WebApi.Data.Tests.Players
                 Assert.Equal(p.Select(x => x.LicenseKey.Value), full.Select(x => x.Licensing.Key));
                 Assert.Equal(new[] { "Вся очередь", "Group one", "own group" }, full.Select(x => x.GroupName));
                 Assert.Equal((25, "lic-p0", true), (full[0].DownloadProcessed, full[0].LicenseName, full[0].IsOnline));
-                var playerList = full[0].PlayerLists.Single();
-                Assert.Equal(("list", true, schedule), (playerList.PlayListName, playerList.IsCurrent, playerList.Schedules.Single()));
+                var playerLists = full[0].PlayerLists.OrderBy(x => x.PlayListName).ToArray();
+                Assert.Equal(new[] { ("list", true), ("list2", false) }, playerLists.Select(x => (x.PlayListName, x.IsCurrent)));
+                Assert.Equal(schedule, playerLists[0].Schedules.Single());
                 Assert.True(full[0].Schedules.Single().PlSchedule);
                 Assert.Equal(tag, full[2].Exclusions.Single().Id);
 
@@ -94,7 +97,8 @@ namespace TelleRo.WebApi.Data.Tests.Players
                 Assert.DoesNotContain(await repo.GetPlayersAsync(user, null, false), x => ids.Contains(x.PlayerId));
 
                 var byUser = (await repo.GetPlayersByUserIdAsync(Guid.NewGuid(), null, true, true)).Single(x => ids.Contains(x.PlayerId));
-                Assert.Equal((ids[0], p[0].LicenseKey.Value, "list"), (byUser.PlayerId, byUser.Licensing.Key, byUser.PlayerLists.Single().PlayListName));
+                Assert.Equal((ids[0], p[0].LicenseKey.Value, "list"), (byUser.PlayerId, byUser.Licensing.Key, byUser.PlayerLists.Min(x => x.PlayListName)));
+                Assert.Equal(new[] { true, false }, byUser.PlayerLists.OrderBy(x => x.PlayListName).Select(x => x.IsCurrent));
             }
         }
 

@@ -83,6 +83,12 @@ namespace TelleRo.WebApi.Data.Tests.Reels
                 Assert.All(reelIds, id => Assert.Equal(new[] { 28800, 30600, 32400, 34200 }, spots.Where(s => s.ZoneLoopID == id).Select(s => s.StartTimeS).OrderBy(x => x)));
                 Assert.All(spots, s => Assert.Equal((s.ZoneLoopID.Value, s.StartTimeS + 10, 13, bundle.BundleID), (s.BookingID, s.EndTimeS, s.LengthS.Value, s.BundleID)));
                 Assert.Empty(await new ReelRepository(uow, NullLogger<ReelRepository>.Instance).GetNotBundledReelsAsync(playerId));
+
+                var late = ReelRepository.CopyReelToPlayer(schedule, bundle.BundleID, playerId);
+                (late.StartTimeS, late.EndTimeS) = (9 * 3600 + 20 * 60, 11 * 3600);
+                await Reels(uow).CopyReelsAsync(new List<reel> { late }, srcPlayerId, playerId);
+                var lateSpots = await new LoopSpotRepository(uow, Db.Configuration).GetSpotsAsync(new List<Guid?> { late.ReelRecordID });
+                Assert.Equal(new[] { 34200, 36000, 37800 }, lateSpots.Select(s => s.StartTimeS).OrderBy(x => x));
             }
         }
     }

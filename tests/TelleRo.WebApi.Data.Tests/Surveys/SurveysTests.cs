@@ -29,9 +29,10 @@ namespace TelleRo.WebApi.Data.Tests.Surveys
                 await surveys.AddSurveyAsync(first, user.ClientId);
                 await surveys.AddSurveyAsync(second, user.ClientId);
                 await surveys.AddSurveyAsync(Survey("other"), Guid.NewGuid());
-                var answers = Answers("yes", "no");
+                var answers = Answers("red", "yes", "no");
                 await new PcSurveyAnswerRepository(uow).AddRangeAsync(answers);
-                await new PcSurveyAnswerMapRepository(uow).AssignAnswersAsync(first.Id, answers.Select(x => x.Id).ToArray());
+                await new PcSurveyAnswerMapRepository(uow).AssignAnswersAsync(first.Id, new[] { answers[0].Id, answers[1].Id });
+                await new PcSurveyAnswerMapRepository(uow).AssignAnswersAsync(first.Id, answers.Skip(1).Select(x => x.Id).ToArray());
                 await surveys.UpdatePlayersAsync(first.Id, new[] { playerId }, new Guid[0]);
                 await surveys.UpdateSurveyAsync(new PcSurveyModel { Id = second.Id, Name = "renamed", Text = "new" });
             }

@@ -41,11 +41,11 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
 				case DbVisitorStatisticsByDateGroupBy.Minutes:
 					dateMultiplier = 1;
 					visitorStatisticsByGender = await GetClientGenderVisitorStatisticsByDateRangeAsync(clientId, dateFrom, dateTo, playerId,
-						"%Y%c%d%k%i", dateMultiplier);
+						"%Y%m%d%H%i", dateMultiplier);
 					break;
 				case DbVisitorStatisticsByDateGroupBy.Hours:
 					visitorStatisticsByGender = await GetClientGenderVisitorStatisticsByDateRangeAsync(clientId, dateFrom, dateTo, playerId,
-						"%Y%c%d%k", dateMultiplier);
+						"%Y%m%d%H", dateMultiplier);
 					break;
 				case DbVisitorStatisticsByDateGroupBy.Days:
 					visitorStatisticsByGender = await GetClientGenderVisitorStatisticsByDateRangeAsync(clientId, dateFrom, dateTo, playerId,

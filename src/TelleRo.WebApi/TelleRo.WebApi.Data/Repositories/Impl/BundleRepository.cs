@@ -316,7 +316,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                    join track in _context.coredesigns
                                    on playlist.BundleID equals track.BundleID
                                    where playlist.ClientId == clientId && track.URN == trackUrn.ToString()
-                                   select new { playlist.BundleID, playlist.Name }).ToListAsync();
+                                   select new { playlist.BundleID, playlist.Name }).Distinct().ToListAsync();
 
             var ret = playlists.ToDictionary(pl => pl.BundleID, pl => pl.Name);
             return ret;

@@ -34,14 +34,14 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             var reelStart = TimeSpan.FromSeconds(reel.StartTimeS);
 
-            var hours = TimeSpan.FromHours(reelStart.TotalHours);
-            var minutes = reelStart + reelStart.Subtract(hours);
+            var hours = TimeSpan.FromHours(Math.Floor(reelStart.TotalHours));
+            var minutes = reelStart - reelStart.Subtract(hours);
             for (var secondsOffset = 0; secondsOffset < (60 * 60); secondsOffset += (5 * 60))
             {
                 if ((reel.Min5Mask & weekDaysMask) == weekDaysMask)
                 {
                     var reelTime = minutes.Add(TimeSpan.FromSeconds(secondsOffset));
-                    if (reelTime < reelStart) reelTime.Add(TimeSpan.FromHours(1));
+                    if (reelTime < reelStart) reelTime = reelTime.Add(TimeSpan.FromHours(1));
 
                     for (var time = (int)reelTime.TotalSeconds; time < reel.EndTimeS; time += (60 * 60))
                     {

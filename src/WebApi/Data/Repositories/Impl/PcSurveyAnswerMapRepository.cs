@@ -23,7 +23,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public Task AssignAnswersAsync(int id, int[] answers)
         {
+            var assigned = _context.PcSurveyPcSurveyAnswerMaps.Where(x => x.PCSurveyId == id).ToArray();
+            _context.PcSurveyPcSurveyAnswerMaps.RemoveRange(assigned.Where(x => !answers.Contains(x.PCSurveyAnswerId)));
             var maps = answers
+                .Except(assigned.Select(x => x.PCSurveyAnswerId))
                 .Select(x => new PcSurveyPcSurveyAnswerMap { PCSurveyAnswerId = x, PCSurveyId = id })
                 .ToArray();
             _context.PcSurveyPcSurveyAnswerMaps.AddRange(maps);

@@ -229,7 +229,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             // Получаем связи плеера с их листами
             var playerHasPlaylist = await _context.playerhasplaylist
                 .Where(w => payersIds.Contains(w.PlayerID))
-                .ToDictionaryAsync(w => w.PlayerID);
+                .ToDictionaryAsync(w => w.PhpId);
 
             if (full)
             {
@@ -325,9 +325,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                 ? p.PlayerStatus.DownloadProcessed * 100.0 / p.PlayerStatus.DownloadTotal
                                 : 0) ?? 0),
                         Settings = p.PlayerSetting != null ? p.PlayerSetting.Settings : null,
-                        PlayerLists = playlists && playerHasPlaylist.ContainsKey(p.Player.PlayerID)
+                        PlayerLists = playlists && playerHasPlaylist.Values.Any(w => w.PlayerID == p.Player.PlayerID)
                             ? (from g in playerHasPlaylist
-                                where g.Key == p.Player.PlayerID
+                                where g.Value.PlayerID == p.Player.PlayerID
                                 select new DbPlayerListInfo.DbPlayerList
                                 {
                                     PhpId = g.Value.PhpId,
@@ -533,7 +533,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             // Получаем связи плеера с их листами
             var playerHasPlaylist = await _context.playerhasplaylist
                 .Where(w => playerIds.Contains(w.PlayerID))
-                .ToDictionaryAsync(w => w.PlayerID);
+                .ToDictionaryAsync(w => w.PhpId);
 
             var currentPlaylistQuery = await _context.playercurrentplaylist
                 .Where(w => playerIds.Contains(w.PlayerID))
@@ -603,9 +603,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                             p.PlayerStatus.DownloadProcessed * 100.0 /
                             p.PlayerStatus.DownloadTotal : 0) ?? 0,
                     Settings = p.PlayerSetting != null ? p.PlayerSetting.Settings : null,
-                    PlayerLists = (playlists) ? (playerHasPlaylist.ContainsKey(p.Player.PlayerID) ?
+                    PlayerLists = (playlists) ? (playerHasPlaylist.Values.Any(w => w.PlayerID == p.Player.PlayerID) ?
                         (from g in playerHasPlaylist
-                         where g.Key == p.Player.PlayerID
+                         where g.Value.PlayerID == p.Player.PlayerID
                          select new DbPlayerListInfo.DbPlayerList
                          {
                              PhpId = g.Value.PhpId,
