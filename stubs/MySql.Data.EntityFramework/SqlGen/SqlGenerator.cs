@@ -86,8 +86,6 @@ namespace MySql.Data.EntityFramework.SqlGen
                     return Project(project);
                 case DbSortExpression sort:
                     return Sort(sort);
-                case DbSkipExpression skip:
-                    return Skip(skip);
                 case DbLimitExpression limit:
                     return Limit(limit);
                 case DbDistinctExpression distinct:
@@ -102,10 +100,6 @@ namespace MySql.Data.EntityFramework.SqlGen
                     return Apply(apply);
                 case DbUnionAllExpression unionAll:
                     return SetOperation(unionAll.Left, unionAll.Right, "UNION ALL");
-                case DbIntersectExpression intersect:
-                    return SetOperation(intersect.Left, intersect.Right, "INTERSECT");
-                case DbExceptExpression except:
-                    return SetOperation(except.Left, except.Right, "EXCEPT");
                 case DbNewInstanceExpression multiset when multiset.ResultType.EdmType is CollectionType:
                     return Multiset(multiset);
                 default:
@@ -168,20 +162,6 @@ namespace MySql.Data.EntityFramework.SqlGen
             Bind(sort.Input.VariableName, statement.Element);
             statement.OrderBy = SortKeys(sort.SortOrder);
             Unbind(1);
-            return statement;
-        }
-
-        private SelectStatement Skip(DbSkipExpression skip)
-        {
-            var statement = Relational(skip.Input.Expression);
-            if (statement.Distinct || statement.Limit != null || statement.Offset != null)
-            {
-                statement = Wrap(statement);
-            }
-            Bind(skip.Input.VariableName, statement.Element);
-            statement.OrderBy = SortKeys(skip.SortOrder);
-            Unbind(1);
-            statement.Offset = Scalar(skip.Count);
             return statement;
         }
 
@@ -339,18 +319,6 @@ namespace MySql.Data.EntityFramework.SqlGen
                 case "Min":
                 case "Avg":
                     name = function.Name.ToUpperInvariant();
-                    break;
-                case "StDev":
-                    name = "STDDEV_SAMP";
-                    break;
-                case "StDevP":
-                    name = "STDDEV_POP";
-                    break;
-                case "Var":
-                    name = "VAR_SAMP";
-                    break;
-                case "VarP":
-                    name = "VAR_POP";
                     break;
                 default:
                     if (!function.BuiltInAttribute)
@@ -720,8 +688,6 @@ namespace MySql.Data.EntityFramework.SqlGen
                     return IsNull(isNull);
                 case DbArithmeticExpression arithmetic:
                     return Arithmetic(arithmetic);
-                case DbLikeExpression like:
-                    return Like(like);
                 case DbCaseExpression caseExpression:
                     return Case(caseExpression);
                 case DbCastExpression cast:
@@ -809,20 +775,6 @@ namespace MySql.Data.EntityFramework.SqlGen
                 default:
                     throw new NotSupportedException("MariaDB provider: the arithmetic " + arithmetic.ExpressionKind + " is not supported.");
             }
-        }
-
-        private string Like(DbLikeExpression like)
-        {
-            var argument = Scalar(like.Argument);
-            if (!(like.Escape is DbNullExpression))
-            {
-                return "(" + argument + " LIKE " + Scalar(like.Pattern) + " ESCAPE " + Scalar(like.Escape) + ")";
-            }
-            // Without ESCAPE MariaDB still treats '\' as an escape character; in EF's pattern it is a plain character.
-            var pattern = like.Pattern is DbConstantExpression constant && constant.Value is string text
-                ? SqlText.String(text.Replace("\\", "\\\\"))
-                : "REPLACE(" + Scalar(like.Pattern) + ", '\\\\', '\\\\\\\\')";
-            return "(" + argument + " LIKE " + pattern + ")";
         }
 
         private string Case(DbCaseExpression caseExpression)
