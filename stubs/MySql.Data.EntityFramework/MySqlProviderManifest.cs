@@ -6,69 +6,26 @@ using System.Data.Entity.Core;
 using System.Data.Entity.Core.Common;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.IO;
-using System.Text;
 using System.Xml;
 
 namespace MySql.Data.EntityFramework
 {
     public sealed class MySqlProviderManifest : DbXmlEnabledProviderManifest
     {
-        /// <summary>The escape character EF puts in LIKE patterns built from Contains / StartsWith / EndsWith.</summary>
-        public const char LikeEscapeCharacter = '~';
-
         private const int MaxVarcharLength = 16383; // utf8mb4 characters in a 65535-byte row
-        private const int MaxVarbinaryLength = 65535;
 
         // The store types: only names and EDM kinds matter at run time (no DDL is generated).
         private const string ManifestXml = @"<?xml version=""1.0"" encoding=""utf-8""?>
 <ProviderManifest Namespace=""MySql"" xmlns=""http://schemas.microsoft.com/ado/2006/04/edm/providermanifest"">
   <Types>
     <Type Name=""bool"" PrimitiveTypeKind=""Boolean"" />
-    <Type Name=""tinyint"" PrimitiveTypeKind=""SByte"" />
-    <Type Name=""utinyint"" PrimitiveTypeKind=""Byte"" />
-    <Type Name=""smallint"" PrimitiveTypeKind=""Int16"" />
-    <Type Name=""mediumint"" PrimitiveTypeKind=""Int32"" />
     <Type Name=""int"" PrimitiveTypeKind=""Int32"" />
     <Type Name=""bigint"" PrimitiveTypeKind=""Int64"" />
     <Type Name=""float"" PrimitiveTypeKind=""Single"" />
     <Type Name=""double"" PrimitiveTypeKind=""Double"" />
-    <Type Name=""decimal"" PrimitiveTypeKind=""Decimal"">
-      <FacetDescriptions>
-        <Precision Minimum=""1"" Maximum=""65"" DefaultValue=""18"" Constant=""false"" />
-        <Scale Minimum=""0"" Maximum=""30"" DefaultValue=""2"" Constant=""false"" />
-      </FacetDescriptions>
-    </Type>
-    <Type Name=""char"" PrimitiveTypeKind=""String"">
-      <FacetDescriptions>
-        <MaxLength Minimum=""0"" Maximum=""255"" DefaultValue=""1"" Constant=""false"" />
-        <Unicode DefaultValue=""true"" Constant=""true"" />
-        <FixedLength DefaultValue=""true"" Constant=""true"" />
-      </FacetDescriptions>
-    </Type>
     <Type Name=""varchar"" PrimitiveTypeKind=""String"">
       <FacetDescriptions>
         <MaxLength Minimum=""1"" Maximum=""65535"" DefaultValue=""255"" Constant=""false"" />
-        <Unicode DefaultValue=""true"" Constant=""true"" />
-        <FixedLength DefaultValue=""false"" Constant=""true"" />
-      </FacetDescriptions>
-    </Type>
-    <Type Name=""tinytext"" PrimitiveTypeKind=""String"">
-      <FacetDescriptions>
-        <MaxLength DefaultValue=""255"" Constant=""true"" />
-        <Unicode DefaultValue=""true"" Constant=""true"" />
-        <FixedLength DefaultValue=""false"" Constant=""true"" />
-      </FacetDescriptions>
-    </Type>
-    <Type Name=""text"" PrimitiveTypeKind=""String"">
-      <FacetDescriptions>
-        <MaxLength DefaultValue=""65535"" Constant=""true"" />
-        <Unicode DefaultValue=""true"" Constant=""true"" />
-        <FixedLength DefaultValue=""false"" Constant=""true"" />
-      </FacetDescriptions>
-    </Type>
-    <Type Name=""mediumtext"" PrimitiveTypeKind=""String"">
-      <FacetDescriptions>
-        <MaxLength DefaultValue=""16777215"" Constant=""true"" />
         <Unicode DefaultValue=""true"" Constant=""true"" />
         <FixedLength DefaultValue=""false"" Constant=""true"" />
       </FacetDescriptions>
@@ -81,47 +38,13 @@ namespace MySql.Data.EntityFramework
       </FacetDescriptions>
     </Type>
     <Type Name=""guid"" PrimitiveTypeKind=""Guid"" />
-    <Type Name=""binary"" PrimitiveTypeKind=""Binary"">
-      <FacetDescriptions>
-        <MaxLength Minimum=""0"" Maximum=""255"" DefaultValue=""1"" Constant=""false"" />
-        <FixedLength DefaultValue=""true"" Constant=""true"" />
-      </FacetDescriptions>
-    </Type>
-    <Type Name=""varbinary"" PrimitiveTypeKind=""Binary"">
-      <FacetDescriptions>
-        <MaxLength Minimum=""1"" Maximum=""65535"" DefaultValue=""255"" Constant=""false"" />
-        <FixedLength DefaultValue=""false"" Constant=""true"" />
-      </FacetDescriptions>
-    </Type>
-    <Type Name=""blob"" PrimitiveTypeKind=""Binary"">
-      <FacetDescriptions>
-        <MaxLength DefaultValue=""65535"" Constant=""true"" />
-        <FixedLength DefaultValue=""false"" Constant=""true"" />
-      </FacetDescriptions>
-    </Type>
-    <Type Name=""mediumblob"" PrimitiveTypeKind=""Binary"">
-      <FacetDescriptions>
-        <MaxLength DefaultValue=""16777215"" Constant=""true"" />
-        <FixedLength DefaultValue=""false"" Constant=""true"" />
-      </FacetDescriptions>
-    </Type>
     <Type Name=""longblob"" PrimitiveTypeKind=""Binary"">
       <FacetDescriptions>
         <MaxLength DefaultValue=""2147483647"" Constant=""true"" />
         <FixedLength DefaultValue=""false"" Constant=""true"" />
       </FacetDescriptions>
     </Type>
-    <Type Name=""date"" PrimitiveTypeKind=""DateTime"">
-      <FacetDescriptions>
-        <Precision DefaultValue=""0"" Constant=""true"" />
-      </FacetDescriptions>
-    </Type>
     <Type Name=""datetime"" PrimitiveTypeKind=""DateTime"">
-      <FacetDescriptions>
-        <Precision Minimum=""0"" Maximum=""6"" DefaultValue=""0"" Constant=""false"" />
-      </FacetDescriptions>
-    </Type>
-    <Type Name=""timestamp"" PrimitiveTypeKind=""DateTime"">
       <FacetDescriptions>
         <Precision Minimum=""0"" Maximum=""6"" DefaultValue=""0"" Constant=""false"" />
       </FacetDescriptions>
@@ -159,8 +82,6 @@ namespace MySql.Data.EntityFramework
                     return maxBytes == null
                         ? TypeUsage.CreateBinaryTypeUsage(edmType, storeTypeName == "binary")
                         : TypeUsage.CreateBinaryTypeUsage(edmType, storeTypeName == "binary", maxBytes.Value);
-                case PrimitiveTypeKind.Decimal:
-                    return TypeUsage.CreateDecimalTypeUsage(edmType, ByteFacet(storeType, "Precision") ?? 18, ByteFacet(storeType, "Scale") ?? 2);
                 case PrimitiveTypeKind.DateTime:
                     return TypeUsage.CreateDateTimeTypeUsage(edmType, ByteFacet(storeType, "Precision"));
                 case PrimitiveTypeKind.Time:
@@ -181,12 +102,6 @@ namespace MySql.Data.EntityFramework
             {
                 case PrimitiveTypeKind.Boolean:
                     return TypeUsage.CreateDefaultTypeUsage(types["bool"]);
-                case PrimitiveTypeKind.SByte:
-                    return TypeUsage.CreateDefaultTypeUsage(types["tinyint"]);
-                case PrimitiveTypeKind.Byte:
-                    return TypeUsage.CreateDefaultTypeUsage(types["utinyint"]);
-                case PrimitiveTypeKind.Int16:
-                    return TypeUsage.CreateDefaultTypeUsage(types["smallint"]);
                 case PrimitiveTypeKind.Int32:
                     return TypeUsage.CreateDefaultTypeUsage(types["int"]);
                 case PrimitiveTypeKind.Int64:
@@ -198,9 +113,6 @@ namespace MySql.Data.EntityFramework
                 case PrimitiveTypeKind.Guid:
                     // CHAR(36) in the database; MySql.Data reads CHAR(36) columns back as Guid.
                     return TypeUsage.CreateDefaultTypeUsage(types["guid"]);
-                case PrimitiveTypeKind.Decimal:
-                    return TypeUsage.CreateDecimalTypeUsage(
-                        types["decimal"], ByteFacet(edmType, "Precision") ?? 18, ByteFacet(edmType, "Scale") ?? 2);
                 case PrimitiveTypeKind.DateTime:
                     return TypeUsage.CreateDateTimeTypeUsage(types["datetime"], ByteFacet(edmType, "Precision"));
                 case PrimitiveTypeKind.Time:
@@ -218,66 +130,27 @@ namespace MySql.Data.EntityFramework
         {
             var types = StoreTypeNameToStorePrimitiveType;
             var maxLength = MaxLength(edmType);
-            var fixedLength = BoolFacet(edmType, "FixedLength") ?? false;
             if (maxLength == null)
             {
                 return TypeUsage.CreateDefaultTypeUsage(types["longtext"]);
-            }
-            if (fixedLength && maxLength <= 255)
-            {
-                return TypeUsage.CreateStringTypeUsage(types["char"], true, true, maxLength.Value);
             }
             if (maxLength <= MaxVarcharLength)
             {
                 return TypeUsage.CreateStringTypeUsage(types["varchar"], true, false, maxLength.Value);
             }
-            return TypeUsage.CreateDefaultTypeUsage(types[maxLength <= 16777215 ? "mediumtext" : "longtext"]);
+            return TypeUsage.CreateDefaultTypeUsage(types["longtext"]);
         }
 
         private TypeUsage BinaryStoreType(TypeUsage edmType)
         {
             var types = StoreTypeNameToStorePrimitiveType;
-            var maxLength = MaxLength(edmType);
-            var fixedLength = BoolFacet(edmType, "FixedLength") ?? false;
-            if (maxLength == null)
-            {
-                return TypeUsage.CreateDefaultTypeUsage(types["longblob"]);
-            }
-            if (fixedLength && maxLength <= 255)
-            {
-                return TypeUsage.CreateBinaryTypeUsage(types["binary"], true, maxLength.Value);
-            }
-            if (maxLength <= MaxVarbinaryLength)
-            {
-                return TypeUsage.CreateBinaryTypeUsage(types["varbinary"], false, maxLength.Value);
-            }
-            return TypeUsage.CreateDefaultTypeUsage(types[maxLength <= 16777215 ? "mediumblob" : "longblob"]);
+            return TypeUsage.CreateDefaultTypeUsage(types["longblob"]);
         }
 
         protected override XmlReader GetDbInformation(string informationType)
         {
             // Only needed for schema discovery and DDL, which this provider does not do.
             throw new ProviderIncompatibleException("MariaDB provider: '" + informationType + "' is not provided.");
-        }
-
-        public override bool SupportsEscapingLikeArgument(out char escapeCharacter)
-        {
-            escapeCharacter = LikeEscapeCharacter;
-            return true;
-        }
-
-        public override string EscapeLikeArgument(string argument)
-        {
-            var sb = new StringBuilder(argument.Length);
-            foreach (var c in argument)
-            {
-                if (c == LikeEscapeCharacter || c == '%' || c == '_')
-                {
-                    sb.Append(LikeEscapeCharacter);
-                }
-                sb.Append(c);
-            }
-            return sb.ToString();
         }
 
         public override bool SupportsInExpression()
@@ -297,15 +170,6 @@ namespace MySql.Data.EntityFramework
         private static byte? ByteFacet(TypeUsage type, string name)
         {
             if (type.Facets.TryGetValue(name, false, out var facet) && !facet.IsUnbounded && facet.Value is byte value)
-            {
-                return value;
-            }
-            return null;
-        }
-
-        private static bool? BoolFacet(TypeUsage type, string name)
-        {
-            if (type.Facets.TryGetValue(name, false, out var facet) && facet.Value is bool value)
             {
                 return value;
             }
