@@ -88,11 +88,6 @@ namespace MySql.Data.EntityFramework.SqlGen
             var sql = new StringBuilder("UPDATE ").Append(Table(set))
                 .Append("\nSET ").Append(string.Join(", ", assignments))
                 .Append("\nWHERE ").Append(generator.Scalar(tree.Predicate));
-            if (tree.Returning != null)
-            {
-                var keys = KeyConditions(generator, tree.Predicate, set) ?? new List<string> { generator.Scalar(tree.Predicate) };
-                AppendReturning(sql, generator, tree.Returning, set, keys);
-            }
             return sql.ToString();
         }
 
@@ -115,43 +110,6 @@ namespace MySql.Data.EntityFramework.SqlGen
                 values.Add(column, generator.Scalar(clause.Value));
             }
             return values;
-        }
-
-        /// <summary>"key = value" for every key column compared in the predicate, or null if one is missing.</summary>
-        private static List<string> KeyConditions(SqlGenerator generator, DbExpression predicate, EntitySetBase set)
-        {
-            var comparisons = new Dictionary<string, DbExpression>();
-            CollectEqualities(predicate, comparisons);
-            var keys = new List<string>();
-            foreach (var key in set.ElementType.KeyMembers)
-            {
-                if (!comparisons.TryGetValue(key.Name, out var value))
-                {
-                    return null;
-                }
-                keys.Add(SqlText.Quote(key.Name) + " = " + generator.Scalar(value));
-            }
-            return keys;
-        }
-
-        private static void CollectEqualities(DbExpression predicate, Dictionary<string, DbExpression> comparisons)
-        {
-            if (predicate is DbAndExpression and)
-            {
-                CollectEqualities(and.Left, comparisons);
-                CollectEqualities(and.Right, comparisons);
-            }
-            else if (predicate is DbComparisonExpression comparison && comparison.ExpressionKind == DbExpressionKind.Equals)
-            {
-                if (comparison.Left is DbPropertyExpression left && !(comparison.Right is DbPropertyExpression))
-                {
-                    comparisons[left.Property.Name] = comparison.Right;
-                }
-                else if (comparison.Right is DbPropertyExpression right && !(comparison.Left is DbPropertyExpression))
-                {
-                    comparisons[right.Property.Name] = comparison.Left;
-                }
-            }
         }
 
         private static Shape TargetShape(EntitySetBase set)
