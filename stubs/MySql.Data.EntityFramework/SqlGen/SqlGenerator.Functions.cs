@@ -13,6 +13,10 @@ namespace MySql.Data.EntityFramework.SqlGen
         {
             var function = expression.Function;
             var arguments = expression.Arguments.Select(Scalar).ToArray();
+            if (function.NamespaceName != "Edm")
+            {
+                throw new NotSupportedException("MariaDB provider: the store function " + function.FullName + " is not supported.");
+            }
             return Canonical(function.Name, arguments);
         }
 
