@@ -75,13 +75,13 @@ namespace MySql.Data.EntityFramework
                 case PrimitiveTypeKind.String:
                     var maxChars = MaxLength(storeType);
                     return maxChars == null
-                        ? TypeUsage.CreateStringTypeUsage(edmType, true, storeTypeName == "char")
-                        : TypeUsage.CreateStringTypeUsage(edmType, true, storeTypeName == "char", maxChars.Value);
+                        ? TypeUsage.CreateStringTypeUsage(edmType, true, false)
+                        : TypeUsage.CreateStringTypeUsage(edmType, true, false, maxChars.Value);
                 case PrimitiveTypeKind.Binary:
                     var maxBytes = MaxLength(storeType);
                     return maxBytes == null
-                        ? TypeUsage.CreateBinaryTypeUsage(edmType, storeTypeName == "binary")
-                        : TypeUsage.CreateBinaryTypeUsage(edmType, storeTypeName == "binary", maxBytes.Value);
+                        ? TypeUsage.CreateBinaryTypeUsage(edmType, false)
+                        : TypeUsage.CreateBinaryTypeUsage(edmType, false, maxBytes.Value);
                 case PrimitiveTypeKind.DateTime:
                     return TypeUsage.CreateDateTimeTypeUsage(edmType, ByteFacet(storeType, "Precision"));
                 case PrimitiveTypeKind.Time:
@@ -120,7 +120,7 @@ namespace MySql.Data.EntityFramework
                 case PrimitiveTypeKind.String:
                     return StringStoreType(edmType);
                 case PrimitiveTypeKind.Binary:
-                    return BinaryStoreType(edmType);
+                    return TypeUsage.CreateDefaultTypeUsage(types["longblob"]);
                 default:
                     throw new NotSupportedException("MariaDB provider: the type " + primitive.PrimitiveTypeKind + " is not supported.");
             }
@@ -139,12 +139,6 @@ namespace MySql.Data.EntityFramework
                 return TypeUsage.CreateStringTypeUsage(types["varchar"], true, false, maxLength.Value);
             }
             return TypeUsage.CreateDefaultTypeUsage(types["longtext"]);
-        }
-
-        private TypeUsage BinaryStoreType(TypeUsage edmType)
-        {
-            var types = StoreTypeNameToStorePrimitiveType;
-            return TypeUsage.CreateDefaultTypeUsage(types["longblob"]);
         }
 
         protected override XmlReader GetDbInformation(string informationType)
