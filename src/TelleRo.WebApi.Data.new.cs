@@ -223,6 +223,11 @@ namespace TelleRo.WebApi.Data.Repositories.ScheduleTemplates
             var template = _context.ScheduleTemplates
                 .SingleOrDefault(x => x.Id == templateId && x.OwnedByClientId == ownerClientId);
 
+            if (template == null)
+            {
+                throw new KeyNotFoundException($"Schedule template with id = {templateId} not found");
+            }
+
             if (!template.Name.Equals(name, StringComparison.InvariantCulture))
             {
                 template.Name = name;

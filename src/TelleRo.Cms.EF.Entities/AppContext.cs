@@ -175,7 +175,6 @@ namespace TelleRo.Cms.EF.Entities
         internal IQueryable<corezonelayout> corezonelayout => corezonelayouts;
         internal IQueryable<playlistext> playlists => playlistexts;
         internal IQueryable<Bundle> Bundles => bundles;
-        internal IQueryable<security_objects> SecurityObjects => security_objects;
         internal IQueryable<TagEntity> teams => Tags;
     
 

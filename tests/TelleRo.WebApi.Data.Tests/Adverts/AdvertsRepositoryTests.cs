@@ -90,11 +90,14 @@ namespace TelleRo.WebApi.Data.Tests.Adverts
             var playerId = Guid.NewGuid();
             var active = Advert(Guid.NewGuid(), Guid.NewGuid(), "one", 1, 2);
             var expired = Advert(Guid.NewGuid(), Guid.NewGuid(), "gone", 1, -1);
+            var inactive = Advert(Guid.NewGuid(), Guid.NewGuid(), "off", 0, 2);
+            inactive.duration = null;
             var (byReel, bySchedule, byDevice, parent) = (Playlist(Guid.NewGuid(), "by reel"), Playlist(Guid.NewGuid(), "by schedule", true), Playlist(Guid.NewGuid(), "by device"), Playlist(Guid.NewGuid(), "parent"));
             byDevice.Item1.PlayerId = playerId;
+            byReel.Item2.DurationMs = null;
             byDevice.Item1.PlaylistID = parent.Item1.BundleID;
             var schedule = new AdvertEventSchedule { PlaylistId = bySchedule.Item1.BundleID };
-            Add(active, expired, Regular(active.ReelID, playerId), Regular(active.ReelID, playerId), Regular(expired.ReelID, playerId), schedule,
+            Add(active, expired, inactive, Regular(active.ReelID, playerId), Regular(active.ReelID, playerId), Regular(expired.ReelID, playerId), Regular(inactive.ReelID, playerId), schedule,
                 new reel { ReelRecordID = Guid.NewGuid(), PlayerID = playerId, BundleID = byReel.Item1.BundleID },
                 new playerplaylist { PlaylistID = parent.Item1.BundleID, PlayerId = playerId });
             Add(Rows(byReel).Concat(Rows(bySchedule)).Concat(Rows(byDevice)).Concat(Rows(parent))
@@ -106,10 +109,10 @@ namespace TelleRo.WebApi.Data.Tests.Adverts
                 var listed = Assert.Single(await adverts.GetPlayerAdvertsAsync(playerId));
                 Assert.Equal(("one", 2), (listed.Name, listed.Schedules.Length));
                 Assert.All(listed.Schedules, x => Assert.Equal(new[] { playerId }, x.PlayerIds));
-                Assert.Equal(new[] { "gone", "one" }, (await adverts.GetPlayerAdvertsAsync(playerId, BundleListOptions.ActiveAndArchived)).Select(x => x.Name).OrderBy(x => x));
+                Assert.Equal(new[] { "gone", "off", "one" }, (await adverts.GetPlayerAdvertsAsync(playerId, BundleListOptions.ActiveAndArchived)).Select(x => x.Name).OrderBy(x => x));
 
                 var forPlayer = Assert.Single(await adverts.GetAdvertsForPlayer(playerId, BundleListOptions.Active));
-                Assert.Equal(("by reel", "sum by reel"), (forPlayer.Name, forPlayer.Checksum));
+                Assert.Equal(("by reel", "sum by reel", TimeSpan.Zero), (forPlayer.Name, forPlayer.Checksum, forPlayer.Duration));
                 Assert.Equal(new[] { "by reel", "by schedule" }, (await adverts.GetAdvertsForPlayer(playerId, BundleListOptions.ArchivedAndActive)).Select(x => x.Name).OrderBy(x => x));
 
                 var byPlayerDevice = Assert.Single(await adverts.GetAdvertsByDeviceForPlayerAsync(playerId, BundleListOptions.All));

@@ -96,9 +96,9 @@ namespace TelleRo.WebApi.Data.Tests.Bundles
                 Assert.Null(bundles.GetSharedPlaylistById(notShared.BundleID));
                 var all = bundles.GetSharedPlaylists().Where(x => x.Id == video.BundleID || x.Id == audio.BundleID || x.Id == notShared.BundleID);
                 Assert.Equal(new[] { ("audio", "audio"), ("video", "video") }, all.OrderBy(x => x.Name).Select(x => (x.Name, x.ContentType)));
-                Assert.Equal(new[] { video.BundleID }, bundles.GetSharedPlaylistsByGenreId(genre).Select(x => x.Id));
-                Assert.Equal(new[] { audio.BundleID }, bundles.GetSharedPlaylistsByMoodId(mood).Select(x => x.Id));
-                Assert.Equal(new[] { "audio", "video" }, bundles.GetSharedPlaylistsByBuisnessTypeId(type).Select(x => x.Name).OrderBy(x => x));
+                Assert.Equal(new[] { (video.BundleID, "video") }, bundles.GetSharedPlaylistsByGenreId(genre).Select(x => (x.Id, x.ContentType)));
+                Assert.Equal(new[] { (audio.BundleID, "audio") }, bundles.GetSharedPlaylistsByMoodId(mood).Select(x => (x.Id, x.ContentType)));
+                Assert.Equal(new[] { ("audio", "audio"), ("video", "video") }, bundles.GetSharedPlaylistsByBuisnessTypeId(type).Select(x => (x.Name, x.ContentType)).OrderBy(x => x));
             }
         }
     }

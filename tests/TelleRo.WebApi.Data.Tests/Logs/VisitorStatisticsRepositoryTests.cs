@@ -70,6 +70,7 @@ namespace TelleRo.WebApi.Data.Tests.Logs
             Assert.Equal(new[] { (15, 1, 20.0) }, Ages(byAge.Teens));
             Assert.Equal(new[] { (30, 2, 40.0) }, Ages(byAge.MiddleAge));
             Assert.Equal(new[] { (60, 1, 20.0) }, Ages(byAge.Elders));
+            Assert.Equal(Ages(byAge.MiddleAge), Ages((await stats.GetClientVisitorStatisticsByAgeAsync(clientId, Day.AddDays(-1), Day, null)).MiddleAge));
             var p2ByAge = await stats.GetClientVisitorStatisticsByAgeAsync(clientId, Day, Day.AddDays(1), p2);
             Assert.Equal(new[] { (15, 1, 50.0), (60, 1, 50.0) }, Ages(p2ByAge.Teens.Concat(p2ByAge.Elders)));
             Assert.Empty((await stats.GetClientVisitorStatisticsByAgeAsync(clientId, Day, Day.AddDays(1), foreign)).MiddleAge);

@@ -51,7 +51,8 @@ namespace TelleRo.WebApi.Data.Tests.Players
             p[1].Group = group;
             p[2].Group = "own group";
             long tag = Rnd.Next();
-            Guid php = Guid.NewGuid(), list = Guid.NewGuid(), list2 = Guid.NewGuid(), schedule = Guid.NewGuid(), copyright = Guid.NewGuid();
+            int property = Rnd.Next(1, int.MaxValue);
+            Guid php = Guid.NewGuid(), list = Guid.NewGuid(), list2 = Guid.NewGuid(), schedule = Guid.NewGuid(), copyright = Guid.NewGuid(), viewer = Guid.NewGuid();
             using (var uow = Db.NewUnitOfWork())
             {
                 foreach (var x in p)
@@ -74,6 +75,9 @@ namespace TelleRo.WebApi.Data.Tests.Players
                 uow.playerparentlist.Add(new playerparentlist { PhpId = php, ParentListId = schedule });
                 uow.playerschedules.Add(new playerschedule { PlayerID = p[0].PlayerID, ScheduleID = Guid.NewGuid(), PlSchedID = schedule, Name = "work", Mon = true });
                 uow.security_objects.Add(new security_objects { ObjectId = p[0].PlayerID, ParentObjectId = p[0].PlayerID });
+                uow.security_user_permissions.Add(new security_user_permissions { UserId = viewer, ObjectId = p[0].PlayerID, Permission = 1 });
+                uow.lookup_properties.Add(new lookup_properties { PropertyID = property, PropertyTitle = "Group" });
+                uow.playerproperties.Add(new playerproperty { PLAYER_ID = p[2].PlayerID, PROPERTY_ID = property, PropertyValue = "own group" });
                 await uow.SaveChangesAsync();
             }
 
@@ -96,7 +100,8 @@ namespace TelleRo.WebApi.Data.Tests.Players
                 Assert.Equal(ids[0], (await repo.GetPlayersAsync(user, copyright)).Single(x => ids.Contains(x.PlayerId)).PlayerId);
                 Assert.DoesNotContain(await repo.GetPlayersAsync(user, null, false), x => ids.Contains(x.PlayerId));
 
-                var byUser = (await repo.GetPlayersByUserIdAsync(Guid.NewGuid(), null, true, true)).Single(x => ids.Contains(x.PlayerId));
+                var byUser = (await repo.GetPlayersByUserIdAsync(viewer, null, true, true)).Single(x => ids.Contains(x.PlayerId));
+                Assert.DoesNotContain(await repo.GetPlayersByUserIdAsync(Guid.NewGuid(), null), x => ids.Contains(x.PlayerId));
                 Assert.Equal((ids[0], p[0].LicenseKey.Value, "list"), (byUser.PlayerId, byUser.Licensing.Key, byUser.PlayerLists.Min(x => x.PlayListName)));
                 Assert.Equal(new[] { true, false }, byUser.PlayerLists.OrderBy(x => x.PlayListName).Select(x => x.IsCurrent));
             }
@@ -133,9 +138,9 @@ namespace TelleRo.WebApi.Data.Tests.Players
                 uow.PlayerTagMaps.Add(new PlayerTagMap { PlayerId = p[1].PlayerID, TagId = tag });
                 uow.corezonelayouts.Add(new corezonelayout { ZoneID = Guid.NewGuid(), PlayerID = p[0].PlayerID, Z = 0, HC = PlaylistCopyrightTypes.IxteNia.ToString(), A = 55 });
                 uow.corezonelayouts.Add(new corezonelayout { ZoneID = Guid.NewGuid(), PlayerID = p[0].PlayerID, Z = 1 });
-                foreach (var x in p)
+                foreach (var (x, percent) in new[] { (p[0], 1), (p[0], 2), (p[2], 1) })
                 {
-                    uow.playlistexts.Add(new playlistext { PlaylistID = Guid.NewGuid(), PlayerID = x.PlayerID, BundleID = Guid.NewGuid(), Percent = 1, End = DateTime.UtcNow.AddDays(1).ToTimeT() });
+                    uow.playlistexts.Add(new playlistext { PlaylistID = Guid.NewGuid(), PlayerID = x.PlayerID, BundleID = Guid.NewGuid(), Percent = percent, End = DateTime.UtcNow.AddDays(1).ToTimeT() });
                 }
 
                 await uow.SaveChangesAsync();
@@ -464,16 +469,18 @@ namespace TelleRo.WebApi.Data.Tests.Players
         public async Task P14_Status()
         {
             var p = Players(Guid.NewGuid(), 3);
-            var id0 = p[0].PlayerID;
+            var (id0, idle) = (p[0].PlayerID, Guid.NewGuid());
             using (var uow = Db.NewUnitOfWork())
             {
                 uow.players.AddRange(p);
+                uow.playerstatus.Add(new playerstatus { PlayerID = idle });
                 await uow.SaveChangesAsync();
             }
 
             using (var uow = Db.NewUnitOfWork())
             {
                 var repo = TestUser.Repo(uow);
+                Assert.Equal(0, (await repo.GetPlayerStatusAsync(idle)).DownloadTotal);
                 var before = (await repo.GetPlayersServiceStatusAsync()).CurrentWorkTasksCount;
                 uow.playertasks.Add(new playertask { taskid = Guid.NewGuid(), statusid = (int)TaskStatusEnum.TaskInWork });
                 uow.playerfiles.Add(new playerfile { FileID = Guid.NewGuid(), LocalStatus = (int)FileDownloaderStatus.Downloading });
@@ -522,7 +529,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
                 var repo = TestUser.Repo(uow);
                 Assert.Equal(new[] { 20, 30 }, (await repo.GetPlayerVisitorStatisticsAsync(p[0].PlayerID)).Select(v => v.Age).OrderBy(a => a));
                 Assert.Equal(40, (await repo.GetPlayerVisitorStatisticsAsync(p[1].PlayerID)).Single().Age);
-                await Assert.ThrowsAsync<InvalidOperationException>(() => repo.GetPlayerVisitorStatisticsAsync(Guid.NewGuid()));
+                Assert.Null(await repo.GetPlayerVisitorStatisticsAsync(Guid.NewGuid()));
             }
         }
     }

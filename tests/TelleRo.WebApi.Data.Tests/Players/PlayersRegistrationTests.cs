@@ -220,6 +220,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
                 Assert.Equal("addr1", all.Single(x => x.PlayerId == p1.PlayerID).Address);
                 var sameGroup = (await repo.GetPlayersAddressesAsync(new TestUser { LocationId = p1.PlayerID })).Where(x => ids.Contains(x.PlayerId));
                 Assert.Equal(new[] { "p1", "p2" }, sameGroup.Select(x => x.Name).OrderBy(n => n).ToArray());
+                Assert.Equal(new[] { "p3" }, (await repo.GetPlayersAddressesAsync(new TestUser { LocationId = p3.PlayerID })).Where(x => ids.Contains(x.PlayerId)).Select(x => x.Name));
 
                 await repo.PlayerAddressUpdateAsync(p1.PlayerID, "new");
                 await repo.PlayerAddressUpdateAsync(Guid.NewGuid(), "nowhere");

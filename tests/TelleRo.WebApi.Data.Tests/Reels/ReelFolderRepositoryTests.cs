@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using TelleRo.Cms.EF.Entities;
-using TelleRo.Cms.EF.Entities.Entities.ClientHomeFolder;
 using TelleRo.WebApi.Data.Repositories;
 using TelleRo.WebApi.Data.Repositories.Impl;
 using Xunit;
@@ -31,7 +30,6 @@ namespace TelleRo.WebApi.Data.Tests.Reels
                 await folders.AddRangeAsync(new[] { root, home, child, sibling });
                 user.AdvertHomeFolderId = home.Id;
                 uow.UserAccounts.AddRange(new[] { user, homeless });
-                uow.ClientHomeFolders.Add(new ClientHomeFolder { ClientId = clientId, AdvertFolderId = home.Id });
                 uow.bundles.AddRange(reels);
                 await uow.SaveChangesAsync();
                 await folders.AddReelPlaylistToFolderAsync(new ReelPlaylistFolderMap { ReelPlaylistId = reels[0].BundleID, FolderId = child.Id });
@@ -46,8 +44,10 @@ namespace TelleRo.WebApi.Data.Tests.Reels
                 Assert.Equal(new[] { ("home", 1), ("child v2", 2) }, folders.GetUserFolders(user.Id).OrderBy(x => x.Left).Select(x => (x.Name, x.Depth)));
                 Assert.Equal(new[] { "child v2" }, folders.GetUserFolders(user.Id, child.Id).Select(x => x.Name));
                 Assert.Equal(new[] { "home", "child v2" }, folders.GetUserFolders(user.Id, root.Id).OrderBy(x => x.Left).Select(x => x.Name));
+                Assert.Equal(new[] { "home", "child v2" }, folders.GetUserFolders(user.Id, sibling.Id).OrderBy(x => x.Left).Select(x => x.Name));
                 Assert.Equal(new[] { ("root", 0), ("home", 1), ("child v2", 2), ("sibling", 1) }, folders.GetClientFolders(clientId).OrderBy(x => x.Left).Select(x => (x.Name, x.Depth)));
-                Assert.Equal(new[] { "home", "child v2" }, folders.GetClientFolders(clientId, child.Id).OrderBy(x => x.Left).Select(x => x.Name));
+                Assert.Equal(new[] { "child v2" }, folders.GetClientFolders(clientId, child.Id).Select(x => x.Name));
+                Assert.Equal(new[] { "sibling" }, folders.GetClientFolders(clientId, sibling.Id).Select(x => x.Name));
                 Assert.Equal(("home", home.Id), ((await folders.GetUserRootFolderAsync(user.Id)).Name, (await folders.GetUserRootFolderAsync(user.Id)).Id));
                 Assert.Null(await folders.GetUserRootFolderAsync(homeless.Id));
                 Assert.Equal(new[] { child.Id }, folders.GetListByUserId(user.Id, new[] { child.Id, sibling.Id }).Select(x => x.Id));

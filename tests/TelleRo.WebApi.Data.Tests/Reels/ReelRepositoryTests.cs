@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging.Abstractions;
 using TelleRo.Cms.Dto.Dal.Adverts;
+using TelleRo.Cms.Dto.Dal.Reels;
 using TelleRo.Cms.EF.Entities;
 using TelleRo.WebApi.Data.Repositories;
 using TelleRo.WebApi.Data.Repositories.Impl;
@@ -89,6 +90,14 @@ namespace TelleRo.WebApi.Data.Tests.Reels
                 await Reels(uow).CopyReelsAsync(new List<reel> { late }, srcPlayerId, playerId);
                 var lateSpots = await new LoopSpotRepository(uow, Db.Configuration).GetSpotsAsync(new List<Guid?> { late.ReelRecordID });
                 Assert.Equal(new[] { 34200, 36000, 37800 }, lateSpots.Select(s => s.StartTimeS).OrderBy(x => x));
+
+                var noDesign = ReelRepository.CopyReelToPlayer(schedule, Guid.NewGuid(), playerId);
+                var noLayout = ReelRepository.CopyReelToPlayer(schedule, bundle.BundleID, srcPlayerId);
+                await Reels(uow).CopyReelsAsync(new List<reel> { noDesign }, srcPlayerId, playerId);
+                await Reels(uow).CopyReelsAsync(new List<reel> { noLayout }, playerId, srcPlayerId);
+                var loopsNow = await new LoopRepository(uow, NullLogger<LoopRepository>.Instance).GetLoopsAsync(new[] { noDesign.ReelRecordID, noLayout.ReelRecordID });
+                Assert.Equal((noDesign.ReelRecordID, 0), (loopsNow.Single().ZoneLoopID, loopsNow.Single().LengthS));
+                Assert.Null(Assert.Single(LoopSpotRepository.CreateSpots(new DbReel { Min5Mask = 1, EndTimeS = 3600 }, orphan, new CoreDesign(), 10)).LengthS);
             }
         }
     }

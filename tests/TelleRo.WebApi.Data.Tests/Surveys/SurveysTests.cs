@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TelleRo.Cms.EF.Entities;
@@ -35,6 +36,7 @@ namespace TelleRo.WebApi.Data.Tests.Surveys
                 await new PcSurveyAnswerMapRepository(uow).AssignAnswersAsync(first.Id, answers.Skip(1).Select(x => x.Id).ToArray());
                 await surveys.UpdatePlayersAsync(first.Id, new[] { playerId }, new Guid[0]);
                 await surveys.UpdateSurveyAsync(new PcSurveyModel { Id = second.Id, Name = "renamed", Text = "new" });
+                await Assert.ThrowsAsync<KeyNotFoundException>(() => surveys.UpdateSurveyAsync(new PcSurveyModel { Id = -1 }));
             }
 
             using (var uow = Db.NewUnitOfWork())

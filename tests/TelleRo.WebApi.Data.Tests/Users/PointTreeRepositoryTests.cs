@@ -46,7 +46,7 @@ namespace TelleRo.WebApi.Data.Tests.Users
                 Assert.Equal(root.PointsTreeID, (await tree.GetPointsTreeForUserAsync(userId)).PointsTreeID);
                 Assert.Null(tree.GetPointsTreeForUser(homeless));
                 Assert.Null(tree.GetPointsTreeForUser(Guid.NewGuid()));
-                await Assert.ThrowsAsync<InvalidOperationException>(() => tree.GetPointsTreeForUserAsync(Guid.NewGuid()));
+                Assert.Null(await tree.GetPointsTreeForUserAsync(Guid.NewGuid()));
 
                 await tree.RemoveTreeNodeAsync(b.PointsTreeID);
                 Assert.Empty(tree.GetPointsSubTree(a.PointsTreeID));

@@ -240,7 +240,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
 			}
 			else {
 				dateFrom = dateFrom.Date;
-				dateTo = dateTo.Date;
+				dateTo = new DateTime(dateTo.Year, dateTo.Month, dateTo.Day, 23, 59, 59);
 			}
 
 			return (dateFrom, dateTo);

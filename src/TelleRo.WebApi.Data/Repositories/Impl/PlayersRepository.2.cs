@@ -30,7 +30,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             //if getting player status and playlist, then only get playlist that are still in progress and haven't ended yet
             //otherwise if getting players, then get all playlists for correct playlist name display
-            IQueryable<playlistext> playlistQuery = null;
+            IQueryable<playlistext> playlistQuery = _context.playlistexts;
 
             if (playlists.HasValue)
             {
@@ -57,10 +57,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             corezonelayout[] coreZones = await _context.corezonelayouts.ToArrayAsync();
 
             var result = await (from x in
-                        players.Join(playlistQuery.DefaultIfEmpty(), p => p.PlayerID, pe => pe.PlayerID, (p, pe) => new { p, pe })
-                            .DefaultIfEmpty()
-                            .Select(n => new { Priority = n.pe.Percent, p = n.p })
-                            .Distinct()
+                        players.GroupJoin(playlistQuery, p => p.PlayerID, pe => pe.PlayerID, (p, pe) => new { Priority = pe.Min(n => (int?)n.Percent), p })
                         let y = x.p
                         join t in _context.Accounts on y.Account equals t.Account1
                         join c in _context.clients on y.ClientID equals c.ClientId into clientGroup
@@ -310,19 +307,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             {
                 foreach (var team in teamQueryResults)
                 {
-                    var teamplayer = _context.players.Where(x => x.PlayerID == team.PlayerId).FirstOrDefault();
+                    var teamplayer = players.Where(x => x.PlayerID == team.PlayerId).FirstOrDefault();
                     if (teamplayer != null)
                     {
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("3b180292-2140-4901-8e0b-9e24c04a7eca") });
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("68866afc-b15a-40a9-8b9b-efb85976b093") });
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("3967f700-dec5-4edb-a7ee-7dd7abd89a48") });
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("c2198e65-f5d7-4808-8409-8ef7d5f80229") });
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("0f33f91e-50c2-403b-b610-c3e2842761bd") });
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("8f1ee02c-7510-4cc2-9418-0c8c6ae492f0") });
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("868dc647-e2a4-4383-9896-39ab7fbc952b") });
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("7d39397d-1964-4d75-861b-c4050c896f7c") });
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("67fa4db6-80da-4dc0-b35a-cde30bebd7b5") });
-                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = Guid.Parse("358d5c51-d6a1-4722-abe9-c4b0dcc21a86") });
+                        tagResults.Add(new DbTag() { Id = team.Id, Type = "team", Name = team.Name, PlayerId = team.PlayerId });
                     }
                 }
             }

@@ -75,7 +75,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 Id = x.BundleID,
                 Name = x.Name,
                 Shuffle = x.Shuffle,
-                Duration = TimeSpan.FromMilliseconds(x.DurationMs).ToString(@"hh\:mm\:ss")
+                Duration = $@"{x.DurationMs / 3600000:00}:{TimeSpan.FromMilliseconds(x.DurationMs):mm\:ss}"
             }).ToList();
         }
 

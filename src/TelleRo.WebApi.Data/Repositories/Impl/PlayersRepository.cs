@@ -48,7 +48,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     playlist.StartTime = start.AddSeconds(x.PlaylistStartTimeS).TimeOfDay;
                     var end = now.Date;
                     playlist.EndTime = end.AddSeconds(x.PlaylistEndTimeS).TimeOfDay;
-                    playlist.TotalHours = TimeSpan.FromMilliseconds(x.PlaylistTrackDuration).ToString(@"hh\:mm\:ss");
+                    playlist.TotalHours = $@"{x.PlaylistTrackDuration / 3600000:00}:{TimeSpan.FromMilliseconds(x.PlaylistTrackDuration):mm\:ss}";
                     playlist.Name = x.PlaylistName;
                     var startDate = x.PlaylistStart.ToDateTime().GetValueOrDefault();
                     playlist.Start = startDate.Date;

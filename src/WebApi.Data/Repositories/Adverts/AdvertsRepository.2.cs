@@ -52,7 +52,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     x.p.Added,
                     x.t.Checksum,
                     x.p.Updated,
-                    DurationMs = x.t.DurationMs.Value,
+                    DurationMs = x.t.DurationMs ?? 0,
                     x.p.BundleID,
                     x.p.Archived,
                     x.p.Name,

@@ -417,7 +417,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     {
                         Added = r.DateStart,
                         Updated = r.DateEnd,
-                        DurationMs = r.duration.Value,
+                        DurationMs = r.duration ?? 0,
                         Id = r.ReelID,
                         IsArchived = false,
                         Name = r.reelName,
@@ -448,7 +448,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     {
                         Added = r.DateStart,
                         Updated = r.DateEnd,
-                        DurationMs = r.duration.Value,
+                        DurationMs = r.duration ?? 0,
                         Id = r.ReelID,
                         IsArchived = r.Active <= 0,
                         Name = r.reelName,
@@ -500,12 +500,12 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
             var advertModels = listOptions switch
             {
                 BundleListOptions.Active => (await _context.ReelSchedules
-                    .Where(m => m.PlayerID == playerId && m.reel.DateStart <= exactDate && m.reel.DateEnd >= exactDate)
+                    .Where(m => m.PlayerID == playerId && m.reel.DateStart <= exactDate && m.reel.DateEnd >= exactDate && m.reel.Active > 0)
                     .Select(m => new
                     {
                         Added = m.reel.DateStart,
                         Updated = m.reel.DateEnd,
-                        DurationMs = m.reel.duration.Value,
+                        DurationMs = m.reel.duration ?? 0,
                         Id = m.reel.ReelID,
                         IsArchived = m.reel.Active <= 0,
                         Name = m.reel.reelName,
@@ -536,7 +536,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     {
                         Added = m.reel.DateStart,
                         Updated = m.reel.DateEnd,
-                        DurationMs = m.reel.duration.Value,
+                        DurationMs = m.reel.duration ?? 0,
                         Id = m.reel.ReelID,
                         IsArchived = m.reel.Active <= 0,
                         Name = m.reel.reelName,
@@ -653,7 +653,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     {
                         Added = r.DateStart,
                         Updated = r.DateEnd,
-                        DurationMs = r.duration.Value,
+                        DurationMs = r.duration ?? 0,
                         Id = r.ReelID,
                         IsArchived = false,
                         Name = r.reelName,
@@ -683,7 +683,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     {
                         Added = r.DateStart,
                         Updated = r.DateEnd,
-                        DurationMs = r.duration.Value,
+                        DurationMs = r.duration ?? 0,
                         Id = r.ReelID,
                         IsArchived = r.Active <= 0,
                         Name = r.reelName,

@@ -181,6 +181,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 				{
 					existingSettings =
 						_context.PcBackofficeSettings.SingleOrDefault(x => x.Id == model.Id && x.ClientId == user.ClientId);
+					if (existingSettings == null)
+					{
+						throw new KeyNotFoundException();
+					}
 				}
 
 				existingSettings.Login = model.Login;

@@ -35,7 +35,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 {
                     x.p.Added,
                     x.p.Updated,
-                    DurationMs = x.t.DurationMs.Value,
+                    DurationMs = x.t.DurationMs ?? 0,
                     Id = x.p.BundleID,
                     IsArchived = x.p.Archived,
                     x.p.Name,
@@ -95,7 +95,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     x.p.p.Added,
                     PlaylistName = x.p.t.Name,
                     x.p.p.Updated,
-                    DurationMs = x.t.DurationMs.Value,
+                    DurationMs = x.t.DurationMs ?? 0,
                     Id = x.p.p.BundleID,
                     IsArchived = x.p.p.Archived,
                     x.p.p.Name,

@@ -92,6 +92,9 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
 
                 join ploa in _playlistOutputAreas
                     on a.playlist_id equals ploa.playlist_id
+                    into jploa
+
+                from ploa in jploa.DefaultIfEmpty()
 
                 join oa in _outputAreas
                     on ploa.output_area_id equals oa.output_area_id
@@ -128,7 +131,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     timeStart = jrst.start_time,
                     weekDaysStr = ie.interval_time_embedded.days_of_week
                 }
-            ).ToArrayAsync()).Select(x => new DbMixedAdvertSchedule() {
+            ).Distinct().ToArrayAsync()).Select(x => new DbMixedAdvertSchedule() {
                 PlaylistId = x.playlistId,
                 Every = x.every,
                 DateEnd = x.dateEnd,
@@ -152,6 +155,9 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
 
                 join ploa in _playlistOutputAreas
                     on a.playlist_id equals ploa.playlist_id
+                    into jploa
+
+                from ploa in jploa.DefaultIfEmpty()
 
                 join oa in _outputAreas
                     on ploa.output_area_id equals oa.output_area_id
@@ -188,7 +194,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     timeStart = jrst.start_time,
                     weekDaysStr = ie.interval_time_embedded.days_of_week
                 }
-            ).ToArrayAsync()).Select(x => new DbMixedAdvertSchedule() {
+            ).Distinct().ToArrayAsync()).Select(x => new DbMixedAdvertSchedule() {
                 PlaylistId = x.playlistId,
                 Every = x.every,
                 DateEnd = x.dateEnd,
@@ -212,6 +218,9 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
 
                 join ploa in _playlistOutputAreas
                     on a.playlist_id equals ploa.playlist_id
+                    into jploa
+
+                from ploa in jploa.DefaultIfEmpty()
 
                 join oa in _outputAreas
                     on ploa.output_area_id equals oa.output_area_id
@@ -239,7 +248,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                     timesAtStr = ie.exacttimes_embedded.times_at,
                     weekDaysStr = ie.exacttimes_embedded.days_of_week
                 }
-            ).ToArrayAsync()).Select(x => new DbMixedAdvertSchedule() {
+            ).Distinct().ToArrayAsync()).Select(x => new DbMixedAdvertSchedule() {
                 PlayAtStr = JsonConvert.DeserializeObject<TimeSpan[]>(x.timesAtStr)
                     .OrderBy(t => t).ToArray(),
                 PlaylistId = x.playlistId,

@@ -557,7 +557,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                          Id = x.BundleID,
                          Name = x.Name,
                          Shuffle = x.Shuffle,
-                         Updated = x.Updated
+                         Updated = x.Updated,
+                         ContentType = x.Video ? VIDEO_PLAYLIST_CONTENET_TYPE : AUDIO_PLAYLIST_CONTENET_TYPE
                      };
 
                      return playlist;
@@ -588,7 +589,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                         Id = x.BundleID,
                         Name = x.Name,
                         Shuffle = x.Shuffle,
-                        Updated = x.Updated
+                        Updated = x.Updated,
+                        ContentType = x.Video ? VIDEO_PLAYLIST_CONTENET_TYPE : AUDIO_PLAYLIST_CONTENET_TYPE
                     };
 
                     return playlist;
@@ -621,7 +623,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                        Id = x.BundleID,
                        Name = x.Name,
                        Shuffle = x.Shuffle,
-                       Updated = x.Updated
+                       Updated = x.Updated,
+                       ContentType = x.Video ? VIDEO_PLAYLIST_CONTENET_TYPE : AUDIO_PLAYLIST_CONTENET_TYPE
                    };
 
                    return playlist;

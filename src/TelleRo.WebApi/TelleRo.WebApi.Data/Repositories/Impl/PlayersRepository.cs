@@ -28,7 +28,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 .ToArray();
 
             var playerGroupIds = await players
-                                 .SelectMany(player => player.groups.Select(x => x.GroupId))
+                                 .SelectMany(player => player.groups.Select(x => new { player.PlayerID, x.GroupId }))
                                  .Distinct()
                                  .ToDictionaryAsync(k => k, v => 0);
 
@@ -43,10 +43,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                                  let assignedForAllGroupMembers = g.member_id == 0
                                                  where assignedForAllGroupMembers
                                                  from p in playerGroupIds
-                                                 where p.Key == g.group_id
+                                                 where p.Key.GroupId == g.group_id
                                                  select new
                                                  {
-                                                     PlayerId = p.Key,
+                                                     PlayerId = p.Key.PlayerID,
                                                      SetId = x.TagSetID
                                                  }));
 

@@ -23,7 +23,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         public static List<corezoneloopspot> CreateSpots(DbReel reel, corezoneloop loop, CoreDesign design, int defaultDurationS)
         {
             var r = new DbReelRecordData(reel);
-            var seconds = (int)Math.Ceiling(TimeSpan.FromMilliseconds(design.DurationMs.Value).TotalSeconds);
+            var seconds = design.DurationMs.HasValue ? (int)Math.Ceiling(TimeSpan.FromMilliseconds(design.DurationMs.Value).TotalSeconds) : (int?)null;
             return CreateSpots(r, loop.ZoneLoopID, seconds, defaultDurationS);
         }
 

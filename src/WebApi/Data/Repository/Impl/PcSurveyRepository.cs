@@ -131,6 +131,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         public async Task UpdateSurveyAsync(PcSurveyModel survey)
         {
             var entity = await _context.PcSurveys.SingleOrDefaultAsync(x => x.Id == survey.Id);
+            if (entity == null)
+            {
+                throw new KeyNotFoundException($"Survey with id = {survey.Id} not found");
+            }
 
             entity.Name = survey.Name;
             entity.Text = survey.Text;

@@ -135,8 +135,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 var propGroup = _context.playerproperties
                     .Include(x => x.lookup_properties)
                     .FirstOrDefault(x => x.PLAYER_ID == playerId && x.lookup_properties.PropertyTitle == "Group");
+                var group = propGroup?.PropertyValue;
 
-                query = query.Where(x => x.PlayerId == playerId || (propGroup.PropertyValue == x.Group && x.Group != null));
+                query = query.Where(x => x.PlayerId == playerId || (group == x.Group && x.Group != null));
             }
 
             return await Task.FromResult(query);
@@ -463,6 +464,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                      select v);
             }
 
+            // Плееры, на которые у пользователя есть права
+            var permitted = _context.security_user_permissions.Where(x => x.UserId == userId && x.Permission > 0).Select(x => x.ObjectId);
+
             // Формируем выборку к контексту без применения типа права
             var query =
                 from p in player
@@ -484,12 +488,12 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 let propGroup =
                     (from s in _context.playerproperties
                      join v in _context.lookup_properties on s.PROPERTY_ID equals v.PropertyID
-                     where s.PLAYER_ID == p.PlayerID && (v.PropertyTitle == @"Group" || v.PropertyTitle == @"Client")
+                     where permitted.Contains(s.PLAYER_ID) && (v.PropertyTitle == @"Group" || v.PropertyTitle == @"Client")
                      select new { s.PropertyValue, v.PropertyTitle })
 
 
 
-                where _context.SecurityObjects.Any(x => x.ParentObjectId == p.PlayerID && x.ObjectId == p.PlayerID)
+                where permitted.Contains(p.PlayerID)
                  ||
                        propGroup.Any(x => x.PropertyTitle == "Group" && x.PropertyValue == p.Group)
                  ||
@@ -755,9 +759,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             {
                 result = new DbPlayerDownloadStatus
                 {
-                    DownloadStatus = status.DownloadStatus.Value,
-                    DownloadProcessed = status.DownloadProcessed.Value,
-                    DownloadTotal = status.DownloadTotal.Value
+                    DownloadStatus = status.DownloadStatus.GetValueOrDefault(),
+                    DownloadProcessed = status.DownloadProcessed.GetValueOrDefault(),
+                    DownloadTotal = status.DownloadTotal.GetValueOrDefault()
                 };
             }
 
@@ -817,7 +821,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         /// <returns></returns>
         public async Task<DbVisitorStatistics[]> GetPlayerVisitorStatisticsAsync(Guid playerId)
         {
-            var result = await _context.players.SingleAsync(p => p.PlayerID == playerId);
+            var result = await _context.players.SingleOrDefaultAsync(p => p.PlayerID == playerId);
 
             return result?.VisitorStatistics.ToArray();
         }

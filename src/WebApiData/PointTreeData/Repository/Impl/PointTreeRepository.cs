@@ -58,9 +58,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<pointstree> GetPointsTreeForUserAsync(Guid userId)
         {
-            UserAccount userAccount = await this._context.UserAccounts.FirstAsync(x => x.Id == userId);
+            UserAccount userAccount = await this._context.UserAccounts.FirstOrDefaultAsync(x => x.Id == userId);
 
-            return _context.pointstrees.FirstOrDefault(x => x.PointsTreeID == userAccount.HomeGroupId);
+            return userAccount == null ? null : await _context.pointstrees.FirstOrDefaultAsync(x => x.PointsTreeID == userAccount.HomeGroupId);
         }
 
         public void PointsTreeAdd(pointstree pointstree)

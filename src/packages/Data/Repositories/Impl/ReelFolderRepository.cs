@@ -55,7 +55,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             {
                 var parentFold = _context.ReelPlaylistFolders.SingleOrDefault(x => x.Id == parentId);
 
-                if (parentFold.Left < userRootFolder.Left)
+                if (parentFold == null || parentFold.Left < userRootFolder.Left || parentFold.Right > userRootFolder.Right)
                 {
                     parentFolder = userRootFolder;
                     parentId = parentFolder.Id;
@@ -110,10 +110,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             }
             else
             {
-                var clientHomeFolders = _context.ClientHomeFolders.SingleOrDefault(x => x.ClientId == clientId);
                 parentFolder = _context
                     .ReelPlaylistFolders
-                    .SingleOrDefault(x => x.Id == clientHomeFolders.AdvertFolderId);
+                    .SingleOrDefault(x => x.Id == parentId);
 
                 parentId = parentFolder.Id;
             }

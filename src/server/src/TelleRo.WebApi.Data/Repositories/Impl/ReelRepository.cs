@@ -154,10 +154,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             // BEGIN:FIND DESIGN DURATION
             var reelDesign = await _<CoreDesign>().FirstOrDefaultAsync(d => d.BundleID == reelRecord.BundleId);
 
-            _log.LogDebug($"ReelRecord {reelRecord.Id} designs is {reelDesign?.DesignID} (TrackName={reelDesign.TrackName}, URN={reelDesign?.URN})");
+            _log.LogDebug($"ReelRecord {reelRecord.Id} designs is {reelDesign?.DesignID} (TrackName={reelDesign?.TrackName}, URN={reelDesign?.URN})");
 
             var ms = reelDesign?.DurationMs;
-            var ts = TimeSpan.FromMilliseconds(ms.Value);
+            var ts = TimeSpan.FromMilliseconds(ms ?? 0);
             var durationS = (int)Math.Ceiling(ts.TotalSeconds);
 
 
@@ -174,6 +174,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                         DefaultDurationS = czly.DefaultDurationS
                                     }).FirstOrDefaultAsync();
             _log.LogDebug($"Player data for ReelRecord {reelRecord.Id} is ZoneReelId={playerData?.ZoneReelId} DefaultDurationS={playerData?.DefaultDurationS}");
+            if (playerData == null) return; // no reel zone on the player: nothing to bind a loop to
             // END:FIND PLAYER DATA
 
 
