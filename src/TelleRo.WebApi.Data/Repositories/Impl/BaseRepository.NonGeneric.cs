@@ -13,7 +13,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         protected IUnitOfWork UnitOfWork { get; }
 
-        protected IQueryable<T> _<T>() where T : class
+        protected IQueryable<T> GetRepositoryQueryable<T>() where T : class
         {
             return UnitOfWork.Get<T>();
         }

@@ -16,17 +16,17 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
         /// <summary>
         /// Gets the Element type of the IQueryable collection.
         /// </summary>
-        Type IQueryable.ElementType  => _<T>().ElementType;
+        Type IQueryable.ElementType  => GetRepositoryQueryable<T>().ElementType;
 
         /// <summary>
         /// Gets the Expression of the IQueryable collection.
         /// </summary>
-        Expression IQueryable.Expression => _<T>().Expression;
+        Expression IQueryable.Expression => GetRepositoryQueryable<T>().Expression;
 
         /// <summary>
         /// Gets the IQueryable Provider.
         /// </summary>
-        IQueryProvider IQueryable.Provider => _<T>().Provider;
+        IQueryProvider IQueryable.Provider => GetRepositoryQueryable<T>().Provider;
 
         /// <summary>
         /// Adds a new Entity instance to the underlying context.
@@ -97,7 +97,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
         /// </summary>
         /// <returns>enumerator for the IQueryable collection.</returns>
         public IEnumerator<T> GetEnumerator() {
-            return _<T>().GetEnumerator();
+            return GetRepositoryQueryable<T>().GetEnumerator();
         }
 
         /// <summary>
@@ -145,8 +145,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
         /// Build the IQueryable for the T parameterized BaseRepository.
         /// </summary>
         /// <returns>An IQueryable with the generic parameter specified in the BaseRepository base class generic parameter.</returns>
-        protected IQueryable<T> _() {
-            return _<T>();
+        protected IQueryable<T> GetRepositoryQueryable() {
+            return GetRepositoryQueryable<T>();
         }
 
         protected virtual Task<T> FindCoreAsync(params object[] id) {

@@ -32,9 +32,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public Task<Dictionary<Guid, int>> CountTracksByPlayerIdAsync(IEnumerable<Guid> playerIds)
         {
-            return _<playlistext>()
-                .Join(_<Bundle>(), playlist => playlist.BundleID, jBundle => jBundle.BundleID, (playlist, jBundle) => new { playlist, jBundle })
-                .Join(_<CoreDesign>(), h => h.jBundle.BundleID, jDesign => jDesign.BundleID, (h, jDesign) => h.playlist)
+            return GetRepositoryQueryable<playlistext>()
+                .Join(GetRepositoryQueryable<Bundle>(), playlist => playlist.BundleID, jBundle => jBundle.BundleID, (playlist, jBundle) => new { playlist, jBundle })
+                .Join(GetRepositoryQueryable<CoreDesign>(), h => h.jBundle.BundleID, jDesign => jDesign.BundleID, (h, jDesign) => h.playlist)
                 .Where(x => playerIds.Contains(x.PlayerID))
                 .GroupBy(x => x.PlayerID)
                 .ToDictionaryAsync(x => x.Key, x => x.Count());
@@ -43,18 +43,18 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         protected override Task<CoreDesign> FindCoreAsync(params object[] id)
         {
             var designId = GetId<Guid>(id);
-            return _<CoreDesign>().FirstOrDefaultAsync(b => b.DesignID == designId);
+            return GetRepositoryQueryable<CoreDesign>().FirstOrDefaultAsync(b => b.DesignID == designId);
         }
 
         public Task<CoreDesign> FindByUrnAsync(Guid urn, Guid bundleId = default(Guid))
         {
             if(bundleId == default(Guid))
             {
-                return _<CoreDesign>().FirstOrDefaultAsync(d => d.URN == urn.ToString());
+                return GetRepositoryQueryable<CoreDesign>().FirstOrDefaultAsync(d => d.URN == urn.ToString());
             }
             else
             {
-                return _<CoreDesign>().FirstOrDefaultAsync(d => d.BundleID == bundleId && d.URN == urn.ToString());
+                return GetRepositoryQueryable<CoreDesign>().FirstOrDefaultAsync(d => d.BundleID == bundleId && d.URN == urn.ToString());
             }
         }
         public Task<CoreDesign[]> GetByUrnAsync(Guid urn)
@@ -74,7 +74,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public IQueryable<CoreDesign> GetCoreDesigns(Guid bundleId, Guid clientId)
         {
-            return _<CoreDesign>().Where(design => design.BundleID == bundleId);
+            return GetRepositoryQueryable<CoreDesign>().Where(design => design.BundleID == bundleId);
         }
 
         public IQueryable<DesignModel> GetDesigns(IUser user, Guid playerId)
@@ -82,18 +82,18 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             IQueryable<designsbanned> bannedDesigns;
             if (playerId != Guid.Empty)
             {
-                bannedDesigns = _<designsbanned>().Where(banned => banned.PlayerID == playerId);
+                bannedDesigns = GetRepositoryQueryable<designsbanned>().Where(banned => banned.PlayerID == playerId);
             }
             else
             {
-                bannedDesigns = _<designsbanned>().Join(_<player>(), banned => banned.PlayerID, player => player.PlayerID, (banned, player) => new { banned, player })
+                bannedDesigns = GetRepositoryQueryable<designsbanned>().Join(GetRepositoryQueryable<player>(), banned => banned.PlayerID, player => player.PlayerID, (banned, player) => new { banned, player })
                     .Where(h => h.player.ClientID == user.ClientId)
                     .Select(h => h.banned);
             }
             bannedDesigns.ToList();
 
-            return _<CoreDesign>()
-                .Join(_<Bundle>().Where(bundle => bundle.ClientId == user.ClientId), design => design.BundleID, bundle => bundle.BundleID, (design, bundle) => design)
+            return GetRepositoryQueryable<CoreDesign>()
+                .Join(GetRepositoryQueryable<Bundle>().Where(bundle => bundle.ClientId == user.ClientId), design => design.BundleID, bundle => bundle.BundleID, (design, bundle) => design)
                 .GroupJoin(bannedDesigns, design => design.URN, banned => banned.URN, (design, bannedItems) => new { design, IsOwnBanned = bannedItems.Any() })
                 .ToList()
                 .Select(x => new DesignModel
@@ -114,16 +114,16 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             IQueryable<designsbanned> bannedDesigns;
             if (playerId != Guid.Empty)
             {
-                bannedDesigns = _<designsbanned>().Where(banned => banned.PlayerID == playerId);
+                bannedDesigns = GetRepositoryQueryable<designsbanned>().Where(banned => banned.PlayerID == playerId);
             }
             else
             {
-                bannedDesigns = _<designsbanned>().Join(_<player>(), banned => banned.PlayerID, player => player.PlayerID, (banned, player) => new { banned, player })
+                bannedDesigns = GetRepositoryQueryable<designsbanned>().Join(GetRepositoryQueryable<player>(), banned => banned.PlayerID, player => player.PlayerID, (banned, player) => new { banned, player })
                     .Where(h => h.player.ClientID == clientId)
                     .Select(h => h.banned);
             }
 
-            return _<CoreDesign>()
+            return GetRepositoryQueryable<CoreDesign>()
                 .GroupJoin(bannedDesigns, design => design.URN, banned => banned.URN, (design, bannedItems) => new { design, bannedItems })
                 .Where(h => bundleIdsArray.Contains(h.design.BundleID))
                 .Select(h => new { h.design, IsOwnBanned = h.bannedItems.Any() })
@@ -143,7 +143,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public Task<CoreDesign> GetReelTrackByPlaylistIdAsync(Guid playlistId)
         {
-            return _<CoreDesign>().FirstOrDefaultAsync(d => d.BundleID == playlistId);
+            return GetRepositoryQueryable<CoreDesign>().FirstOrDefaultAsync(d => d.BundleID == playlistId);
         }
 
         public void RemoveTrackLimititaions(Guid trackId)

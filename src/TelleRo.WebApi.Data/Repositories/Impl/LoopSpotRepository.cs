@@ -72,7 +72,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<IEnumerable<corezoneloopspot>> GetSpotsAsync(List<Guid?> reelIds)
         {
-            var result = await _<corezoneloopspot>().Where(s => reelIds.Contains(s.ZoneLoopID)).ToListAsync();
+            var result = await GetRepositoryQueryable<corezoneloopspot>().Where(s => reelIds.Contains(s.ZoneLoopID)).ToListAsync();
             return result;
         }
     }

@@ -27,7 +27,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 .Flatten().Select(x => x.Id).ToList();
 
             var jPlayerList = _context.players.Where(x => userNodes.Contains(x.PointsTreeID.Value) && x.ClientID == user.ClientId);
-            var jPlayerAddress = _<playeraddress>();
+            var jPlayerAddress = GetRepositoryQueryable<playeraddress>();
 
             var jPlayerListItems = jPlayerList.GroupJoin(jPlayerAddress, player => player.PlayerID, address => address.PlayerID,
                     (player, jPlayerAddress) => new {player, jPlayerAddress})

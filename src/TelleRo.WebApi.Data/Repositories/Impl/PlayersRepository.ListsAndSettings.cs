@@ -109,7 +109,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         /// <param name="playerIds">Коллекцияidентификаторов плееров</param>
         /// <returns></returns>
         public IQueryable<player> GetPlayers(Guid[] playerIds)
-            => _<player>().Where(p => playerIds.Contains(p.PlayerID));
+            => GetRepositoryQueryable<player>().Where(p => playerIds.Contains(p.PlayerID));
 
         /// <summary>
         ///     Получить доступыне для пользователя адреса плееров

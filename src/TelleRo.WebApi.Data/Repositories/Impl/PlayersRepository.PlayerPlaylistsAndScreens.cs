@@ -17,8 +17,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         public async Task<IEnumerable<PlaylistData>> GetPlayerPlaylists(Guid playerId)
         {
             var query =
-                from playlist in _<playlistext>()
-                join bundle in _<Bundle>()
+                from playlist in GetRepositoryQueryable<playlistext>()
+                join bundle in GetRepositoryQueryable<Bundle>()
                     on playlist.BundleID equals bundle.BundleID
                 where playlist.PlayerID == playerId
                 select new { bundle, playlist };
@@ -49,7 +49,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         /// <returns>The SpecialEvent playlist</returns>
         public async Task<IEnumerable<DbSpecialEventPlaylist>> GetPlayerSpecialEventPlaylist(Guid playerId)
         {
-            var player = await _().Where(p => p.PlayerID == playerId).FirstOrDefaultAsync();
+            var player = await GetRepositoryQueryable().Where(p => p.PlayerID == playerId).FirstOrDefaultAsync();
             IReadOnlyCollection<Guid> compatiblePlaylistCopyrights;
             if (player?.Copyright == (int)SupPlatCopyType.CHiLD)
             {
@@ -65,9 +65,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 };
             }
 
-            return (await _<AssignedBundle>()
+            return (await GetRepositoryQueryable<AssignedBundle>()
                     .Where(a => a.Playlist.PlayerID == playerId)
-                    .Join(_<Bundle>()
+                    .Join(GetRepositoryQueryable<Bundle>()
                             .Where(x => compatiblePlaylistCopyrights.Contains(x.Copyright)),
                         a => a.BundleID, x => x.BundleID, (a, x) => new {a, x})
                     .ToListAsync())
@@ -94,7 +94,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         /// <param name="settings">The player settings</param>
         public async Task PopulatePlayerSettings(Guid playerId, DbPlayerSettings settings)
         {
-            var assignedScreensQuery = _<corezonelayout>()
+            var assignedScreensQuery = GetRepositoryQueryable<corezonelayout>()
                 .Where(z => z.PlayerID == playerId);
             if (settings.IsForApp)
                 assignedScreensQuery = assignedScreensQuery.Where(z => z.StackWidth < z.StackHeight);
@@ -164,7 +164,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             var setLimitSettings = new Func<Task>(async () =>
             {
-                var playerLimit = await _<playerlimit>().Where(pl => pl.PlayerID == playerId).FirstOrDefaultAsync();
+                var playerLimit = await GetRepositoryQueryable<playerlimit>().Where(pl => pl.PlayerID == playerId).FirstOrDefaultAsync();
                 if (playerLimit != null)
                 {
                     settings.TrialDays = playerLimit.TrialDays;
@@ -178,26 +178,26 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             var setAutoGreetingSettings = new Func<Task>(async () =>
             {
-                var autoGreetingCount = await _<autogreeting>().Where(ag => ag.ID == playerId).CountAsync();
+                var autoGreetingCount = await GetRepositoryQueryable<autogreeting>().Where(ag => ag.ID == playerId).CountAsync();
                 settings.AutoGreetingEnabled = autoGreetingCount > 0;
             });
 
             var setCompanionSettings = new Func<Task>(async () =>
             {
-                var playerGoogleCategoryCount = await _<playergooglecategory>()
+                var playerGoogleCategoryCount = await GetRepositoryQueryable<playergooglecategory>()
                     .Where(x => x.PlayerID == playerId)
                     .CountAsync();
 
                 settings.CompanionEnabled = playerGoogleCategoryCount > 0;
-                var player = await _<player>().Where(p => p.PlayerID == playerId).FirstOrDefaultAsync();
-                var company = await _<company>().Where(c => c.ID == player.CompanyID).FirstOrDefaultAsync();
+                var player = await GetRepositoryQueryable<player>().Where(p => p.PlayerID == playerId).FirstOrDefaultAsync();
+                var company = await GetRepositoryQueryable<company>().Where(c => c.ID == player.CompanyID).FirstOrDefaultAsync();
                 settings.CompanionPivot = Convert.ToInt32(company.CompanionFactor);
                 settings.CompanionSpeed = Convert.ToInt32(company.CompanionSpeed);
             });
 
             var setMultiscreenAdSettings = new Func<Task>(async () =>
             {
-                var multiscreenAdMediaList = await _<PlayerMultiscreenMediaExtEntity>()
+                var multiscreenAdMediaList = await GetRepositoryQueryable<PlayerMultiscreenMediaExtEntity>()
                     .Where(pke => pke.PlayerMultiscreenSettingsID == playerId && pke.Media != null && pke.Enabled)
                     .ToListAsync();
                 settings.MultiscreenAdMediaCount = multiscreenAdMediaList.Count;
@@ -211,13 +211,13 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 settings.MultiscreenAdMediaDurations = string.Join(",",
                     multiscreenAdMediaList.Select(x => x.DurationSec));
 
-                var multiscreenAdSettings = await _<playermsadsettings>()
+                var multiscreenAdSettings = await GetRepositoryQueryable<playermsadsettings>()
                     .Where(x => x.MultiscreenSettingsID == playerId)
                     .FirstAsync();
                 settings.MultiscreenAdColor = multiscreenAdSettings.InfoBarBackgroundColor;
                 settings.MultiscreenAdSpan = multiscreenAdSettings.MultiscreenSpan;
 
-                var multiscrenAdsSettings = await _<PlayerMultiscreenSettingsEntity>().Where(x => _context.PlayerMultiscreenSettingsEntityPlayerEntityMap.Any(m => m.SettingsId == x.Id && m.PlayerId == playerId)).FirstAsync();
+                var multiscrenAdsSettings = await GetRepositoryQueryable<PlayerMultiscreenSettingsEntity>().Where(x => _context.PlayerMultiscreenSettingsEntityPlayerEntityMap.Any(m => m.SettingsId == x.Id && m.PlayerId == playerId)).FirstAsync();
                 settings.MinimumMediaListDurationMinutes = multiscrenAdsSettings.MinimumAdSequenceDurationMinutes == null
                     ? multiscrenAdsSettings.MinimumOrbitalAdSequenceDurationMinutes
                     : multiscrenAdsSettings.MinimumAdSequenceDurationMinutes.Value;
@@ -246,9 +246,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             await setAutoGreetingSettings();
             await setCompanionSettings();
             await setMultiscreenAdSettings();
-            settings.PlayerConfiguration = await _<playerconfiguration>().Where(x => x.PlayerID == playerId).FirstOrDefaultAsync();
-            var configurationId = (await _<player>().Where(p => p.PlayerID == playerId).FirstAsync()).ConfigurationID;
-            var configuration = await _<configuration>().Where(x => x.ID == configurationId).FirstOrDefaultAsync();
+            settings.PlayerConfiguration = await GetRepositoryQueryable<playerconfiguration>().Where(x => x.PlayerID == playerId).FirstOrDefaultAsync();
+            var configurationId = (await GetRepositoryQueryable<player>().Where(p => p.PlayerID == playerId).FirstAsync()).ConfigurationID;
+            var configuration = await GetRepositoryQueryable<configuration>().Where(x => x.ID == configurationId).FirstOrDefaultAsync();
             settings.InfoBarCss = settings.PlayerConfiguration?.InforBarCss ?? configuration.InfoBarCss;
         }
     }

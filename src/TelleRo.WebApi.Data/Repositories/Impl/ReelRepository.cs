@@ -78,9 +78,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             _log.LogDebug($"Start: removing corezoneloops that is not binded to reels, playerId={playerId}");
 
             // ZONE LOOPS (CORE AND ADVIEWERS) CLEARING
-            var reels = _<reel>();
-            var missingLoopIds = await _<corezoneloop>()
-                .Join(_<corezonelayout>(), czl => czl.ZoneID, czly => czly.ZoneID, (czl, czly) => new { czl, czly })
+            var reels = GetRepositoryQueryable<reel>();
+            var missingLoopIds = await GetRepositoryQueryable<corezoneloop>()
+                .Join(GetRepositoryQueryable<corezonelayout>(), czl => czl.ZoneID, czly => czly.ZoneID, (czl, czly) => new { czl, czly })
                 .Where(to => to.czly.PlayerID == playerId && !(reels.Where(r => r.PlayerID == playerId).Select(r => r.ReelRecordID).Contains(to.czl.ZoneLoopID)))
                 .Select(to => to.czl.ZoneLoopID)
                 .ToListAsync();
@@ -88,7 +88,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             _log.LogDebug($"Found: {missingLoopIds.Count} corezoneloops that was not binded to reels, playerId={playerId}");
             if (missingLoopIds.Count > 0)
             {
-                var loops = _<corezoneloop>().Where(l => missingLoopIds.Contains(l.ZoneLoopID)).ToList();
+                var loops = GetRepositoryQueryable<corezoneloop>().Where(l => missingLoopIds.Contains(l.ZoneLoopID)).ToList();
 
                 _context.corezoneloops.RemoveRange(loops);
                 await _context.SaveChangesAsync();
@@ -152,7 +152,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             // SPOT UPDATE
             // BEGIN:FIND DESIGN DURATION
-            var reelDesign = await _<CoreDesign>().FirstOrDefaultAsync(d => d.BundleID == reelRecord.BundleId);
+            var reelDesign = await GetRepositoryQueryable<CoreDesign>().FirstOrDefaultAsync(d => d.BundleID == reelRecord.BundleId);
 
             _log.LogDebug($"ReelRecord {reelRecord.Id} designs is {reelDesign?.DesignID} (TrackName={reelDesign?.TrackName}, URN={reelDesign?.URN})");
 
@@ -165,8 +165,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
 
             // BEGIN:FIND PLAYER DATA
-            var playerData = await (from player in _<player>()
-                                    join czly in _<corezonelayout>() on player.PlayerID equals czly.PlayerID
+            var playerData = await (from player in GetRepositoryQueryable<player>()
+                                    join czly in GetRepositoryQueryable<corezonelayout>() on player.PlayerID equals czly.PlayerID
                                     where player.PlayerID == reelRecord.PlayerId && czly.Z == 100
                                     select new
                                     {
@@ -181,7 +181,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             // BEGIN:FIND LOOP BY ZONE AND REEL_ID --> IN CASE OF NOT FOUND CREATE NEW
 
             bool create = false;
-            corezoneloop loop = await _<corezoneloop>().FirstOrDefaultAsync(l => l.ZoneLoopID == reelRecord.Id);
+            corezoneloop loop = await GetRepositoryQueryable<corezoneloop>().FirstOrDefaultAsync(l => l.ZoneLoopID == reelRecord.Id);
             if(loop == null)
             {
                 create = true; // create new here and add to entity set below (need for setting spots)
@@ -205,7 +205,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             // BEGIN:CREATE LOOP SPOTS
             // remove all spots for loop
-            _context.corezoneloopspots.RemoveRange(_<corezoneloopspot>().Where(czls => czls.ZoneLoopID == loop.ZoneLoopID));
+            _context.corezoneloopspots.RemoveRange(GetRepositoryQueryable<corezoneloopspot>().Where(czls => czls.ZoneLoopID == loop.ZoneLoopID));
 
             var spots = LoopSpotRepository.CreateSpots(reelRecord, loop.ZoneLoopID, durationS, playerData.DefaultDurationS);
             // replica loop for zone, binding to zonereelId

@@ -12,7 +12,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
     {
         public RemoteCtrlLogRepository(IUnitOfWork uow) : base(uow) { }
 
-        private IQueryable<remote_ctrl_log> Model => _();
+        private IQueryable<remote_ctrl_log> Model => GetRepositoryQueryable();
 
         public Task AddLogsAsync(Guid playerId, IEnumerable<LogEntry> logEntries)
         {

@@ -61,8 +61,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<IEnumerable<SecurityPermission>> GetUserPermissionsAsync(Guid userId)
         {
-            var results = await _<security_objects>()
-                .Join(_<security_user_permissions>(),
+            var results = await GetRepositoryQueryable<security_objects>()
+                .Join(GetRepositoryQueryable<security_user_permissions>(),
                     securityObject => securityObject.ObjectId,
                     userPermissions => userPermissions.ObjectId,
                     (securityObject, userPermissions) => new {securityObject, userPermissions})
