@@ -104,8 +104,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 LastPlaylistUpdate = x.LastPlaylistUpdate,
                 FileSize = x.FileSize,
                 Registered = x.Registered,
-                VideoVolume = coreZones.Where(l => x.CopyrightType.HasValue && l.HC != null && x.CopyrightType == new Guid(l.HC) && l.Z == 0).Select(y => y.A).FirstOrDefault() ?? higherleveldefaults.HL_8_100,
-                AudioVolume = coreZones.Where(l => x.CopyrightType.HasValue && l.HC != null && x.CopyrightType == new Guid(l.HC) && l.Z == 1).Select(y => y.A).FirstOrDefault() ?? higherleveldefaults.HL_8_100
+                VideoVolume = coreZones.Where(l => x.CopyrightType.HasValue && l.HC != null && x.CopyrightType == new Guid(l.HC) && l.Z == 0).Select(y => y.A).FirstOrDefault() ?? DEFAULT_VOLUME,
+                AudioVolume = coreZones.Where(l => x.CopyrightType.HasValue && l.HC != null && x.CopyrightType == new Guid(l.HC) && l.Z == 1).Select(y => y.A).FirstOrDefault() ?? DEFAULT_VOLUME
             });
 
             return players2;

@@ -18,10 +18,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         public async Task SavePlayerSettings(Guid playerId, DbPlayerSettings settings)
         {
             var zoneLayout = await _context.corezonelayout.Where(l => l.PlayerID == playerId).ToListAsync();
-            var playerLayout = zoneLayout.FirstOrDefault(l => l.Z == 0);
-            var bgLayout = zoneLayout.FirstOrDefault(l => l.Z == 1);
-            var bgVideoLayout = zoneLayout.FirstOrDefault(l => l.Z == DEFAULT_VOLUME);
-            var playerAndVideoLayout = zoneLayout.FirstOrDefault(l => l.Z == 101);
+            var playerLayout = zoneLayout.FirstOrDefault(l => l.Z == (int)ZoneCode.Player);
+            var bgLayout = zoneLayout.FirstOrDefault(l => l.Z == (int)ZoneCode.Background);
+            var bgVideoLayout = zoneLayout.FirstOrDefault(l => l.Z == (int)ZoneCode.BackgroundVideo);
+            var playerAndVideoLayout = zoneLayout.FirstOrDefault(l => l.Z == (int)ZoneCode.PlayerAndVideo);
 
             if (playerLayout == null)
             {
@@ -31,7 +31,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     ZoneID = Guid.NewGuid(),
                     X = 0,
                     Y = 0,
-                    Z = 0,
+                    Z = (int)ZoneCode.Player,
                     DefaultDurationS = 10
                 };
                 _context.corezonelayouts.Add(playerLayout);
@@ -45,7 +45,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     ZoneID = Guid.NewGuid(),
                     X = 0,
                     Y = 0,
-                    Z = DEFAULT_VOLUME,
+                    Z = (int)ZoneCode.BackgroundVideo,
                     BgFadeIn = 0, BgFadeOut = 0, FadeCross = 0, FadeIn = 0, FadeOut = 0,
                     DefaultDurationS = 10
                 };
@@ -63,7 +63,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     ZoneID = Guid.NewGuid(),
                     X = 0,
                     Y = 0,
-                    Z = 1,
+                    Z = (int)ZoneCode.Background,
                     BgFadeIn = 0,
                     BgFadeOut = 0,
                     FadeCross = 0,
@@ -85,7 +85,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     ZoneID = Guid.NewGuid(),
                     X = 0,
                     Y = 0,
-                    Z = 101,
+                    Z = (int)ZoneCode.PlayerAndVideo,
                     DefaultDurationS = 10,
                     BgFadeIn = 0,
                     BgFadeOut = 0,
