@@ -377,7 +377,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 		{
 			if (CheckPlayerCompatibleWithPlaylistByCopyrightType(playerId, playlist.BundleId))
 			{
-				var playlistPlayerIds = await _context.playlistexts
+				var playerBundleIds = await _context.playlistexts
 					.Where(pex => pex.PlayerID == playerId)
 					.GroupBy(pex => pex.BundleID)
 					.AsNoTracking()
@@ -385,7 +385,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 					.ToListAsync()
 					.ConfigureAwait(false);
 
-				if (playlistPlayerIds.Contains(playlist.BundleId) || playlistPlayerIds.Count < 6)
+				if (playerBundleIds.Contains(playlist.BundleId) || playerBundleIds.Count < MAXIMUM_DIFFERENT_PLAYLISTS_FOR_PLAYER)
 				{
 					UnitOfWork.Add(new playlistext
 					{
