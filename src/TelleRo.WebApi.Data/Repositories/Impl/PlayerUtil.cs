@@ -9,18 +9,18 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         {
 
             var result = new DbPlayerInformation();
-            var actualTime = DateTime.Now - playerLastSeen;
+            var sinceLastSeen = DateTime.Now - playerLastSeen;
 
             result.Status = "normal";
             result.Color = "green";
             result.Comment = $"плеер на связи";
-            if (actualTime.TotalDays > 1)
+            if (sinceLastSeen.TotalDays > 1)
             {
                 result.Status = "error";
                 result.Comment = $"Время связи более дня";
                 result.Color = "red";
             }
-            else if (actualTime.TotalMinutes > 10)
+            else if (sinceLastSeen.TotalMinutes > 10)
             {
                 result.Status = "warning";
                 result.Comment = $"Время связи более 10 минут";

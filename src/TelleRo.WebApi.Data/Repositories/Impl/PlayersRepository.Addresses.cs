@@ -29,7 +29,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             var jPlayerList = _context.players.Where(x => userNodes.Contains(x.PointsTreeID.Value) && x.ClientID == user.ClientId);
             var jPlayerAddress = GetRepositoryQueryable<playeraddress>();
 
-            var jPlayerListItems = jPlayerList.GroupJoin(jPlayerAddress, player => player.PlayerID, address => address.PlayerID,
+            return jPlayerList.GroupJoin(jPlayerAddress, player => player.PlayerID, address => address.PlayerID,
                     (player, jPlayerAddress) => new {player, jPlayerAddress})
                 .Where(h => h.player.State == true)
                 .SelectMany(h => h.jPlayerAddress.DefaultIfEmpty(), (h, address) => new DbPlayerAddress
@@ -50,8 +50,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     Room = address.Room,
                     ParentNodeId = h.player.PointsTreeID.Value,
                 });
-
-            return jPlayerListItems;
         }
     }
 }

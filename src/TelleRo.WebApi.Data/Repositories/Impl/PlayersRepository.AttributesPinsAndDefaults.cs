@@ -48,8 +48,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                             (a, p) => new KeyValuePair<string, Guid>(a.PlayerName, p != null ? p.PlayerId : Guid.Empty));
                     break;
                 case "store-number":
-                    var tmp = 0;
-                    matches = playerAttributesArray.Where(x => int.TryParse(x, out tmp)).Select(sn => tmp).ToArray()
+                    var storeNumber = 0;
+                    matches = playerAttributesArray.Where(x => int.TryParse(x, out storeNumber)).Select(sn => storeNumber).ToArray()
                         .GroupJoin(filteredPlayers,
                             a => (int?)a,
                             pdJ => pdJ.StoreNumber,

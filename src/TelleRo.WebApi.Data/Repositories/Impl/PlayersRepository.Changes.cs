@@ -216,7 +216,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 			}
 		}
 
-		public async Task SetPlayerSettingsAsync(Guid userId, Guid playerId, DbPlayerSettings settings)
+		public async Task SetPlayerSettingsAsync(Guid clientId, Guid playerId, DbPlayerSettings settings)
 		{
 			await SavePlayerSettings(playerId, settings);
 			await _updatesRepository.UpdatePlayerSettingsUpdatedAsync(playerId);

@@ -47,9 +47,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 playersQuery = FilterPlayersByCopyrightTypeId(playersQuery, copyrightTypeId.Value);
             }
 
-            var result = await ExtractViewModelsAsync(playersQuery, playlists, readOffline);
-
-            return result;
+            return await ExtractViewModelsAsync(playersQuery, playlists, readOffline);
         }
 
         public async Task<IEnumerable<DbPlayerListInfo>> GetPlayersAsync(

@@ -223,7 +223,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
             // Получаем идентификаторы плееров
             var payersIds = players.Select(w => w.Player.PlayerID).ToArray();
-            var currentPlaylistQuery = await _context.playercurrentplaylist
+            var currentPlaylists = await _context.playercurrentplaylist
                 .Where(w => payersIds.Contains(w.PlayerID))
                 .ToDictionaryAsync(w => w.PlayerID, w => w);
 
@@ -257,12 +257,12 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 var phpIds = playerHasPlaylist.Select(w => w.Value.PhpId).ToArray();
 
                 // Выгружаем связанные листы
-                var playerParentListQuery = await _context.playerparentlist
+                var playerParentLists = await _context.playerparentlist
                     .Where(w => phpIds.Contains(w.PhpId))
                     .ToArrayAsync();
 
                 // Группируем листы по идентификаторам подключений
-                var parentLists = playerParentListQuery
+                var parentLists = playerParentLists
                     .GroupBy(w => w.PhpId)
                     .ToDictionary(w => w.Key, w => w.Select(x => x.ParentListId).ToArray());
 
@@ -304,7 +304,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                     w.PlayerStatus.CopyrightTypeId == copyrightTypeId);
                 }
 
-                var result = resultQuery
+                return resultQuery
                     .ToArray()
                     .Select(p => new DbPlayerListInfo
                     {
@@ -336,8 +336,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                     PlayListName = lists[g.Value.PlaylistID].Name,
                                     PlayListColor = lists[g.Value.PlaylistID].Color,
                                     PlayListModifiedDate = lists[g.Value.PlaylistID].LastModifiedDate,
-                                    IsCurrent = currentPlaylistQuery.ContainsKey(g.Value.PlayerID) &&
-                                                currentPlaylistQuery[g.Value.PlayerID].PlaylistId ==
+                                    IsCurrent = currentPlaylists.ContainsKey(g.Value.PlayerID) &&
+                                                currentPlaylists[g.Value.PlayerID].PlaylistId ==
                                                 g.Value.PlaylistID,
                                     Schedules = parentLists.ContainsKey(g.Value.PhpId)
                                         ? (from v in parentLists[g.Value.PhpId]
@@ -394,8 +394,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                 }).ToArray()
                             : new DbPlayerExclusion[0]
                     });
-
-                return result;
             }
             else
             {
@@ -409,7 +407,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                     w.PlayerStatus.CopyrightTypeId == copyrightTypeId);
                 }
 
-                var result = resultQuery.ToArray()
+                return resultQuery.ToArray()
                     .Select(w => new DbPlayerListInfo
                     {
                         Address = w.Player.Address,
@@ -418,8 +416,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                         Name = w.Player.Name,
                         PlayerId = w.Player.PlayerID
                     });
-
-                return result;
             }
         }
 
@@ -539,7 +535,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 .Where(w => playerIds.Contains(w.PlayerID))
                 .ToDictionaryAsync(w => w.PhpId);
 
-            var currentPlaylistQuery = await _context.playercurrentplaylist
+            var currentPlaylists = await _context.playercurrentplaylist
                 .Where(w => playerIds.Contains(w.PlayerID))
                 .ToDictionaryAsync(w => w.PlayerID, w => w);
 
@@ -550,12 +546,12 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 var phpIds = playerHasPlaylist.Select(w => w.Value.PhpId).ToArray();
 
                 // Выгружаем связанные листы
-                var playerParentListQuery = await _context.playerparentlist
+                var playerParentLists = await _context.playerparentlist
                     .Where(w => phpIds.Contains(w.PhpId))
                     .ToArrayAsync();
 
                 // Группируем листы по идентификаторам подключений
-                parentLists = playerParentListQuery
+                parentLists = playerParentLists
                     .GroupBy(w => w.PhpId)
                     .ToDictionary(w => w.Key, w => w.Select(x => x.ParentListId).ToArray());
             }
@@ -585,7 +581,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                         && w.PlayerStatus.CopyrightTypeId == copyrightTypeId);
             }
 
-            var result = resultQuery
+            return resultQuery
                 .ToArray()
                 .Select(p => new DbPlayerListInfo
                 {
@@ -617,8 +613,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                              PlayListName = lists[g.Value.PlaylistID].Name,
                              PlayListColor = lists[g.Value.PlaylistID].Color,
                              PlayListModifiedDate = lists[g.Value.PlaylistID].LastModifiedDate,
-                             IsCurrent = currentPlaylistQuery.ContainsKey(g.Value.PlayerID) &&
-                                         currentPlaylistQuery[g.Value.PlayerID].PlaylistId == g.Value.PlaylistID,
+                             IsCurrent = currentPlaylists.ContainsKey(g.Value.PlayerID) &&
+                                         currentPlaylists[g.Value.PlayerID].PlaylistId == g.Value.PlaylistID,
                              Schedules = parentLists.ContainsKey(g.Value.PhpId)
                                  ? (from v in parentLists[g.Value.PhpId]
                                  select v).ToArray()
@@ -658,8 +654,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                         }).FirstOrDefault(),
                     Exclusions = Enumerable.Empty<DbPlayerExclusion>()
                 });
-
-            return result;
         }
         /// <summary>
         /// Настройки видимости показа на плеере
@@ -736,12 +730,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             currentWorkTasksCount += currentDownloadFilesCount;
             currentWorkTasksCount += currentUploadFilesCount;
 
-            var result = new PlayerStatusInfoModel
+            return new PlayerStatusInfoModel
             {
                 CurrentWorkTasksCount = currentWorkTasksCount
             };
-
-            return result;
         }
 
         /// <summary>
@@ -821,9 +813,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         /// <returns></returns>
         public async Task<DbVisitorStatistics[]> GetPlayerVisitorStatisticsAsync(Guid playerId)
         {
-            var result = await _context.players.SingleOrDefaultAsync(p => p.PlayerID == playerId);
+            var player = await _context.players.SingleOrDefaultAsync(p => p.PlayerID == playerId);
 
-            return result?.VisitorStatistics.ToArray();
+            return player?.VisitorStatistics.ToArray();
         }
 
         #endregion

@@ -95,7 +95,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         /// <inheritdoc />
         public Task<Guid[]> GetPlayerIdsUsingTrackByTrackUrnAsync(Guid trackId)
         {
-            return GetPlayerEntitiesUsingTrackByTrackUrn(trackId).ToArrayAsync();
+            return GetPlayerIdsUsingTrackByTrackUrn(trackId).ToArrayAsync();
         }
 
         /// <inheritdoc />

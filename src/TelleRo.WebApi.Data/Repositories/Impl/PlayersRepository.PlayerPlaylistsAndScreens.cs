@@ -126,13 +126,13 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 {
                     settings.MultiscreenDisplay = new MultiscreenDisplay
                     {
-                        LayoutWidth = Convert.ToInt32(assignedScreen.StackWidth),
-                        LayoutHeight = Convert.ToInt32(assignedScreen.StackHeight),
+                        LayoutWidth = assignedScreen.StackWidth,
+                        LayoutHeight = assignedScreen.StackHeight,
                         Displays = assignedScreens
                             .Select(z => new MultiscreenDisplayWindow
                             {
-                                Width = Convert.ToInt32(z.Width),
-                                Height = Convert.ToInt32(z.Height),
+                                Width = z.Width,
+                                Height = z.Height,
                                 Left = z.StartX,
                                 Top = z.StartY,
                                 IsPrimary = z.Screen == 1,
@@ -191,8 +191,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 settings.CompanionEnabled = playerGoogleCategoryCount > 0;
                 var player = await GetRepositoryQueryable<player>().Where(p => p.PlayerID == playerId).FirstOrDefaultAsync();
                 var company = await GetRepositoryQueryable<company>().Where(c => c.ID == player.CompanyID).FirstOrDefaultAsync();
-                settings.CompanionPivot = Convert.ToInt32(company.CompanionFactor);
-                settings.CompanionSpeed = Convert.ToInt32(company.CompanionSpeed);
+                settings.CompanionPivot = company.CompanionFactor;
+                settings.CompanionSpeed = company.CompanionSpeed;
             });
 
             var setMultiscreenAdSettings = new Func<Task>(async () =>

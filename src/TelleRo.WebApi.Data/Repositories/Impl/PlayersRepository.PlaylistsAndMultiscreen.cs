@@ -22,12 +22,12 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         async Task<PlaylistData> GetPlaylistAsync(Guid playerId, Guid? bundleId = null)
         {
             var now = DateTime.Now.ToTimeT();
-            var p = (from playlist in DataContext.playlists
-                     where playlist.PlayerID == playerId && playlist.Start <= now && playlist.End >= now
-                     from bundle in DataContext.Bundles
-                     where playlist.BundleID == bundle.BundleID && (bundleId == null || playlist.BundleID == bundleId.Value)
-                     orderby playlist.Start descending
-                     select new { playlist, bundle })
+            return (from playlist in DataContext.playlists
+                    where playlist.PlayerID == playerId && playlist.Start <= now && playlist.End >= now
+                    from bundle in DataContext.Bundles
+                    where playlist.BundleID == bundle.BundleID && (bundleId == null || playlist.BundleID == bundleId.Value)
+                    orderby playlist.Start descending
+                    select new { playlist, bundle })
                 .ToList()
                     .Select(x => new PlaylistData
                     {
@@ -46,31 +46,30 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                         Duration = TimeSpan.FromMilliseconds(x.bundle.DurationMs)
                     })
                 .FirstOrDefault();
-            return p;
         }
 
         async Task<List<string>> GetPlaylistNamesAsync(Guid playerId)
         {
-            var pl = await (from playlist in DataContext.playlists
-                            where playlist.PlayerID == playerId
-                            from bundle in DataContext.Bundles
-                            where playlist.BundleID == bundle.BundleID
-                            orderby playlist.Start descending
-                            select bundle)
-                           .ToListAsync();
-            return pl.Select(x => x.Name).ToList();
+            var bundles = await (from playlist in DataContext.playlists
+                                 where playlist.PlayerID == playerId
+                                 from bundle in DataContext.Bundles
+                                 where playlist.BundleID == bundle.BundleID
+                                 orderby playlist.Start descending
+                                 select bundle)
+                                .ToListAsync();
+            return bundles.Select(x => x.Name).ToList();
         }
 
         async Task<List<DbSpecialEventPlaylist>> GetSpecialEventPlaylists(Guid playerId)
         {
-            var pl = await (from playlist in DataContext.playlists
-                            where playlist.PlayerID == playerId
-                            from bundle in DataContext.Bundles
-                            where playlist.BundleID == bundle.BundleID
-                            orderby playlist.Start descending
-                            select bundle)
-                           .ToListAsync();
-            return pl.Select(x => new DbSpecialEventPlaylist
+            var bundles = await (from playlist in DataContext.playlists
+                                 where playlist.PlayerID == playerId
+                                 from bundle in DataContext.Bundles
+                                 where playlist.BundleID == bundle.BundleID
+                                 orderby playlist.Start descending
+                                 select bundle)
+                                .ToListAsync();
+            return bundles.Select(x => new DbSpecialEventPlaylist
             {
                 Id = x.BundleID,
                 Name = x.Name,

@@ -93,7 +93,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                             z.ClientName
                         }).ToListAsync();
 
-            var players2 = result.Select(x => new DbPlayerListInfo
+            return result.Select(x => new DbPlayerListInfo
             {
                 Account = x.Account,
                 Id = x.PlayerID,
@@ -107,8 +107,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 VideoVolume = coreZones.Where(l => x.CopyrightType.HasValue && l.HC != null && x.CopyrightType == new Guid(l.HC) && l.Z == 0).Select(y => y.A).FirstOrDefault() ?? DEFAULT_VOLUME,
                 AudioVolume = coreZones.Where(l => x.CopyrightType.HasValue && l.HC != null && x.CopyrightType == new Guid(l.HC) && l.Z == 1).Select(y => y.A).FirstOrDefault() ?? DEFAULT_VOLUME
             });
-
-            return players2;
         }
 
         // #CORPORATECOPYRIGHT
@@ -162,7 +160,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             return result?.CopyrightType;
         }
 
-        private IQueryable<Guid> GetPlayerEntitiesUsingTrackByTrackUrn(Guid trackId)
+        private IQueryable<Guid> GetPlayerIdsUsingTrackByTrackUrn(Guid trackId)
         {
             // Get playlists currently in use by other players using the same TrackID
             return from pex in from playlistSchedule in _context.playlistexts
@@ -220,13 +218,13 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             const int AccessLevelSuperAdmin = 42;
 
             // Get players available to user based on point tree
-            TreeNode<Guid>[] pointstree = await (from x in _pointTreeRepository.GetAllPoints()
-                                                 select new TreeNode<Guid>
-                                                 {
-                                                     Id = x.PointsTreeID,
-                                                     Name = x.Name,
-                                                     ParentNodeId = x.ParentID.Value
-                                                 }).ToArrayAsync();
+            TreeNode<Guid>[] tree = await (from x in _pointTreeRepository.GetAllPoints()
+                                           select new TreeNode<Guid>
+                                           {
+                                               Id = x.PointsTreeID,
+                                               Name = x.Name,
+                                               ParentNodeId = x.ParentID.Value
+                                           }).ToArrayAsync();
 
             TelleRo.Cms.EF.Entities.pointstree pointsTree;
             
@@ -239,7 +237,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             
             pointsTreeRoot = new GenericTreeNode<Guid, string>(pointsTree.PointsTreeID, pointsTree.ParentID.Value, pointsTree.Name, null);            
 
-            List<Guid> userNodes = TreeBuilder<Guid, string>.BuildGenericTree(pointsTreeRoot, pointstree).Flatten().Select(x => x.Id).ToList();
+            List<Guid> userNodes = TreeBuilder<Guid, string>.BuildGenericTree(pointsTreeRoot, tree).Flatten().Select(x => x.Id).ToList();
 
             return full && user.AccessLevel == AccessLevelSuperAdmin ? _context.players.Where(x => userNodes.Contains(x.PointsTreeID.Value)) : _context.players.Where(x => userNodes.Contains(x.PointsTreeID.Value) && x.ClientID == user.ClientId);
         }
@@ -247,13 +245,13 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         private async Task<IQueryable<player>> GetUserPlayersAsync(Guid userId)
         {
             // Get players available to user based on point tree
-            TreeNode<Guid>[] pointstree = await (from x in _pointTreeRepository.GetAllPoints()
-                                                 select new TreeNode<Guid>
-                                                 {
-                                                     Id = x.PointsTreeID,
-                                                     Name = x.Name,
-                                                     ParentNodeId = x.ParentID.Value
-                                                 }).ToArrayAsync();
+            TreeNode<Guid>[] tree = await (from x in _pointTreeRepository.GetAllPoints()
+                                           select new TreeNode<Guid>
+                                           {
+                                               Id = x.PointsTreeID,
+                                               Name = x.Name,
+                                               ParentNodeId = x.ParentID.Value
+                                           }).ToArrayAsync();
 
             UserAccount user = await _userRepository.GetUserByIdAsync(userId);            
 
@@ -264,7 +262,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             var pointsTreeRoot = new GenericTreeNode<Guid, string>(pointsTree.PointsTreeID, pointsTree.ParentID.Value, pointsTree.Name, null);
 
 
-            List<Guid> userNodes = TreeBuilder<Guid, string>.BuildGenericTree(pointsTreeRoot, pointstree).Flatten().Select(x => x.Id).ToList();
+            List<Guid> userNodes = TreeBuilder<Guid, string>.BuildGenericTree(pointsTreeRoot, tree).Flatten().Select(x => x.Id).ToList();
             return _context.players.Where(x => userNodes.Contains(x.PointsTreeID.Value) && x.ClientID == user.ClientId);
         }
 

@@ -100,7 +100,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     playerAndVideoLayout.BgFadeOut =
                         playerAndVideoLayout.FadeCross = playerAndVideoLayout.FadeIn = playerAndVideoLayout.FadeOut = 0;
 
-            var playerSettings = await _context.players
+            var player = await _context.players
                 .SingleAsync(p => p.PlayerID == playerId);
 
             var limitSettings = await _context.playerlimits.SingleOrDefaultAsync(l => l.PlayerID == playerId);
@@ -113,7 +113,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             bgLayout.Width = settings.Video.Width;
             bgLayout.Height = settings.Video.Height;
 
-            playerSettings.ReportDisabled = settings.NotNotify;
+            player.ReportDisabled = settings.NotNotify;
 
             playerLayout.Volume = settings.Volume.AudioVolume;
             bgVideoLayout.Volume = settings.Volume.ReelsVolume;
@@ -150,19 +150,19 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 {
                     MasterPlayerIPAddressStr = settings?.MultiscreenSettings?.MasterPlayerIPAddress?.ToString() ?? string.Empty,
                     MultiscreenModeId = settings?.MultiscreenSettings?.MultiscreenMode ?? PlayerMultiscreenModeStrings.None,
-                    OwnedByClientId = playerSettings.ClientID.Value,
+                    OwnedByClientId = player.ClientID.Value,
                 };
                 _context.PlayerMultiscreenSettingsEntities.Add(multiscreenSettings);
 
                 await _context.SaveChangesAsync();
 
-                var m  = new PlayerMultiscreenSettingsEntityPlayerEntityMap
+                var settingsMap  = new PlayerMultiscreenSettingsEntityPlayerEntityMap
                 {
                     PlayerId = playerId,
                     SettingsId = multiscreenSettings.Id
                 };
 
-                _context.PlayerMultiscreenSettingsEntityPlayerEntityMap.Add(m);
+                _context.PlayerMultiscreenSettingsEntityPlayerEntityMap.Add(settingsMap);
             }
 
             multiscreenSettings.MasterPlayerIPAddressStr = settings?.MultiscreenSettings?.MasterPlayerIPAddress?.ToString() ?? multiscreenSettings.MasterPlayerIPAddressStr;

@@ -95,7 +95,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     CustomerParentId = x.point.ParentId
                 });                
 
-            var query = customerQuery.Select(customer => new
+            return customerQuery.Select(customer => new
                 {
                     customer = customer,
                     licenses = _context.playerlicenses.Where(license => license.OwnerClientId == customer.ClientId)
@@ -117,8 +117,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                         OwnerClientId = license.OwnerClientId                        
                     }
                 );
-
-            return query;
         }
 
         public async Task<DbLicenseSettings> LoadLicenseAsync(Guid licenseId)
@@ -181,7 +179,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     CustomerParentId = x.point.ParentId
                 });                
 
-            var query = customerQuery.Select(customer => new
+            return customerQuery.Select(customer => new
                 {
                     customer = customer,                    
                     addresses = _context.playerlicenses
@@ -244,8 +242,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                         CustomerNumber = result.customer.CustomerNumber
                     }
                 );
-
-            return query;
         }
     }
 }

@@ -67,7 +67,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             using (var transaction = new TransactionScope(TransactionScopeAsyncFlowOption.Enabled))
             {
                 var now = DateTime.Now;
-                var licenseId = Guid.NewGuid();
                 var newPlayer = new player
                 {
                     PlayerID = playerId,
