@@ -35,11 +35,11 @@ namespace TelleRo.WebApi.Data.Models.Bundles
 			return (sortOrder == SortOrder.Descending
 				? nodes?.Where(filterby)
 					?.OrderByDescending((x) => !x.IsLeaf)
-					?.ThenBy((x) => ((Cms.Dto.Dal.Reels.DbReelPlaylist)x.Data)?.IsArchived ?? true)
+					?.ThenBy((x) => x.Data?.IsArchived ?? true)
 					?.ThenByDescending(orderby, StringComparer.OrdinalIgnoreCase.WithNaturalSort())
 				: nodes?.Where(filterby)
 					?.OrderByDescending((x) => !x.IsLeaf)
-					?.ThenBy((x) => ((Cms.Dto.Dal.Reels.DbReelPlaylist)x.Data)?.IsArchived ?? true)
+					?.ThenBy((x) => x.Data?.IsArchived ?? true)
 					?.ThenBy(orderby, StringComparer.OrdinalIgnoreCase.WithNaturalSort()))
 				?? Enumerable.Empty<Cms.Core.Models.GenericTreeNode<int, Cms.Dto.Dal.Reels.DbReelPlaylistMaterialized>>();
 		}
@@ -49,11 +49,11 @@ namespace TelleRo.WebApi.Data.Models.Bundles
 			return (sortOrder == SortOrder.Descending
 				? nodes?.Where(filterby)
 					?.OrderByDescending((x) => !x.IsLeaf)
-					?.ThenBy((x) => ((Cms.Dto.Dal.Reels.DbReelPlaylist)x.Data)?.IsArchived ?? true)
+					?.ThenBy((x) => x.Data?.IsArchived ?? true)
 					?.ThenByDescending(orderby)
 				: nodes?.Where(filterby)
 					?.OrderByDescending((x) => !x.IsLeaf)
-					?.ThenBy((x) => ((Cms.Dto.Dal.Reels.DbReelPlaylist)x.Data)?.IsArchived ?? true)
+					?.ThenBy((x) => x.Data?.IsArchived ?? true)
 					?.ThenBy(orderby))
 				?? Enumerable.Empty<Cms.Core.Models.GenericTreeNode<int, Cms.Dto.Dal.Reels.DbReelPlaylistMaterialized>>();
 		}

@@ -1,7 +1,7 @@
 namespace TelleRo.WebApi.Data.Repositories.Adverts
 {
     /// <summary>
-    /// Models a filter for adverzise repraisal
+    /// Models a filter for advert retrieval
     /// </summary>
     public class AdvertFiltering
     {

@@ -59,7 +59,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
                 .Select(x => BuildEventAdvertScheduleAsync((x.@event, x.suppressAds, x.id, x.playlistId), readPlayerIds));
 
             var allEventSchedules = eventSchedules.Select(x => x.Result);
-            var schedules = (await _context.AdvertIntervalMinutesSchedules
+            var intervalMinutesSchedules = (await _context.AdvertIntervalMinutesSchedules
                 .Where(imin => imin.PlaylistId == advertPlaylistId)
                 .Select(imin => new { id = imin.Id, every = imin.IntervalMinutes, playlistId = imin.PlaylistId, priority = imin.PlayOrder, dateEnd = imin.DateEnd, dateStart = imin.DateStart, timeEnd = imin.TimeEnd, timeStart = imin.TimeStart, weekDays = imin.WeekDays })
                 .ToArrayAsync()).Select(x => BuildIntervalMinutesAdvertScheduleAsync((x.id, x.every, x.playlistId, x.priority, x.dateStart.ToDateTime(), x.dateEnd.ToDateTime(), TimeSpan.FromSeconds(x.timeStart), TimeSpan.FromSeconds(x.timeEnd), x.weekDays), readPlayerIds));
@@ -74,7 +74,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
 
             return regularSchedules
                 .Concat(allEventSchedules)
-                .Concat(schedules.Select(x => x.Result))
+                .Concat(intervalMinutesSchedules.Select(x => x.Result))
                 .Concat(intervalTracksSchedules.Select(x => x.Result))
                 .Concat(timeSchedules.Select(x => x.Result)).ToArray();
         }

@@ -35,7 +35,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts {
                     ScheduleWeekDaysStr = x.WeekDays,
                     SchedulePlayerIds = new [] { x.PlayerIds }
                 });
-            var events1 = (await _context.AdvertEventSchedules
+            var eventSchedules = (await _context.AdvertEventSchedules
                 .Join(_context.AdvertEventPlayerMaps,
                     e  => e.ScheduleId,
                     em => em.ScheduleId,
@@ -65,7 +65,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts {
                     ScheduleTimeStart = TimeSpan.Zero,
                     ScheduleWeekDaysStr = string.Empty
                 });
-            var intervals1 = (await _context.AdvertIntervalMinutesSchedules
+            var intervalMinutesSchedules = (await _context.AdvertIntervalMinutesSchedules
                 .Join(_context.AdvertIntervalMinutesPlayerMaps,
                     imin => imin.ScheduleId,
                     map => map.ScheduleId,
@@ -98,7 +98,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts {
                     ScheduleTimeStart = x.TimeStart,
                     ScheduleWeekDaysStr = x.WeekDays
                 });
-            var tracks1 = (await _context.AdvertIntervalTracksSchedules
+            var intervalTracksSchedules = (await _context.AdvertIntervalTracksSchedules
                 .Join(_context.AdvertIntervalTracksSchedulePlayerMaps,
                     itrack => itrack.ScheduleId,
                     map => map.ScheduleId,
@@ -131,7 +131,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts {
                     ScheduleTimeStart = x.TimeStart,
                     ScheduleWeekDaysStr = x.WeekDays
                 });
-            var exacts1 = (await _context.AdvertExactTimeSchedules
+            var exactTimeSchedules = (await _context.AdvertExactTimeSchedules
                 .Join(_context.AdvertExactTimeSchedulePlayerMaps,
                     etime => etime.ScheduleId,
                     map => map.ScheduleId,
@@ -165,7 +165,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts {
                                 .Where(y => y > -1).OrderByDescending(q => q).ToArray()
                 });
             return
-                reels.Concat(events1).Concat(intervals1).Concat(tracks1).Concat(exacts1)
+                reels.Concat(eventSchedules).Concat(intervalMinutesSchedules).Concat(intervalTracksSchedules).Concat(exactTimeSchedules)
                 .ToArray();
         }
     }

@@ -16,7 +16,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
     public partial class AdvertsRepository
     {
         public async Task<DbMixedAdvertSchedule[]> GetAdvertSchedulesNoTimes(Guid playerId, Guid advertPlaylistId) {
-            var advertSchedules1 = (await (
+            var regularSchedules = (await (
 
                 from ii in GetPlaylistScheduleItems(advertPlaylistId)
 
@@ -54,7 +54,7 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
             });
 
 
-            var advertSchedules2 = (await ( 
+            var eventSchedules = (await ( 
 
                 from ie in _playlistScheduleEvents
 
@@ -262,8 +262,8 @@ namespace TelleRo.WebApi.Data.Repositories.Adverts
             });
 
 
-            return advertSchedules1
-                .Concat(advertSchedules2)
+            return regularSchedules
+                .Concat(eventSchedules)
                 .Concat(intervalMinutesExecTime)
                 .Concat(intervalTracksExecTime)
                 .Concat(exactTimeExecTime)

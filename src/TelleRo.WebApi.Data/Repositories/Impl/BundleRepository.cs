@@ -74,7 +74,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         /// <returns></returns>
         public override Task AddAsync(Bundle item)
         {
-            return this.AddAsync(item, Guid.Parse("52140BF7-83FD-4C55-80E2-BA9AB9E9CAA1"));
+            return this.AddAsync(item, UserPlaylistCopyrightType);
         }
 
         /// <summary>
@@ -206,8 +206,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                                       SrcName = srcPlaylist.Name
                                                   }).ToListAsync();
 
-            var ret = bundleIdsWithSourceNames.ToDictionary(x => x.BundleID, x => (x.SrcName ?? x.Name));
-            return ret;
+            return bundleIdsWithSourceNames.ToDictionary(x => x.BundleID, x => (x.SrcName ?? x.Name));
         }
 
         /// <summary>
@@ -318,8 +317,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                                    where playlist.ClientId == clientId && track.URN == trackUrn.ToString()
                                    select new { playlist.BundleID, playlist.Name }).Distinct().ToListAsync();
 
-            var ret = playlists.ToDictionary(pl => pl.BundleID, pl => pl.Name);
-            return ret;
+            return playlists.ToDictionary(pl => pl.BundleID, pl => pl.Name);
         }
 
 
@@ -648,11 +646,11 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public void RemovePlaylistById(Guid userPlaylistId)
         {
-            var rows = _context.bundles.SingleOrDefault(x => x.BundleID == userPlaylistId);
+            var playlist = _context.bundles.SingleOrDefault(x => x.BundleID == userPlaylistId);
 
-            if (rows != null)
+            if (playlist != null)
             {
-                _context.bundles.Remove(rows);
+                _context.bundles.Remove(playlist);
             }
         }
 

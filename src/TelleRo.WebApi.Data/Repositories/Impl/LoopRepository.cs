@@ -36,8 +36,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         public async Task<IEnumerable<corezoneloop>> GetLoopsAsync(IEnumerable<Guid> reelIds)
         {
             var reels = reelIds.ToArray();
-            var result = await GetRepositoryQueryable<corezoneloop>().Where(z => reels.Contains(z.ZoneLoopID)).ToListAsync();
-            return result;
+            return await GetRepositoryQueryable<corezoneloop>().Where(z => reels.Contains(z.ZoneLoopID)).ToListAsync();
         }
     }
 }

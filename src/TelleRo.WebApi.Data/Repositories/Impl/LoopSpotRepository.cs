@@ -22,30 +22,30 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public static List<corezoneloopspot> CreateSpots(DbReel reel, corezoneloop loop, CoreDesign design, int defaultDurationS)
         {
-            var r = new DbReelRecordData(reel);
+            var reelRecord = new DbReelRecordData(reel);
             var seconds = design.DurationMs.HasValue ? (int)Math.Ceiling(TimeSpan.FromMilliseconds(design.DurationMs.Value).TotalSeconds) : (int?)null;
-            return CreateSpots(r, loop.ZoneLoopID, seconds, defaultDurationS);
+            return CreateSpots(reelRecord, loop.ZoneLoopID, seconds, defaultDurationS);
         }
 
         public static List<corezoneloopspot> CreateSpots(IDbReelRecordData reel, Guid zoneLoopId, int? durationSeconds, int defaultDurationS)
         {
             var records = new List<corezoneloopspot>();
-            var weekDaysMask = 0x1;
+            var min5Bit = 0x1;
 
             var reelStart = TimeSpan.FromSeconds(reel.StartTimeS);
 
             var hours = TimeSpan.FromHours(Math.Floor(reelStart.TotalHours));
-            var minutes = reelStart - reelStart.Subtract(hours);
+            var hourStart = reelStart - reelStart.Subtract(hours);
             for (var secondsOffset = 0; secondsOffset < (60 * 60); secondsOffset += (5 * 60))
             {
-                if ((reel.Min5Mask & weekDaysMask) == weekDaysMask)
+                if ((reel.Min5Mask & min5Bit) == min5Bit)
                 {
-                    var reelTime = minutes.Add(TimeSpan.FromSeconds(secondsOffset));
+                    var reelTime = hourStart.Add(TimeSpan.FromSeconds(secondsOffset));
                     if (reelTime < reelStart) reelTime = reelTime.Add(TimeSpan.FromHours(1));
 
                     for (var time = (int)reelTime.TotalSeconds; time < reel.EndTimeS; time += (60 * 60))
                     {
-                        var r = new corezoneloopspot
+                        var spot = new corezoneloopspot
                         {
                             ZoneLoopSpotID = Guid.NewGuid(),
                             ZoneLoopID = zoneLoopId,
@@ -60,11 +60,11 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                             WeekDays = reel.WeekDays
                         };
 
-                        records.Add(r);
+                        records.Add(spot);
                     }                
                 }
 
-                weekDaysMask <<= 1;
+                min5Bit <<= 1;
             }
 
             return records;
@@ -72,8 +72,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<IEnumerable<corezoneloopspot>> GetSpotsAsync(List<Guid?> reelIds)
         {
-            var result = await GetRepositoryQueryable<corezoneloopspot>().Where(s => reelIds.Contains(s.ZoneLoopID)).ToListAsync();
-            return result;
+            return await GetRepositoryQueryable<corezoneloopspot>().Where(s => reelIds.Contains(s.ZoneLoopID)).ToListAsync();
         }
     }
 }

@@ -53,16 +53,16 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             }
             else
             {
-                var parentFold = _context.ReelPlaylistFolders.SingleOrDefault(x => x.Id == parentId);
+                var requestedFolder = _context.ReelPlaylistFolders.SingleOrDefault(x => x.Id == parentId);
 
-                if (parentFold == null || parentFold.Left < userRootFolder.Left || parentFold.Right > userRootFolder.Right)
+                if (requestedFolder == null || requestedFolder.Left < userRootFolder.Left || requestedFolder.Right > userRootFolder.Right)
                 {
                     parentFolder = userRootFolder;
                     parentId = parentFolder.Id;
                 }
                 else
                 {
-                    parentFolder = parentFold;
+                    parentFolder = requestedFolder;
                 }
             }
 

@@ -73,8 +73,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         async Task DeleteLoopsNotBindedToReelsAsync(Guid playerId)
         {
-            var w = new Stopwatch();
-            w.Restart();
+            var stopwatch = new Stopwatch();
+            stopwatch.Restart();
             _log.LogDebug($"Start: removing corezoneloops that is not binded to reels, playerId={playerId}");
 
             // ZONE LOOPS (CORE AND ADVIEWERS) CLEARING
@@ -93,18 +93,18 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 _context.corezoneloops.RemoveRange(loops);
                 await _context.SaveChangesAsync();
             }
-            w.Stop();
-            _log.LogDebug($"Done: removing zone loops that is not binded to reels. playerId={playerId}, elapsed {w.ElapsedMilliseconds} ms");
+            stopwatch.Stop();
+            _log.LogDebug($"Done: removing zone loops that is not binded to reels. playerId={playerId}, elapsed {stopwatch.ElapsedMilliseconds} ms");
         }
         public async Task CopyReelsAsync(List<reel> reelsToAdd, Guid srcPlayerId, Guid dstPlayerId)
         {
-            var w = new Stopwatch();
+            var stopwatch = new Stopwatch();
 
-            w.Restart();
+            stopwatch.Restart();
             _log.LogDebug($"Starting copy {reelsToAdd.Count} reels from player {srcPlayerId} to player {dstPlayerId}");
             await AddRangeAsync(reelsToAdd);
-            w.Stop();
-            _log.LogDebug($"Copying reels from player {srcPlayerId} to {dstPlayerId} done, elapsed {w.ElapsedMilliseconds} ms");
+            stopwatch.Stop();
+            _log.LogDebug($"Copying reels from player {srcPlayerId} to {dstPlayerId} done, elapsed {stopwatch.ElapsedMilliseconds} ms");
 
 
             await DeleteLoopsNotBindedToReelsAsync(dstPlayerId);
