@@ -50,9 +50,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<System.Guid?> GetCopyrightTypeForPlaylistByPlaylistIdAsync(System.Guid playlistId)
         {
-            var appPlayer = await _context.bundle_settings.SingleOrDefaultAsync(x => x.BundleID == playlistId);
+            var playlistSettings = await _context.bundle_settings.SingleOrDefaultAsync(x => x.BundleID == playlistId);
             
-            return appPlayer?.CopyrightType;
+            return playlistSettings?.CopyrightType;
         }
 
         public async Task<IReadOnlyCollection<System.Guid>> GetCopyrightTypeIdByCopyrightTypeGroupIdsAsync(IReadOnlyCollection<System.Guid> copyrightFilter)

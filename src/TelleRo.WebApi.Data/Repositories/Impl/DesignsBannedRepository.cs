@@ -49,7 +49,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         {
             var clientIds = _context.players.Where(x => x.PlayerID == playerId).Select(x => x.ClientID);
             var selectedBanned = _context.players.Where(x => clientIds.Contains(x.ClientID) && x.PlayerID != playerId)
-                .Where(jBanned => !_context.designsbanneds.Any(x => x.URN == urn && x.PlayerID == jBanned.PlayerID));
+                .Where(player => !_context.designsbanneds.Any(x => x.URN == urn && x.PlayerID == player.PlayerID));
 
             var itemsToAdd = selectedBanned.Select(x => new
             {

@@ -110,7 +110,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public Task UpdatePlayersAsync(int surveyId, Guid[] playersToAdd, Guid[] playersToDelete)
         {
-            var playersToDeleteEnum = _context.PcSurveyPlayerMaps
+            var mapsToDelete = _context.PcSurveyPlayerMaps
                         .Where(x => x.PCSurveyId == surveyId && playersToDelete.Contains(x.PlayerId));
 
             var playersToAddArray = playersToAdd
@@ -121,7 +121,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 })
                 .ToArray();
 
-            _context.PcSurveyPlayerMaps.RemoveRange(playersToDeleteEnum);
+            _context.PcSurveyPlayerMaps.RemoveRange(mapsToDelete);
 
             _context.PcSurveyPlayerMaps.AddRange(playersToAddArray);
 

@@ -29,15 +29,15 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         {
             using (var transaction = new TransactionScope(TransactionScopeAsyncFlowOption.Enabled))
             {
-                foreach (var i in items)
+                foreach (var item in items)
                 {
                     await _context.Database.
                         ExecuteSqlCommandAsync("INSERT IGNORE INTO coreplaylog (PlayerID, BundleID, URN, Played)" +
                                                " VALUES (@playerID, @bundleId, @urn, @played);",
-                            new MySqlParameter("playerId", i.PlayerID),
-                            new MySqlParameter("bundleId", i.BundleID),
-                            new MySqlParameter("urn", i.URN),
-                            new MySqlParameter("played", i.Played));
+                            new MySqlParameter("playerId", item.PlayerID),
+                            new MySqlParameter("bundleId", item.BundleID),
+                            new MySqlParameter("urn", item.URN),
+                            new MySqlParameter("played", item.Played));
                 }
                 
                 transaction.Complete();
@@ -60,7 +60,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         public System.DateTime? GetMaxLogDate(System.Guid playerId)
         {
             var result = this._context.coreplaylogs.Where(x => x.PlayerID == playerId).Select(x => x.Played).DefaultIfEmpty(0).Max().GetValueOrDefault();
-            return result <= 0 ? (System.DateTime?) null : result.ToDateTime();
+            return result <= 0 ? null : result.ToDateTime();
         }
 
         public IQueryable<PlayLogJoin> GetPlayLog(System.Guid playerId, long dateFrom, long dateTo)

@@ -111,43 +111,43 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<List<PlayerUpdateDto>> GetUpdatesAsync(PlayerUpdateDtoFilter updateInfo)
         {
-            var update = _context.PlayerUpdates.AsQueryable();
+            var updates = _context.PlayerUpdates.AsQueryable();
 
 
             if (!string.IsNullOrEmpty(updateInfo.Checksum))
             {
-                update = update.Where(x => x.Checksum == updateInfo.Checksum);
+                updates = updates.Where(x => x.Checksum == updateInfo.Checksum);
             }
             if (!string.IsNullOrEmpty(updateInfo.OsArch))
             {
-                update = update.Where(x => x.OsArch == updateInfo.OsArch);
+                updates = updates.Where(x => x.OsArch == updateInfo.OsArch);
             }
             if (!string.IsNullOrEmpty(updateInfo.OsType))
             {
-                update = update.Where(x => x.OsType == updateInfo.OsType);
+                updates = updates.Where(x => x.OsType == updateInfo.OsType);
             }
             if (!string.IsNullOrEmpty(updateInfo.OsVersion))
             {
-                update = update.Where(x => x.OsVersion == updateInfo.OsVersion);
+                updates = updates.Where(x => x.OsVersion == updateInfo.OsVersion);
             }
             if (!string.IsNullOrEmpty(updateInfo.PlayerType))
             {
-                update = update.Where(x => x.PlayerType == updateInfo.PlayerType);
+                updates = updates.Where(x => x.PlayerType == updateInfo.PlayerType);
             }
             if (!string.IsNullOrEmpty(updateInfo.Type))
             {
-                update = update.Where(x => x.Type == updateInfo.Type);
+                updates = updates.Where(x => x.Type == updateInfo.Type);
             }
             if (!string.IsNullOrEmpty(updateInfo.Version))
             {
                 System.Version version = System.Version.Parse(updateInfo.Version);
 
-                var recordVersions = await update
+                var recordVersions = await updates
                     .ToDictionaryAsync(key => key.Id, val => System.Version.Parse(val.Version));
 
                 var newerVersionsRecordIds = recordVersions.Where(x => x.Value >= version).Select(x => x.Key);
 
-                update = update.Where(x => newerVersionsRecordIds.Contains(x.Id));
+                updates = updates.Where(x => newerVersionsRecordIds.Contains(x.Id));
 
             }
             if (!string.IsNullOrEmpty(updateInfo.ReleaseType))
@@ -155,23 +155,23 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                 switch (updateInfo.ReleaseType.ToUpperInvariant())
                 {
                     case ("ALPHA"):
-                        update = update.Where(x => x.ReleaseType == "ALPHA" || x.ReleaseType == "BETA" || x.ReleaseType == "RELEASE");
+                        updates = updates.Where(x => x.ReleaseType == "ALPHA" || x.ReleaseType == "BETA" || x.ReleaseType == "RELEASE");
                         break;
                     case ("BETA"):
-                        update = update.Where(x => x.ReleaseType == "BETA" || x.ReleaseType == "RELEASE");
+                        updates = updates.Where(x => x.ReleaseType == "BETA" || x.ReleaseType == "RELEASE");
                         break;
                     case ("RELEASE"):
                     default:
-                        update = update.Where(x => x.ReleaseType == "RELEASE");
+                        updates = updates.Where(x => x.ReleaseType == "RELEASE");
                         break;
                 }
             }
             else
             {
-                update = update.Where(x => x.ReleaseType == "RELEASE");
+                updates = updates.Where(x => x.ReleaseType == "RELEASE");
             }
 
-            return await update.Select(x => new PlayerUpdateDto
+            return await updates.Select(x => new PlayerUpdateDto
             {
                 Id = x.Id,
                 OsType = x.OsType,

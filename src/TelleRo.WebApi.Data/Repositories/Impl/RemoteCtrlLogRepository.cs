@@ -18,10 +18,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         {
             var lastLoggedEventDateTime = Model.Any(x => x.PlayerId == playerId) ? Model.Where(x => x.PlayerId == playerId).Max(x => x.LoggedUtc) : DateTime.MinValue.ToUniversalTime();
 
-            IEnumerable<remote_ctrl_log> news = logEntries.Where(x => x.LoggedUtc > lastLoggedEventDateTime)
+            IEnumerable<remote_ctrl_log> newLogs = logEntries.Where(x => x.LoggedUtc > lastLoggedEventDateTime)
                                             .Select(x => new remote_ctrl_log() { Code = x.Code, Data = x.Data, Level = x.Level, PlayerId = playerId, SourceId = x.SourceId, LoggedUtc = x.LoggedUtc });
 
-            UnitOfWork.AddRange(news);
+            UnitOfWork.AddRange(newLogs);
             return UnitOfWork.SaveChangesAsync();
 
         }

@@ -59,21 +59,21 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<UpdateSettings> GetSettingsAsync(Guid playerId)
         {
-            RemoteCtrlSettings res = await _context.RemoteCtrlSettings.Where(x => x.PlayerId == playerId).FirstOrDefaultAsync();
-            if (res == default(RemoteCtrlSettings))
+            RemoteCtrlSettings settings = await _context.RemoteCtrlSettings.Where(x => x.PlayerId == playerId).FirstOrDefaultAsync();
+            if (settings == default(RemoteCtrlSettings))
             {
                 return null;
             }
             return new UpdateSettings()
             {
-                Id = res.Id,
-                PlayerId = res.PlayerId,
-                CheckDelay = TimeSpan.FromSeconds(res.CheckDelay),
-                DownloadEnd = res.DownloadEnd,
-                DownloadStart = res.DownloadStart,
-                ReleaseType = res.ReleaseType,
-                UpdateEnd = res.UpdateEnd,
-                UpdateStart = res.UpdateStart
+                Id = settings.Id,
+                PlayerId = settings.PlayerId,
+                CheckDelay = TimeSpan.FromSeconds(settings.CheckDelay),
+                DownloadEnd = settings.DownloadEnd,
+                DownloadStart = settings.DownloadStart,
+                ReleaseType = settings.ReleaseType,
+                UpdateEnd = settings.UpdateEnd,
+                UpdateStart = settings.UpdateStart
             };
         }
     }

@@ -114,9 +114,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
         /// <inheritdoc />
         public void Update<T>(T item) where T : class
         {
-            var entity = Entry(item);
+            var entry = Entry(item);
 
-            entity.State = EntityState.Modified;
+            entry.State = EntityState.Modified;
         }
 
         /// <summary>

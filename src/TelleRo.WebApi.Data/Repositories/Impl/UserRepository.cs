@@ -54,8 +54,8 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
             var accounts = (homeGroupId.HasValue)
                 ? _context.UserAccounts.Where(userAccount => userAccount.HomeGroupId == homeGroupId)
                 : _context.UserAccounts.Select(userAccount => userAccount); 
-            var j1 = accounts.Join(_context.pointstrees, a => a.HomeGroupId, pt => pt.PointsTreeID, (ua, pt) => new {ua, pt});
-            var res = j1.Join(_context.ReelPlaylistFolders, h => h.ua.AdvertHomeFolderId, af => af.Id,
+            var accountsWithHomeFolder = accounts.Join(_context.pointstrees, a => a.HomeGroupId, pt => pt.PointsTreeID, (ua, pt) => new {ua, pt});
+            return accountsWithHomeFolder.Join(_context.ReelPlaylistFolders, h => h.ua.AdvertHomeFolderId, af => af.Id,
                 (h, af) => new UserInfo
                 {
                     Id = h.ua.Id,
@@ -69,8 +69,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
                     Email = h.ua.Email, 
                     Login = h.ua.Login
                 });
-            
-            return res;
         }
 
         public IQueryable<UserInfo> GetByClientId(Guid clientId)
@@ -78,11 +76,10 @@ namespace TelleRo.WebApi.Data.Repositories.Impl
 
         public async Task<Guid[]> GetAvalibleCopyrighGroupsAsync(Guid clientId)
         {
-            var res = await _context.AllowedCopyright
+            return await _context.AllowedCopyright
                 .Where(x => x.ClientId == clientId)
                 .Select(x => x.CopyrighGroupID)
                 .ToArrayAsync();
-            return res;
         }
 
         public Task<Client> GetClientAsync(Guid clientId)

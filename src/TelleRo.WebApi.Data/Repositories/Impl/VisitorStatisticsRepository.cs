@@ -63,7 +63,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
 					throw new NotSupportedException();
 			}
 
-			var result = new DbVisitorStatisticsByGendersAndDate {
+			return new DbVisitorStatisticsByGendersAndDate {
 				Female = visitorStatisticsByGender.Where(vlg => vlg.Gender == 0)
 					.ToDictionary(x => x.Time,
 						x => new DbCountWithGender {
@@ -83,8 +83,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
 					MinCount = visitorStatisticsByGender.Any() ? visitorStatisticsByGender.Min(x => x.Count) : 0
 				}
 			};
-
-			return result;
 		}
 
 		public async Task<DbVisitorStatisticsByAgeAndGender> GetClientVisitorStatisticsByAgeAndGenderAsync(Guid clientId, DateTime dateFrom,
@@ -113,9 +111,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
 						lGroup.Key.age,
 						count = lGroup.Count()
 					});
-			var totalCount = await query.ToListAsync();
-			var totalCountReadOnly = totalCount.AsReadOnly();
-			var total = totalCountReadOnly.Any() ? totalCountReadOnly.Sum(x => x.count) : 0;
+			var groupCounts = await query.ToListAsync();
+			var groupCountsReadOnly = groupCounts.AsReadOnly();
+			var total = groupCountsReadOnly.Any() ? groupCountsReadOnly.Sum(x => x.count) : 0;
 
 			var malesChildren = await query
 				.Where(vlg => vlg.gender && (vlg.age >= CHILDREN_MIN_AGE && vlg.age <= CHILDREN_MAX_AGE))
@@ -166,7 +164,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
 				}).ToListAsync();
 			var femalesEldersReadOnly = femalesElders.AsReadOnly();
 
-			var result = new DbVisitorStatisticsByAgeAndGender {
+			return new DbVisitorStatisticsByAgeAndGender {
 				FemaleChildren = femalesChildrenReadOnly,
 				FemaleElders = femalesEldersReadOnly,
 				FemaleMiddleAge = femalesMiddleAgeReadOnly,
@@ -176,8 +174,6 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
 				MaleMiddleAge = malesMiddleAgeReadOnly,
 				MaleTeens = malesTeensReadOnly
 			};
-
-			return result;
 		}
 
 		public async Task<DbVisitorStatisticsByAge> GetClientVisitorStatisticsByAgeAsync(Guid clientId, DateTime dateFrom, DateTime dateTo,
@@ -202,9 +198,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
 						lGroup.Key.age,
 						count = lGroup.Count()
 					});
-			var totalCount = await query.ToListAsync();
-			var totalCountReadOnly = totalCount.AsReadOnly();
-			var total = totalCountReadOnly.Any() ? totalCountReadOnly.Sum(x => x.count) : 0;
+			var groupCounts = await query.ToListAsync();
+			var groupCountsReadOnly = groupCounts.AsReadOnly();
+			var total = groupCountsReadOnly.Any() ? groupCountsReadOnly.Sum(x => x.count) : 0;
 
 			var children = await query.Where(vlg => (vlg.age >= CHILDREN_MIN_AGE && vlg.age <= CHILDREN_MAX_AGE)).Select(x => new DbCountWithAge {
 				Age = x.age, CountPercent = (double)x.count / total * 100, Count = x.count
@@ -226,11 +222,9 @@ namespace TelleRo.WebApi.Data.Repositories.Impl {
 			}).ToListAsync();
 			var eldersReadOnly = elders.AsReadOnly();
 
-			var result = new DbVisitorStatisticsByAge {
+			return new DbVisitorStatisticsByAge {
 				Children = childrenReadOnly, Teens = teensReadOnly, MiddleAge = middleAgeReadOnly, Elders = eldersReadOnly
 			};
-
-			return result;
 		}
 
 		private static (DateTime dateFrom, DateTime dateTo) AdjustDates(DateTime dateFrom, DateTime dateTo) {

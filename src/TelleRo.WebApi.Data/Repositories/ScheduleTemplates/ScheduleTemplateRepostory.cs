@@ -118,7 +118,7 @@ namespace TelleRo.WebApi.Data.Repositories.ScheduleTemplates
                 BundleID = x.ForPlaylistId,
                 End = x.DateEnd.Date.ToTimeT(),
                 EndTimeS = (int) x.TimeEnd.TotalSeconds,
-                Percent = (int) x.Percent,
+                Percent = x.Percent,
                 PlayerID = playerId,
                 PlaylistID = Guid.NewGuid(),
                 Shuffle = x.Shuffle,

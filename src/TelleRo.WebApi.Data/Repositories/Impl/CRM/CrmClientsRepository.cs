@@ -29,7 +29,7 @@ namespace TelleRo.WebApi.Data.Repositories.Impl.CRM
         public async Task<List<crm_client>> GetClientListByIdAsync(List<long> ids)
         {
             return await _context.crm_clients
-                 .Where(x => ids.Contains((long)x.Id))
+                 .Where(x => ids.Contains(x.Id))
                  .ToListAsync();
         }
 
