@@ -20,29 +20,29 @@ namespace MySql.Data.EntityFramework.SqlGen
             return Canonical(function.Name, arguments);
         }
 
-        private static string Canonical(string name, string[] a)
+        private static string Canonical(string name, string[] arguments)
         {
             switch (name)
             {
                 case "ToLower":
-                    return "LOWER(" + a[0] + ")";
+                    return "LOWER(" + arguments[0] + ")";
 
                 // Date and time.
                 case "CurrentDateTime":
                     return "NOW(6)";
                 case "TruncateTime":
-                    return "CAST(DATE(" + a[0] + ") AS DATETIME)";
+                    return "CAST(DATE(" + arguments[0] + ") AS DATETIME)";
                 case "AddHours":
-                    return DateAdd(a, "HOUR");
+                    return DateAdd(arguments, "HOUR");
 
                 default:
                     throw new NotSupportedException("MariaDB provider: the canonical function Edm." + name + " is not supported.");
             }
         }
 
-        private static string DateAdd(string[] a, string unit)
+        private static string DateAdd(string[] arguments, string unit)
         {
-            return "DATE_ADD(" + a[0] + ", INTERVAL (" + a[1] + ") " + unit + ")";
+            return "DATE_ADD(" + arguments[0] + ", INTERVAL (" + arguments[1] + ") " + unit + ")";
         }
     }
 }

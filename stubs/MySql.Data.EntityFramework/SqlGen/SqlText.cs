@@ -109,7 +109,7 @@ namespace MySql.Data.EntityFramework.SqlGen
                 hours,
                 abs.Minutes,
                 abs.Seconds,
-                abs.Ticks % TimeSpan.TicksPerSecond / 10);
+                abs.Ticks % TimeSpan.TicksPerSecond / TimeSpan.TicksPerMicrosecond);
         }
     }
 }
