@@ -19,7 +19,7 @@ using Xunit;
 namespace TelleRo.WebApi.Data.Tests.Players
 {
     /// <summary>
-    /// Jobs P6-P15: lists, settings, playlists, usage, multiscreen, status, visitor statistics.
+    /// Lists, settings, playlists, usage, multiscreen, status, visitor statistics.
     /// </summary>
     public class PlayersListsAndSettingsTests
     {
@@ -42,7 +42,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         };
 
         [Fact]
-        public async Task P6_ListPlayers()
+        public async Task ListPlayers()
         {
             var client = Guid.NewGuid();
             var p = Players(client, 3);
@@ -108,7 +108,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P6_ListPlayersOfTheUsersTree()
+        public async Task ListPlayersOfTheUsersTree()
         {
             var client = Guid.NewGuid();
             Guid root = Guid.NewGuid(), child = Guid.NewGuid(), userId = Guid.NewGuid();
@@ -163,7 +163,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P7_ReadSettings()
+        public async Task ReadSettings()
         {
             var client = Guid.NewGuid();
             var p = Players(client, 2);
@@ -211,7 +211,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P8_SaveSettings()
+        public async Task SaveSettings()
         {
             var client = Guid.NewGuid();
             var p = Players(client, 2);
@@ -260,7 +260,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P9_PcBackofficeSettings()
+        public async Task PcBackofficeSettings()
         {
             var client = Guid.NewGuid();
             var p = Players(client, 2);
@@ -293,7 +293,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P10_SchedulePlaylists()
+        public async Task SchedulePlaylists()
         {
             var client = Guid.NewGuid();
             var p = Players(client, 2);
@@ -344,7 +344,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P11_SpecialEventPlaylists()
+        public async Task SpecialEventPlaylists()
         {
             var p = Players(Guid.NewGuid(), 2);
             Guid s1 = Guid.NewGuid(), s2 = Guid.NewGuid(), playlist = Guid.NewGuid();
@@ -373,7 +373,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P12_PlayersUsingContent()
+        public async Task PlayersUsingContent()
         {
             var client = Guid.NewGuid();
             var p = Players(client, 3);
@@ -420,7 +420,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P13_LayoutsAndMultiscreen()
+        public async Task LayoutsAndMultiscreen()
         {
             var client = Guid.NewGuid();
             var p = Players(client, 2);
@@ -466,7 +466,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P14_Status()
+        public async Task Status()
         {
             var p = Players(Guid.NewGuid(), 3);
             var (id0, idle) = (p[0].PlayerID, Guid.NewGuid());
@@ -512,7 +512,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P15_VisitorStatistics()
+        public async Task VisitorStatistics()
         {
             var p = Players(Guid.NewGuid(), 2);
             using (var uow = Db.NewUnitOfWork())

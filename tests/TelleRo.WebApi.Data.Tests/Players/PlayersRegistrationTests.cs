@@ -10,7 +10,7 @@ using Xunit;
 namespace TelleRo.WebApi.Data.Tests.Players
 {
     /// <summary>
-    /// Jobs P1-P5 and P16: register, find, access, licences, addresses, change and remove players.
+    /// Register, find, access, licences, addresses, change and remove players.
     /// </summary>
     public class PlayersRegistrationTests
     {
@@ -20,7 +20,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
             new player { PlayerID = Guid.NewGuid(), ClientID = clientId, Name = name, State = true, HardwareID = "hw-" + name, PointsTreeID = tree };
 
         [Fact]
-        public async Task P1_RegisterPlayers()
+        public async Task RegisterPlayers()
         {
             Guid a = Guid.NewGuid(), b = Guid.NewGuid(), c = Guid.NewGuid();
             using (var uow = Db.NewUnitOfWork())
@@ -56,7 +56,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P2_FindPlayers()
+        public async Task FindPlayers()
         {
             var client = Guid.NewGuid();
             var p1 = Player(client, "p1");
@@ -96,7 +96,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P3_AccessCountsAndTreePlace()
+        public async Task AccessCountsAndTreePlace()
         {
             var client = Guid.NewGuid();
             Guid node = Guid.NewGuid(), node2 = Guid.NewGuid();
@@ -131,7 +131,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P4_Licences()
+        public async Task Licences()
         {
             var client = Guid.NewGuid();
             var p1 = Player(client, "p1");
@@ -182,7 +182,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P5_Addresses()
+        public async Task Addresses()
         {
             var client = Guid.NewGuid();
             Guid root = Guid.NewGuid(), child = Guid.NewGuid(), userId = Guid.NewGuid(), customer = Guid.NewGuid(), customerType = Guid.NewGuid();
@@ -236,7 +236,7 @@ namespace TelleRo.WebApi.Data.Tests.Players
         }
 
         [Fact]
-        public async Task P16_ChangeAndRemovePlayers()
+        public async Task ChangeAndRemovePlayers()
         {
             var client = Guid.NewGuid();
             var node = Guid.NewGuid();
